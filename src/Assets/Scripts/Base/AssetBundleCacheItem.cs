@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AssetBundleCacheItem
+{
+    public AssetBundle assetBundle;
+    public long lastUsed;
+}

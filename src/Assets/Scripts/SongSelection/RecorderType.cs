@@ -1,0 +1,15 @@
+public static class RecorderTypeExtensions
+{
+    public static string ToLocalizedName(this RecorderType RecorderType)
+    {
+        switch (RecorderType)
+        {
+            case RecorderType.German:
+                return Language.Get("recorder-german");
+            case RecorderType.Baroque:
+                return Language.Get("recorder-baroque");
+            default:
+                return "";
+        }
+    }
+}

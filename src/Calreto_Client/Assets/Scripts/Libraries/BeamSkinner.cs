@@ -1,0 +1,5 @@
+using UnityEngine;
+public interface BeamSkinner
+{
+    void LoadBeam(Renderer union, Renderer left, Renderer right);
+}

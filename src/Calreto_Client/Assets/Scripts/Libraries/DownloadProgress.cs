@@ -1,0 +1,5 @@
+public struct DownloadProgress
+{
+    public float Progress;
+    public DownloadState State;
+}

@@ -1,0 +1,7 @@
+public enum DownloadState
+{
+    NotDownloading,
+    Downloading,
+    Completed,
+    Failed
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public enum EndgameScreenType
+{
+    Winner,
+    Loser,
+    Training
+}

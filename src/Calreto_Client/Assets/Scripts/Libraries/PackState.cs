@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Events;
+public enum PackState
+{
+    NotPurchased,
+    NotDownloaded,
+    Downloading,
+    Available
+}

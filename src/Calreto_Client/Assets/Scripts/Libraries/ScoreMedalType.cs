@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public enum ScoreMedalType
+{
+    Default,
+    Bronze,
+    Silver,
+    Gold
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public enum SheetSkinType
+{
+    Large,
+    Medium,
+    Small
+}

@@ -1,0 +1,6 @@
+public enum SongGroup
+{
+    Main,
+    Extra,
+    Custom
+}

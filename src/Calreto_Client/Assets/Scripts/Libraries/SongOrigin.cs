@@ -1,0 +1,6 @@
+public enum SongOrigin
+{
+    Resources,
+    Folder,
+    AssetBundle
+}

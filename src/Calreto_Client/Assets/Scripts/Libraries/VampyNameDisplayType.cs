@@ -1,0 +1,8 @@
+public enum VampyNameDisplayType 
+{
+    None,
+    Name,
+    NameH,
+    NameNeoLatin,
+    NameNeoLatinTi
+}

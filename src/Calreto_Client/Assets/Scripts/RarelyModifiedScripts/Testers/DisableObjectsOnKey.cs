@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class DisableObjectsOnKey : MonoBehaviour
+{
+    public GameObject[] Objects;
+    public KeyCode Key;
+
+    bool[] originalState;
+    bool disabled;
+
+    void Start()
+    {
+        enabled = false;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LargeMelodyNoteSkinner : DefaultMelodyNoteSkinner
+{
+    public LargeMelodyNoteSkinner() {
+        size = "Large";
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LargeRhythmNoteSkinner : DefaultRhythmNoteSkinner
+{
+    public LargeRhythmNoteSkinner() {
+        size = "Large";
+    }
+}

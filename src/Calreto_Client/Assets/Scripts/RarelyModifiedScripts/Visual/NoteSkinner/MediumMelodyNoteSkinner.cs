@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MediumMelodyNoteSkinner : DefaultMelodyNoteSkinner
+{
+    public MediumMelodyNoteSkinner() {
+        size = "Medium";
+    }
+}

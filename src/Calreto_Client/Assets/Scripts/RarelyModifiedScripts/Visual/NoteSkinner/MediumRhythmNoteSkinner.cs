@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MediumRhythmNoteSkinner : DefaultRhythmNoteSkinner
+{
+    public MediumRhythmNoteSkinner() {
+        size = "Medium";
+    }
+}

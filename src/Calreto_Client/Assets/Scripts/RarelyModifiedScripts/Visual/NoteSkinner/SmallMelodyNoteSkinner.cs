@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SmallMelodyNoteSkinner : DefaultMelodyNoteSkinner
+{
+    public SmallMelodyNoteSkinner() {
+        size = "Small";
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SmallRhythmNoteSkinner : DefaultRhythmNoteSkinner
+{
+    public SmallRhythmNoteSkinner() {
+        size = "Small";
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LargeRestSkinner : DefaultRestSkinner
+{
+    public LargeRestSkinner() {
+        size = "Large";
+    }
+}

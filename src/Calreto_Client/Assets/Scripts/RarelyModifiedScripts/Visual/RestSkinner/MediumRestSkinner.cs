@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MediumRestSkinner : DefaultRestSkinner
+{
+    public MediumRestSkinner() {
+        size = "Medium";
+    }
+}

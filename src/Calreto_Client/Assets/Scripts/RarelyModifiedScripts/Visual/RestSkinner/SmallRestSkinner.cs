@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SmallRestSkinner : DefaultRestSkinner
+{
+    public SmallRestSkinner() {
+        size = "Small";
+    }
+}

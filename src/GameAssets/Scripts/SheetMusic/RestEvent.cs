@@ -1,0 +1,12 @@
+/// <summary>
+/// Describes the passing time of the rest and the duration of that rest. Duration is stored as described in
+/// documentation of <see cref="BeatLength"/> class.
+/// Time and length values are normalized so that 4 notes have the time of 1.0. The length 1.0 takes 4 notes.
+/// This way i.e. sixteenth note will have the start time 0.25 and duration 0.25.
+/// </summary>
+public class RestEvent : LastingEvent
+{
+    public RestEvent(float time, BeatLength length) : base(time, length)
+    {
+    }
+}

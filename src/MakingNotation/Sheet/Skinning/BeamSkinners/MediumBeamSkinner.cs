@@ -1,0 +1,2 @@
+public class MediumBeamSkinner : DefaultBeamSkinner {
+}

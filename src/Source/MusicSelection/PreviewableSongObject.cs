@@ -1,0 +1,8 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PreviewableSongObject : SongObject
+{
+	public Image PreviewButtonDark;
+}
