@@ -8,7 +8,7 @@ public class ErrorDialog : Dialog
 
 	public static ErrorDialog Create(string text, System.Action onConfirm = null)
 	{
-		ErrorDialog dialog = Create("Dialogs/Error Dialog", onConfirm) as ErrorDialog;
+		ErrorDialog dialog = Dialog.Create("Dialogs/Error Dialog", onConfirm) as ErrorDialog;
 		dialog.Text.text = text;
 		return dialog;
 	}

@@ -16,7 +16,7 @@ public class FullGameFeaturesDialog : Dialog
 
 		dialog.feature1Text.text = Language.Get("features-dialog-feature-1");
 		dialog.feature2Text.text = Language.Get("features-dialog-feature-2");
-		dialog.feature3Text.text = Language.Get("features-dialog-feature-1");
+		dialog.feature3Text.text = Language.Get("features-dialog-feature-3");
 
 		return dialog;
 	}

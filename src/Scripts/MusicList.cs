@@ -7,6 +7,7 @@ using DG.Tweening;
 using LinqTools;
 using MusicXml.Domain;
 using UnityEngine;
+using Time = UnityEngine.Time;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
@@ -688,7 +689,8 @@ public class MusicList : MonoBehaviour, IInputMapper
 	
 	private void OnLanguageChanged() {
 		foreach(var song in songs) {
-			song.Text.text = song.SongInfo.GetTranslatedName();
+			if(song.IsLocked) disableIfLocked(song.SongInfo, song);
+			else song.Text.text = song.SongInfo.GetTranslatedName();
 		}
 	}
 	

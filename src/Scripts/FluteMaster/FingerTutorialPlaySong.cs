@@ -354,7 +354,7 @@ public class FingerTutorialPlaySong : SongPlayer, IInputMapper
 
     void onGoToGame()
     {
-        base.StopCoroutine("delayedTutorialCompletion");
+        base.StopCoroutine("delayedLearnedNote");
 
         Overlord.NotesToLearn = null;
         SceneLoader.LoadScene(SceneId.Game_PlaySongScreen);

@@ -100,7 +100,7 @@ public static class Progress
             songInfo.level <= 10 && 
             hasAtLeastScorePercentageInAllSongsOfLevel(songInfos, songInfo.level, 0f))
         {
-            Achievements.Unlock(AchievementType.Level1Complete + songInfo.level - 1);
+            Achievements.Unlock(AchievementType.CompleteLevel1 + songInfo.level - 1);
         }
         #endregion
 
@@ -110,7 +110,7 @@ public static class Progress
             scorePercent >= 0.9f && 
             hasAtLeastScorePercentageInAllSongsOfLevel(songInfos, songInfo.level, 0.9f))
         {
-            Achievements.Unlock(AchievementType.Level1Gold + songInfo.level - 1);
+            Achievements.Unlock(AchievementType.GoldInLevel1 + songInfo.level - 1);
         }
         #endregion
 

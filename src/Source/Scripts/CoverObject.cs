@@ -150,7 +150,7 @@ public class CoverObject : MonoBehaviour
 		if (previousStateWasFailed) {
 			return;
 		}
-		if (packProgress.State == DownloadState.None || packProgress.State == DownloadState.Completed) {
+		if (packProgress.State == DownloadState.NotDownloading || packProgress.State == DownloadState.Completed) {
 			removeDownloadProgress();
 			return;
 		}

@@ -453,9 +453,9 @@ public class OptionsSceneController : MonoBehaviour
         }
 
         float val = musicSpeedSlider.value;
-        currentSpeed = RoundNum((int) val, 5);
-        musicSpeedValueLabel.text = currentSpeed + "%";
-        UserProfile.Active.MusicSpeed = currentSpeed;
+        int musicSpeed = RoundNum((int) val, 5);
+        musicSpeedValueLabel.text = musicSpeed + "%";
+        UserProfile.Active.MusicSpeed = musicSpeed;
         UpdateNeedsRestartWarningVisibility();
     }
 

@@ -109,7 +109,7 @@ public class FiguresBeamer {
 
 	private static LastingEventObject noteWithMaxY(List<LastingEventObject> notes, int first, int last) {
 		LastingEventObject bottommost = null;
-		for (int i = first+1; i <= last; i++) {
+		for (int i = first; i <= last; i++) {
 			if (!notes[i].XmlEvent.IsRest) {
 				if (bottommost == null || bottommost.transform.position.y < notes[i].transform.position.y) {
 					bottommost = notes[i];
@@ -124,7 +124,7 @@ public class FiguresBeamer {
 
 	private static LastingEventObject noteWithMinY(List<LastingEventObject> notes, int first, int last) {
 		LastingEventObject topmost = null;
-		for (int i = first+1; i <= last; i++) {
+		for (int i = first; i <= last; i++) {
 			if (!notes[i].XmlEvent.IsRest) {
 				if (topmost == null || topmost.transform.position.y > notes[i].transform.position.y) {
 					topmost = notes[i];
@@ -194,7 +194,7 @@ public class FiguresBeamer {
 		for (int i = first; i <= last; i++) {
 			NoteEventObject noteObj = notes[i] as NoteEventObject;
 			if (noteObj == null) {
-				return;
+				continue;
 			}
 			noteObj.DisableTailTop();
 			if (noteObj == farthestNote) {
@@ -245,7 +245,7 @@ public class FiguresBeamer {
 				left.SetLocalScaleY(-left.localScale.y);
 			}
 			pos = new Vector3(size/2+number.localScale.x/2, 0, 0);
-			Transform right = BracketedLines.CreateBracket(tupletGroup, pos, size, upperY, scale.x/100, invertScale: true);
+			Transform right = BracketedLines.CreateBracket(tupletGroup, pos, size, upperY, scale.x/100, createBegin: false);
 			if (!IsTupletAbove(tup)) {
 				right.SetLocalScaleY(-right.localScale.y);
 			}

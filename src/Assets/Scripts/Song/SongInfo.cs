@@ -212,9 +212,9 @@ public class SongInfo
         el = xdoc.Root.Elements("sublevel");
         song.sublevel = el != null && el.Any() ? int.Parse(el.FirstOrDefault().Value) : 0;
         el = xdoc.Root.Elements("PreviewStartTime");
-        song.PreviewStartTime = el != null && el.Any() ? int.Parse(el.FirstOrDefault().Value) : 0;
+        song.PreviewStartTime = el != null && el.Any() ? float.Parse(el.FirstOrDefault().Value, System.Globalization.CultureInfo.InvariantCulture) : 0;
         el = xdoc.Root.Elements("PreviewEndTime");
-        song.PreviewEndTime = el != null && el.Any() ? int.Parse(el.FirstOrDefault().Value) :
+        song.PreviewEndTime = el != null && el.Any() ? float.Parse(el.FirstOrDefault().Value, System.Globalization.CultureInfo.InvariantCulture) :
             song.PreviewStartTime == 0 ? 0 : song.PreviewStartTime + 10;
         
         var locNamesEl = xdoc.Root.Element("LocalizedNames");

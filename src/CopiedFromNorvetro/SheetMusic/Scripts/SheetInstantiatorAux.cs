@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MusicXml.Domain;
+using Time = MusicXml.Domain.Time;
 using TMPro;
 
 public class SheetInstantiatorAux

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using MusicXml.Domain;
 using UnityEngine;
+using Time = MusicXml.Domain.Time;
 using static Functional.FunctionalExtensions;
 
 public class OnSheetPlayingPositionChangedEvent {
@@ -242,7 +243,7 @@ public class SheetPlayer : MonoBehaviour {
 	/// </summary>
 	private IEnumerator playUntilTime(AudioSource audioSource, float eventTime, float bpm) {
 		while ((audioSource != null ? audioSource.time : time) < eventTime) {
-			if (isPlaying && audioSource == null) time += Time.unscaledDeltaTime * bpm / 60f * PlayingSpeed;
+			if (isPlaying && audioSource == null) time += UnityEngine.Time.unscaledDeltaTime * bpm / 60f * PlayingSpeed;
 			yield return null;
 		}
 	}

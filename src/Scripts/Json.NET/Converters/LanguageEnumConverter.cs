@@ -10,7 +10,7 @@ public class LanguageEnumConverter : StringEnumConverter
 
     public LanguageEnumConverter()
 	{
-		languageZones = LanguageConfiguration.GetEnabledLanguages();
+		languageZones = LanguageConfiguration.GetEnabledLanguages().ToArray();
     }
 
     public override bool CanConvert(Type objectType)

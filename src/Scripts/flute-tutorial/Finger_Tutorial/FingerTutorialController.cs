@@ -660,8 +660,8 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
     {
         bool hasSharp = Flute.IsAccidental(fluteIndex);
 
-        VampyNameDisplayType firstSwitchIndex = Language.CurrentZone == LanguageZone.Brazil ? VampyNameDisplayType.English : VampyNameDisplayType.Brazil;
-        VampyNameDisplayType secondSwitchIndex = Language.CurrentZone == LanguageZone.Germany ? VampyNameDisplayType.GermanBaroque : VampyNameDisplayType.GermanBaroqueShortenedWithoueth;
+        VampyNameDisplayType firstSwitchIndex = Language.CurrentZone == LanguageZone.Brazil ? VampyNameDisplayType.Name : VampyNameDisplayType.NameNeoLatin;
+        VampyNameDisplayType secondSwitchIndex = Language.CurrentZone == LanguageZone.Germany ? VampyNameDisplayType.NameH : VampyNameDisplayType.Name;
 
         string noteString = "";
 

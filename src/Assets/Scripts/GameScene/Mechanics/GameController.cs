@@ -276,7 +276,7 @@ public class GameController : SongPlayer, IInputMapper
 
         eventQueue = CreateSongEventQueue(song, startingTime);
         var xSpeed = gamePositions.PlayingSpotsPosition.x - gamePositions.NoteStartPosition.x;
-        noteSpeed = (UserProfile.Active.NoteSpeed / 10);
+        noteSpeed = (UserProfile.Active.NoteSpeed / 10f);
         delay = xSpeed / noteSpeed + GetNoteDelay();
 
         songAudio.SetSpeed(audioSpeedMixerGroup, UserProfile.Active.MusicSpeed / 100f);
@@ -423,7 +423,7 @@ public class GameController : SongPlayer, IInputMapper
 		var noteObj = InstantiateNoteObject(note, timeSinceSpawn);
 		noteObjects.Add(noteObj);
 		notePlayer.AddNoteObject(noteObj);
-		if (UserProfile.Active.VampyNameDisplay != VampyNameDisplayType.Off)
+		if (UserProfile.Active.VampyNameDisplay != VampyNameDisplayType.None)
 		{
 			InstantiateNoteName(note, noteObj);
 		}

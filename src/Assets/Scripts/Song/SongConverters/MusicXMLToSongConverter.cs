@@ -2,6 +2,7 @@ using System;
 using JetBrains.Annotations;
 using MusicXml.Domain;
 using UnityEngine;
+using Time = MusicXml.Domain.Time;
 
 public struct MusicXMLToSongConverter
 {

@@ -1,5 +1,7 @@
 public enum GameInputType
 {
     Recorder,
-    Buttons
+    Buttons,
+    Microphone = Recorder,
+    DevicesMicAndKeyboard = Recorder
 }

@@ -166,7 +166,7 @@ public class FingerTutorialSceneController : MonoBehaviour
             if (isFirstTimeOpenRightMenu && UserProfile.Active.GameInputType == GameInputType.Microphone)
             {
                 isFirstTimeOpenRightMenu = false;
-                _ = InformationDialog.Create(Language.Get("flute-master/finger-tutorial/explanation"), onOk: () =>
+                _ = InformationDialog.Create(Language.Get("flute-master/finger-tutorial/explanation"), onConfirm: () =>
                   {
                       StartMenuRightProperties();
                   });

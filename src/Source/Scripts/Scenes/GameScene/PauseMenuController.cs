@@ -151,7 +151,7 @@ public class PauseMenuController : MonoBehaviour
         cancelCountdownAnimation();
 
         OptionsSceneController optionsController = Instantiate(Resources.Load<GameObject>("Prefabs/Options Menu")).GetComponent<OptionsSceneController>();
-        optionsController.Setup(isMenu: true);
+        optionsController.Setup(isInsideGame: true);
         optionsController.OnExit += exitFromOptionsMenu;
     }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using LicenseCheck;
+using static LicenseCheck;
 using TMPro;
 using DG.Tweening;
 using System.Collections;

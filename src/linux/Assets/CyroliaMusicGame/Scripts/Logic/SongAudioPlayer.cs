@@ -63,7 +63,7 @@ public class SongAudioPlayer
 
     public bool Pause()
     {
-        return pause(melodySource) && pause(backingSource);
+        return pause(melodySource) & pause(backingSource);
     }
 
     public bool Stop()

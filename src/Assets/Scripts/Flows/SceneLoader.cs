@@ -1,0 +1,81 @@
+using System;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class SceneLoader
+{
+	private const float DefaultFadeOutDuration = 0.15f;
+	private const float DefaultFadeInDuration = 0.4f;
+
+	public static event Action OnBeforeSceneUnload;
+
+	private static AsyncOperation asyncLoad;
+	private static CanvasGroup transitioner;
+
+	public static void LoadScene(string sceneName)
+	{
+		OnBeforeSceneUnload?.Invoke();
+		SceneManager.LoadScene(sceneName);
+	}
+
+	// createsLoadingSession: a loading screen kept up while the scene loads; the stand-in loads a scene within a frame, so there is none to show
+	public static void LoadScene(SceneId id, bool createsLoadingSession = true, float fadeOutDuration = DefaultFadeOutDuration, float fadeInDuration = DefaultFadeInDuration, bool useTransitionAnimation = true)
+	{
+		string sceneName = id.ToString();
+		if (useTransitionAnimation)
+		{
+			Transition(fadeOutDuration, fadeInDuration, () => LoadScene(sceneName));
+		}
+		else
+		{
+			LoadScene(sceneName);
+		}
+	}
+
+	public static void StartLoadSceneAsync(SceneId id)
+	{
+		asyncLoad = SceneManager.LoadSceneAsync(id.ToString());
+		asyncLoad.allowSceneActivation = false;
+	}
+
+	public static void CompleteLoadSceneAsync(bool createsLoadingSession = true, float fadeOutDuration = DefaultFadeOutDuration, float fadeInDuration = DefaultFadeInDuration)
+	{
+		if (asyncLoad == null)
+		{
+			return;
+		}
+
+		AsyncOperation operation = asyncLoad;
+		asyncLoad = null;
+		Transition(fadeOutDuration, fadeInDuration, () =>
+		{
+			OnBeforeSceneUnload?.Invoke();
+			operation.allowSceneActivation = true;
+		});
+	}
+
+	// fades the "Scene Transitioner" (made by ApplicationInitializer) in, loads, and fades it out again
+	private static void Transition(float fadeOutDuration, float fadeInDuration, Action load)
+	{
+		if (transitioner == null)
+		{
+			GameObject transitionerObject = GameObject.Find("Scene Transitioner");
+			transitioner = transitionerObject != null ? transitionerObject.GetComponent<CanvasGroup>() : null;
+		}
+		if (transitioner == null)
+		{
+			load();
+			return;
+		}
+
+		CanvasGroup group = transitioner;
+		group.DOKill();
+		group.blocksRaycasts = true;
+		group.DOFade(1f, fadeOutDuration).OnComplete(() =>
+		{
+			load();
+			group.DOFade(0f, fadeInDuration).OnComplete(() => group.blocksRaycasts = false);
+		});
+	}
+}

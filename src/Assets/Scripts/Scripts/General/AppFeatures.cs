@@ -1,0 +1,8 @@
+public enum AppFeatures
+{
+    FullVersion,
+    Full = FullVersion,
+    Unlocked = FullVersion,
+    AllSongsPlay,
+    SheetMusic
+}

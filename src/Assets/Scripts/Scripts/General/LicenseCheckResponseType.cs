@@ -1,0 +1,12 @@
+public enum LicenseCheckResponseType
+{
+    Success,
+    InvalidKey,
+    TooManyAttempts,
+    PermanentBlock,
+    Expired,
+    OutdatedOperatingSystem,
+    ServerMessage,
+    InvalidFormat,
+    Platform
+}

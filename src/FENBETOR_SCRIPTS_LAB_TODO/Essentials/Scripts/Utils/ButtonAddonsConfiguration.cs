@@ -1,0 +1,6 @@
+using System;
+
+public static class ButtonAddonsConfiguration
+{
+	public static Func<float> GetSoundsVolume { get; set; }
+}

@@ -1,0 +1,4 @@
+public interface IInputMapper
+{
+	void Register(IInputContext context);
+}

@@ -1,0 +1,7 @@
+// MusicList imports this namespace but uses nothing from it.
+namespace LinqTools
+{
+	public static class EnumerableTools
+	{
+	}
+}
