@@ -1,4 +1,5 @@
-// Stand-in for Unity's Debug: each log call writes one line to standard output ("[Log] ...", "[Warning] ...", "[Error] ...", "[Exception] ...").
+// Stand-in for Unity's Debug: each log call writes one line to standard output ("[Log] ...", "[Warning] ...", "[Error] ...", "[Exception] ...");
+// with the setting FLUTEMASTER_STACK set, an exception's stack trace follows it.
 using System;
 
 namespace UnityEngine
@@ -12,6 +13,10 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             Write("Exception", exception == null ? null : exception.GetType().FullName + ": " + exception.Message);
+            if (exception != null && !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FLUTEMASTER_STACK")))
+            {
+                Console.Out.WriteLine(exception.StackTrace);
+            }
         }
 
         private static void Write(string kind, object message)

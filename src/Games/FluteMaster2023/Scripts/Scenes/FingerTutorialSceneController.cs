@@ -1,4 +1,3 @@
-using Classplash;
 using DG.Tweening;
 using System.Collections.Generic;
 using System.Linq;

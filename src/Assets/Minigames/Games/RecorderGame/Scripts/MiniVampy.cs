@@ -1,4 +1,3 @@
-using Classplash;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
