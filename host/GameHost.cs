@@ -2,8 +2,9 @@
 // (1/60 s of game time each, as fast as possible), passes commands in and returns what was printed (Debug.Log lines, OpenURL calls,
 // screen printouts). Program.cs feeds it standard input; tests drive it in-process.
 //
-// Commands: wait SECONDS | screen | click PATH-OR-LABEL | hover PATH-OR-LABEL | type TEXT | key KEYCODE | hold KEYCODE | release KEYCODE
-//           | mic FILE | load SCENE | quit. After each command at least one frame runs.
+// Commands: wait SECONDS | screen | click PATH-OR-LABEL | hover PATH-OR-LABEL | type TEXT (or a clicked slider's or dropdown's value) | key KEYCODE
+//           | hold KEYCODE-OR-PATH | release KEYCODE-OR-PATH (a path, with a '/', holds the pointer down on it, as a finger on an on-screen button)
+//           | scroll NOTCHES | drag PATH-OR-LABEL DX | mic FILE (none: no device) | load SCENE | quit. After each command at least one frame runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,6 +26,7 @@ namespace FluteMaster.Host
 		public const string StartupScene = "Startup";
 
 		private GameObject hovered;
+		private PointerEventData held;
 
 		public bool HasQuit
 		{
@@ -38,6 +40,7 @@ namespace FluteMaster.Host
 			{
 				Engine.Reset();
 				Application.hasQuit = false;
+				Microphone.HasDevice = true;
 				hovered = null;
 				Scenes.Register();
 				RunInitializers(RuntimeInitializeLoadType.SubsystemRegistration);
@@ -159,14 +162,35 @@ namespace FluteMaster.Host
 					Frame();
 					Engine.Release(key);
 					break;
+				case "scroll":
+					Engine.Scroll(float.Parse(arg, CultureInfo.InvariantCulture));
+					break;
+				case "drag":
+					Drag(arg);
+					break;
 				case "hold":
-					Engine.Press(ParseKey(arg));
+					if (IsKey(arg))
+					{
+						Engine.Press(ParseKey(arg));
+					}
+					else
+					{
+						PointerDown(arg);
+					}
 					break;
 				case "release":
-					Engine.Release(ParseKey(arg));
+					if (IsKey(arg))
+					{
+						Engine.Release(ParseKey(arg));
+					}
+					else
+					{
+						PointerUp();
+					}
 					break;
 				case "mic":
-					Microphone.InputFile = arg.Length == 0 ? null : Path.GetFullPath(arg);
+					Microphone.HasDevice = arg != "none";
+					Microphone.InputFile = arg.Length == 0 || arg == "none" ? null : Path.GetFullPath(arg);
 					break;
 				case "load":
 					SceneManager.LoadScene(arg);
@@ -182,6 +206,33 @@ namespace FluteMaster.Host
 			{
 				Frame();
 			}
+		}
+
+		// A key name, or a path (with a '/') or label of something to hold the pointer down on, as a finger on an on-screen button.
+		private static bool IsKey(string name)
+		{
+			return (name.Length == 1 && char.IsDigit(name[0])) || (!name.Contains('/') && Enum.TryParse(name, true, out KeyCode _));
+		}
+
+		private void PointerDown(string spec)
+		{
+			GameObject target = FindTarget(spec);
+			if (target == null)
+			{
+				return;
+			}
+			held = NewPointer();
+			Hover(target, held);
+			held.pointerPress = ExecuteEvents.ExecuteHierarchy(target, held, ExecuteEvents.pointerDownHandler);
+		}
+
+		private void PointerUp()
+		{
+			if (held != null && held.pointerPress != null)
+			{
+				ExecuteEvents.Execute(held.pointerPress, held, ExecuteEvents.pointerUpHandler);
+			}
+			held = null;
 		}
 
 		private static KeyCode ParseKey(string name)
@@ -236,23 +287,29 @@ namespace FluteMaster.Host
 						lines.AppendLine("button  " + path + "  [" + Label(go) + "]" + (button.IsInteractable() ? "" : " (disabled)") + mark);
 						break;
 					case Toggle toggle:
-						lines.AppendLine("toggle  " + path + "  " + (toggle.isOn ? "on" : "off") + "  [" + Label(go) + "]" + mark);
+						lines.AppendLine("toggle  " + path + "  " + (toggle.isOn ? "on" : "off") + "  [" + Label(go) + "]" + (TakesRaycasts(go) ? "" : " (takes no clicks)") + mark);
 						break;
 					case Slider slider:
-						lines.AppendLine("slider  " + path + "  " + slider.value.ToString(CultureInfo.InvariantCulture) + mark);
+						lines.AppendLine("slider  " + path + "  " + slider.value.ToString(CultureInfo.InvariantCulture) + "  (" + slider.minValue.ToString(CultureInfo.InvariantCulture) + ".." + slider.maxValue.ToString(CultureInfo.InvariantCulture) + ")" + mark);
 						break;
 					case TMP_InputField input:
 						lines.AppendLine("input  " + path + "  \"" + input.text + "\"" + (input.isFocused ? " (focused)" : "") + mark);
 						break;
 					case TMP_Dropdown dropdown:
 						string option = dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "";
-						lines.AppendLine("dropdown  " + path + "  \"" + option + "\"" + mark);
+						lines.AppendLine("dropdown  " + path + "  \"" + option + "\"  (" + string.Join(" | ", dropdown.options.Select(o => o.text)) + ")" + mark);
 						break;
 					case TMP_Text text when !string.IsNullOrWhiteSpace(text.text):
 						lines.AppendLine("text  " + path + "  \"" + OneLine(text.text) + "\"" + mark);
 						break;
 					case Text text when !string.IsNullOrWhiteSpace(text.text):
 						lines.AppendLine("text  " + path + "  \"" + OneLine(text.text) + "\"" + mark);
+						break;
+					case AudioSource audio when audio.isPlaying && audio.clip != null:
+						lines.AppendLine("audio  " + path + "  \"" + audio.clip.name + "\" at " + audio.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, volume " + audio.volume.ToString("0.00", CultureInfo.InvariantCulture) + (audio.mute ? " (muted)" : "") + mark);
+						break;
+					case Image image when image.sprite != null && !string.IsNullOrEmpty(image.sprite.name):
+						lines.AppendLine("image  " + path + "  \"" + image.sprite.name + "\"" + mark);
 						break;
 					case IPointerClickHandler _ when !(c is Selectable):
 						lines.AppendLine("clickable  " + path + "  (" + c.GetType().Name + ")" + mark);
@@ -351,6 +408,11 @@ namespace FluteMaster.Host
 			{
 				return;
 			}
+			if (!TakesRaycasts(target))
+			{
+				Console.Out.WriteLine("[Host] takes no clicks (no graphic there is a raycast target): " + spec);
+				return;
+			}
 			PointerEventData data = NewPointer();
 			Hover(target, data);
 			GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
@@ -367,9 +429,49 @@ namespace FluteMaster.Host
 			}
 		}
 
-		// Types into the selected input field, or the only active one.
+		// As Unity's input module sends a drag of "PATH-OR-LABEL DX": down, begin drag, one drag a frame as the mouse moves DX pixels
+		// across in 0.2 s, end drag, up (no click).
+		private void Drag(string arg)
+		{
+			int space = arg.LastIndexOf(' ');
+			GameObject target = space < 0 ? null : FindTarget(arg.Substring(0, space));
+			if (target == null)
+			{
+				return;
+			}
+			float dx = float.Parse(arg.Substring(space + 1), CultureInfo.InvariantCulture);
+			PointerEventData data = NewPointer();
+			Hover(target, data);
+			Vector3 start = Engine.MousePosition;
+			GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+			GameObject dragged = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
+			const int steps = 12;
+			for (int i = 1; i <= steps; i++)
+			{
+				Engine.MousePosition = start + new Vector3(dx * i / steps, 0f, 0f);
+				data.position = Engine.MousePosition;
+				Frame();
+				ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+			}
+			ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+			ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+		}
+
+		// As Unity's raycast: an object whose graphics (its own and its children's) all have raycastTarget off is not hit; one without graphics is.
+		private static bool TakesRaycasts(GameObject go)
+		{
+			Graphic[] graphics = go.GetComponentsInChildren<Graphic>();
+			return graphics.Length == 0 || graphics.Any(g => g.raycastTarget);
+		}
+
+		// Types into the selected input field, or the only active one. Into a selected slider or dropdown (clicked first) it sets the value
+		// (a number, or the option's text), as dragging the handle or picking from the list would.
 		private static void Type(string text)
 		{
+			if (SetSelectedValue(text))
+			{
+				return;
+			}
 			TMP_InputField field = FocusedInput();
 			if (field == null)
 			{
@@ -387,6 +489,32 @@ namespace FluteMaster.Host
 			}
 			field.ActivateInputField();
 			field.text = text;
+		}
+
+		private static bool SetSelectedValue(string text)
+		{
+			GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+			Slider slider = selected != null ? selected.GetComponent<Slider>() : null;
+			TMP_Dropdown dropdown = selected != null ? selected.GetComponent<TMP_Dropdown>() : null;
+			if (slider != null && slider.isActiveAndEnabled && slider.IsInteractable())
+			{
+				slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+				return true;
+			}
+			if (dropdown != null && dropdown.isActiveAndEnabled && dropdown.IsInteractable())
+			{
+				int index = dropdown.options.FindIndex(o => o.text == text);
+				if (index < 0)
+				{
+					Console.Out.WriteLine("[Host] no such option: " + text);
+				}
+				else
+				{
+					dropdown.value = index;
+				}
+				return true;
+			}
+			return false;
 		}
 
 		private static TMP_InputField FocusedInput()

@@ -1,7 +1,10 @@
 // The base of the tests: a fresh data folder and the host driven in-process, as `dotnet run --project host` drives it.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using FluteMaster.Host;
 using Xunit;
 
@@ -15,6 +18,7 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		GameStatics.Restore();
 		Data = Directory.CreateTempSubdirectory("flutemaster-test-").FullName;
 		Environment.SetEnvironmentVariable("FLUTEMASTER_DATA", Data);
 		Environment.SetEnvironmentVariable("FLUTEMASTER_SERVER", "http://127.0.0.1:" + FreePort());
@@ -52,5 +56,45 @@ public abstract class GameTest : IDisposable
 	{
 		server?.Dispose();
 		try { Directory.Delete(Data, true); } catch (IOException) { }
+	}
+}
+
+// Each test starts the game as a new process would: the game's static fields as they were before the first test ran.
+static class GameStatics
+{
+	private static List<(FieldInfo field, object value, List<object> items)> snapshot;
+
+	public static void Restore()
+	{
+		if (snapshot == null)
+		{
+			snapshot = new List<(FieldInfo, object, List<object>)>();
+			foreach (Type type in typeof(AppStartup).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral))
+				{
+					object value = field.GetValue(null);
+					snapshot.Add((field, value, value is IEnumerable items && !(value is string) ? items.Cast<object>().ToList() : null));
+				}
+			}
+			return;
+		}
+		foreach (var (field, value, items) in snapshot)
+		{
+			if (!field.IsInitOnly)
+			{
+				field.SetValue(null, value);
+			}
+			if (items != null && value is IDictionary dictionary)
+			{
+				dictionary.Clear();
+				foreach (object entry in items) dictionary.Add(entry.GetType().GetProperty("Key").GetValue(entry), entry.GetType().GetProperty("Value").GetValue(entry));
+			}
+			else if (items != null && value.GetType().GetMethod("Clear", Type.EmptyTypes) != null && value.GetType().GetMethod("Add") != null && !value.GetType().IsArray)
+			{
+				value.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(value, null);
+				foreach (object item in items) value.GetType().GetMethod("Add").Invoke(value, new[] { item });
+			}
+		}
 	}
 }

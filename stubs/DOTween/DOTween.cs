@@ -96,7 +96,16 @@ namespace DG.Tweening
                     t.Kill();
                     continue;
                 }
-                t.Advance(Time.deltaTime);
+                try
+                {
+                    t.Advance(Time.deltaTime);
+                }
+                catch (Exception e)
+                {
+                    // As DOTween's safe mode: a tween whose target fails is killed, with a warning.
+                    t.Kill();
+                    Debug.LogWarning("DOTween safe mode: a tween was killed because its target failed: " + e.Message);
+                }
             }
         }
 

@@ -2,7 +2,8 @@
 // - POST /license/check and /license/confirm (the game's and the DLC checker's licence URLs, from ProtectedData):
 //   every key is refused, with {"Result":"InvalidKey"}, which the game reads as an invalid key.
 // - GET /dlc/<path>: the DLC list (/dlc/dlclist) and the pack bundles (/dlc/Desktop/<bundle id>) served as they are
-//   from the data folder (data/dlclist, data/Desktop/...); an empty list when the folder has no dlclist.
+//   from the data folder (data/dlclist, data/Desktop/...); an empty list when the folder has no dlclist. make-data.sh makes data/:
+//   two small packs of two songs each, from the built-in songs.
 // Port: the first argument, else the port of the setting FLUTEMASTER_SERVER, else 5080. Data folder: --data DIR, else data/ beside the program.
 using System;
 using System.IO;

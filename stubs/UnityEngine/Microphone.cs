@@ -23,7 +23,10 @@ namespace UnityEngine
             Engine.FrameUpdate += Advance;
         }
 
-        public static string[] devices => new[] { Device };
+        // Off (the host's "mic none") when the machine has no microphone: no devices, and Start fails.
+        public static bool HasDevice { get; set; } = true;
+
+        public static string[] devices => HasDevice ? new[] { Device } : new string[0];
 
         // Set by the host's "mic FILE" command: the microphone hears this file from its start, from now on.
         public static string InputFile
@@ -71,7 +74,7 @@ namespace UnityEngine
 
         private static bool IsDevice(string deviceName)
         {
-            return string.IsNullOrEmpty(deviceName) || deviceName == Device;
+            return HasDevice && (string.IsNullOrEmpty(deviceName) || deviceName == Device);
         }
 
         private static void Advance()

@@ -169,7 +169,7 @@ public class UserProfile
         catch (Exception e)
         {
             Debug.LogException(e);
-            LoadDefault();
+            Active = null;
             return false;
         }
 

@@ -219,6 +219,11 @@ public class SongEndScreenController : MonoBehaviour {
         nextButtonNormal.gameObject.SetActive(true);
         nextButtonDLC.gameObject.SetActive(false);
         nextButtonMain.gameObject.SetActive(false);
+
+        Rating.IncrementRateCounter();
+        if(Rating.IsTimeForRating()) {
+            Instantiate(Resources.Load<RateMenu>("Prefabs/Rate Menu"), transform, false);
+        }
     }
 
     private void applyLoserSpecifics() {

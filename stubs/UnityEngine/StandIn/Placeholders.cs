@@ -87,7 +87,8 @@ namespace UnityEngine.StandIn
                 }
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
-                    if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || !Cloner.IsSerialized(f))
+                    if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || !Cloner.IsSerialized(f)
+                        || (Views.KeptNull.TryGetValue(target, out HashSet<string> kept) && kept.Contains(f.Name)))
                     {
                         continue;
                     }

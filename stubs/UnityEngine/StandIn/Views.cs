@@ -9,6 +9,7 @@
 // "TMPro.TextMeshProUGUI") or by their plain name ("Button"). Every object of a view has a RectTransform.
 // A field (or settable property) value is:
 //   a JSON number, string or bool for plain fields (enums by name);
+//   null for a reference left unassigned (no placeholder is made for it);
 //   {"ref": "Child/Path"} for a GameObject or component inside the view ("" = the root; the component of the field's type is taken from that object);
 //   {"res": "Resources/path"} for an asset or another view (Resources.Load of the field's type);
 //   a JSON array for arrays and lists of those;
@@ -34,6 +35,8 @@ namespace UnityEngine.StandIn
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         internal static readonly Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
         private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        // Fields that a layout sets to null: left unset, as an unassigned reference in Unity, and not given a placeholder.
+        internal static readonly ConditionalWeakTable<object, HashSet<string>> KeptNull = new ConditionalWeakTable<object, HashSet<string>>();
 
 #pragma warning disable CA2255
         [ModuleInitializer]
@@ -222,6 +225,10 @@ namespace UnityEngine.StandIn
                 if (f != null)
                 {
                     f.SetValue(target, Convert(value, f.FieldType, f.GetValue(target), root));
+                    if (value.ValueKind == JsonValueKind.Null)
+                    {
+                        KeptNull.GetOrCreateValue(target).Add(name);
+                    }
                     return;
                 }
                 PropertyInfo p = t.GetProperty(name, Members | BindingFlags.DeclaredOnly);
@@ -229,7 +236,7 @@ namespace UnityEngine.StandIn
                 {
                     object current = p.CanRead ? p.GetValue(target) : null;
                     object converted = Convert(value, p.PropertyType, current, root);
-                    if (p.CanWrite && !ReferenceEquals(converted, current))
+                    if (p.CanWrite && (p.PropertyType.IsValueType || !ReferenceEquals(converted, current)))
                     {
                         p.SetValue(target, converted);
                     }

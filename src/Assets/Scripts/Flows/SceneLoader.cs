@@ -13,9 +13,11 @@ public static class SceneLoader
 	private static AsyncOperation asyncLoad;
 	private static CanvasGroup transitioner;
 
+	// each load also sets the sound mutes from the active profile (AudioOverlord's Awake runs before any profile is loaded)
 	public static void LoadScene(string sceneName)
 	{
 		OnBeforeSceneUnload?.Invoke();
+		AudioOverlord.SetMuteStatesFromProfile();
 		SceneManager.LoadScene(sceneName);
 	}
 
@@ -51,6 +53,7 @@ public static class SceneLoader
 		Transition(fadeOutDuration, fadeInDuration, () =>
 		{
 			OnBeforeSceneUnload?.Invoke();
+			AudioOverlord.SetMuteStatesFromProfile();
 			operation.allowSceneActivation = true;
 		});
 	}

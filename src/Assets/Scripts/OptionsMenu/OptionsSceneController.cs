@@ -380,6 +380,8 @@ public class OptionsSceneController : MonoBehaviour
         {
             UserProfile.Active.SetDefaultOptions();
             SetupFromProfile();
+            UpdateVampyNamesDisplayOptions();
+            UpdateMicrophoneOptions();
 
             AudioOverlord.SetMuteMelody(!MelodyCheckbox.isOn);
             AudioOverlord.SetMuteBacking(!BackingCheckbox.isOn);

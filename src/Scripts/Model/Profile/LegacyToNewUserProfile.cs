@@ -22,6 +22,7 @@ public static class LegacyToNewUserProfile
             LearnedNotesNoRecorder = legacyProfile.LearnedNotesNoRecorder,
             VampyNameDisplay = legacyProfile.VampyNameDisplay,
             SelectedMicrophone = legacyProfile.SelectedMicrophone,
+            RecorderType = legacyProfile.RecorderType,
             Language = ConvertLanguage(legacyProfile.Language)
         };
     }

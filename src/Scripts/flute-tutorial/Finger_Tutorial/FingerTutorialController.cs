@@ -263,7 +263,7 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
         if (orderedMainNotes.Contains(name) || orderedSharpNotes.Contains(name))
         {
             VampyButton vampyButton = vampyButtons[name];
-            if (vampyButton.Toggle.enabled)
+            if (vampyButton.Toggle.targetGraphic.raycastTarget)
             {
                 vampyButton.Toggle.isOn = true;
                 loadFluteNoteByName(name);

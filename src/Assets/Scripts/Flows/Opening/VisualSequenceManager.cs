@@ -69,7 +69,7 @@ public class VisualSequenceManager
 	}
 
 	// useMouse: clicks go forward (left) and back (right) too
-	public void Update(bool useMouse = false)
+	public void Update(bool useMouse = true)
 	{
 		if (phase == Phase.Ended)
 		{

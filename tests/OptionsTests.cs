@@ -1,0 +1,155 @@
+using System.IO;
+using Xunit;
+
+public class OptionsTests : GameTest
+{
+	private const string O = "Options Menu(Clone)/Papyrus/Mask/Content/";
+
+	private string Profile()
+	{
+		return DataFile("Users/Bo/profile.json");
+	}
+
+	// A start after the first run (no privacy policy), as a new profile "Bo" made in the dialog, then the options from the main menu.
+	private void OpenFromMainMenu()
+	{
+		Directory.CreateDirectory(Path.Combine(Data, "Internal"));
+		File.WriteAllText(Path.Combine(Data, "Internal/version.txt"), "35501");
+		UserProfile.UnLoad();
+		Host.Start();
+		Do("wait 1", "click English", "wait 2", "click Continue as trial", "wait 8", "type Bo", "click OK", "wait 3", "click Options", "wait 1");
+	}
+
+	[Fact]
+	public void SettingsAreSavedOnBackAndShownAgainAfterARestart()
+	{
+		OpenFromMainMenu();
+		Do("click Melody", "click Ambient", "click Sound effects");
+		Assert.True(AudioOverlord.MuteAmbient && AudioOverlord.MuteSfx && !AudioOverlord.MuteMelody);
+		Do("click " + O + "Note Delay/Slider", "type -103", "click " + O + "Note Speed/Slider", "type 142", "click " + O + "Music Speed/Slider", "type 77",
+			"click " + O + "Note Names/Dropdown", "type Note names (Do Re Mi Fa Sol La Si)", "click " + O + "Microphone/Dropdown", "type Stand-in Microphone");
+		Assert.Contains("Version  \"3.55.1\"", Host.Screen());
+		Do("click Options Menu(Clone)/Back", "wait 1");
+		Assert.DoesNotContain("Options Menu(Clone)", Host.Screen());
+		string profile = Profile();
+		foreach (string field in new[] { "\"UseMelody\": true", "\"UseAmbient\": false", "\"UseSfx\": false", "\"NoteDelay\": -100", "\"NoteSpeed\": 145",
+			"\"MusicSpeed\": 80", "\"VampyNameDisplay\": 3", "\"SelectedMicrophone\": \"Stand-in Microphone\"" })
+		{
+			Assert.Contains(field, profile);
+		}
+		UserProfile.UnLoad();
+		Host.Start();
+		Do("wait 1", "click Continue as trial", "wait 8", "click Options", "wait 1");
+		string screen = Host.Screen();
+		Assert.Contains("Note Speed/Value  \"145%\"", screen);
+		Assert.Contains("Music Speed/Value  \"80%\"", screen);
+		Assert.Contains("Dropdown  \"Note names (Do Re Mi Fa Sol La Si)\"", screen);
+		Assert.Contains("Dropdown  \"Stand-in Microphone\"", screen);
+	}
+
+	[Fact]
+	public void ResetAsksFirstAndPutsBackTheDefaultsOnScreenAndInTheProfile()
+	{
+		OpenFromMainMenu();
+		Do("click " + O + "Note Speed/Slider", "type 200", "click " + O + "Note Names/Dropdown", "type Note names (C D E F G A H)");
+		Do("click " + O + "Reset", "wait 1");
+		Assert.Contains("Reset all options to their defaults?", Host.Screen());
+		Do("click No", "wait 1");
+		Assert.Contains("Note Speed/Value  \"200%\"", Host.Screen());
+		Do("click " + O + "Reset", "wait 1", "click Yes", "wait 1");
+		string screen = Host.Screen();
+		Assert.Contains("Note Speed/Value  \"100%\"", screen);
+		Assert.Contains("Dropdown  \"No note names\"", screen);
+		Do("click Options Menu(Clone)/Back", "wait 1");
+		Assert.Contains("\"NoteSpeed\": 100", Profile());
+		Assert.Contains("\"VampyNameDisplay\": 0", Profile());
+	}
+
+	[Fact]
+	public void TheLanguageChosenInTheOptionsRenamesTheTextsAndIsSaved()
+	{
+		OpenFromMainMenu();
+		Do("click " + O + "Language", "wait 1", "click Português", "wait 2");
+		string screen = Host.Screen();
+		Assert.Contains("Language  [Português]", screen);
+		Assert.Contains("Dropdown  \"Sem nomes das notas\"", screen);
+		Assert.Contains("[Jogar]", screen);
+		Do("click Options Menu(Clone)/Back", "wait 1");
+		Assert.Contains("\"Language\": \"PortuguesePT\"", Profile());
+	}
+
+	[Fact]
+	public void TheInputModeChangesOnlyAfterItsConfirmation()
+	{
+		OpenFromMainMenu();
+		Do("click Play without a recorder (on-screen buttons)", "wait 1", "click No", "wait 1");
+		Assert.Contains("No Recorder Mode  off", Host.Screen());
+		Do("click Play without a recorder (on-screen buttons)", "wait 1", "click Yes", "wait 1");
+		string screen = Host.Screen();
+		Assert.Contains("No Recorder Mode  on", screen);
+		Assert.DoesNotContain(O + "Microphone", screen);
+		Do("click Options Menu(Clone)/Back", "wait 1");
+		Assert.Contains("\"GameInputType\": 1", Profile());
+	}
+
+	[Fact]
+	public void DownloadedDlcIsDeletedAfterItsConfirmation()
+	{
+		string pack = Path.Combine(Data, "Music/DLC/pack");
+		Directory.CreateDirectory(pack);
+		File.WriteAllText(Path.Combine(pack, "base"), "x");
+		OpenFromMainMenu();
+		Do("click " + O + "Delete DLC", "wait 1", "click No", "wait 1");
+		Assert.True(Directory.Exists(pack));
+		Do("click " + O + "Delete DLC", "wait 1", "click Yes", "wait 1");
+		Assert.False(Directory.Exists(pack));
+	}
+
+	[Fact]
+	public void WithoutALicenceTheBlockOffersTheUnlock()
+	{
+		OpenFromMainMenu();
+		Assert.DoesNotContain("Full Game/License Information", Host.Screen());
+		Do("click Unlock the full game", "wait 1");
+		Assert.Contains("dialogs: Unlock Full Version Dialog", Host.Screen());
+	}
+
+	// As "Bo", who has learned the notes of the first song, from a start straight to that song.
+	private string PlayFirstSong(string settings)
+	{
+		Directory.CreateDirectory(Path.Combine(Data, "Users/Bo"));
+		Directory.CreateDirectory(Path.Combine(Data, "Internal"));
+		File.WriteAllText(Path.Combine(Data, "Internal/last_user.txt"), "Bo");
+		File.WriteAllText(Path.Combine(Data, "Users/Bo/profile.json"), "{\"Name\": \"Bo\", \"Language\": \"English\", \"SongLevelProgress\": 1, "
+			+ "\"LearnedNotes\": [11, 9, 7], \"NoteSpeed\": 100, " + settings + "}");
+		File.WriteAllText(Path.Combine(Data, "Internal/version.txt"), "35501");
+		UserProfile.UnLoad();
+		Host.Start();
+		Do("wait 1", "click Continue as trial", "wait 8", "click Play", "wait 3", "click Hot Cross Buns", "wait 9");
+		return Host.Screen();
+	}
+
+	[Fact]
+	public void TheSavedSoundsAreHeardInTheSong()
+	{
+		string screen = PlayFirstSong("\"UseMelody\": false, \"UseBacking\": true");
+		Assert.Contains("audio  Game/Melody  \"melody\"", screen);
+		Assert.Matches("audio  Game/Melody .*\\(muted\\)", screen);
+		Assert.DoesNotMatch("audio  Game/Backing .*\\(muted\\)", screen);
+	}
+
+	[Fact]
+	public void ChangingTheInputModeDuringASongReloadsItsScene()
+	{
+		Assert.Contains("scene: Game_PlaySongScreen", PlayFirstSong("\"UseBacking\": true"));
+		Do("click Pause", "wait 1", "click Game/Pause/Pause Menu/Buttons/Options", "wait 1");
+		Do("click Play without a recorder (on-screen buttons)", "wait 1", "click Yes", "wait 1", "click Options Menu(Clone)/Back", "wait 1");
+		Assert.Contains("dialogs: Confirmation Dialog", Host.Screen());
+		Do("click Yes", "wait 5");
+		string screen = Host.Screen();
+		Assert.Contains("scene: Game_PlaySongScreen", screen);
+		Assert.Contains("Game/Note Buttons/B", screen);
+		Assert.DoesNotContain("Options Menu(Clone)", screen);
+		Assert.Contains("\"GameInputType\": 1", Profile());
+	}
+}

@@ -1,0 +1,176 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests : GameTest
+{
+	private const string End = "End Screen/";
+
+	// Hot Cross Buns as a recorder plays it, made with sox from the song's converted notes (each note a sine of its pitch for its length).
+	private static string Wav([CallerFilePath] string here = "")
+	{
+		return Path.Combine(Path.GetDirectoryName(here), "data", "hot-cross-buns.wav");
+	}
+
+	// A profile made on the first run, then the first song handed on as the music list hands it on, and its scene with the microphone given.
+	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null)
+	{
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12", "click OK", "wait 3");
+		UserProfile.Active.GameInputType = input;
+		UserProfile.Active.SongLevelProgress = levelProgress;
+		Overlord.SongInfos = SongInfo.LoadMain();
+		Overlord.SongInfo = Overlord.SongInfos[0];
+		Overlord.PackInfo = null;
+		Overlord.CompletedGame = false;
+		if (best != null)
+		{
+			UserProfile.Active.SetScore(Overlord.SongInfo, best);
+		}
+		Do("mic " + mic, "load Game_PlaySongScreen");
+	}
+
+	private string Profile()
+	{
+		return DataFile("Users/" + UserProfile.Active.Name + "/profile.json");
+	}
+
+	private static T Find<T>() where T : Object
+	{
+		return Object.FindObjectsOfType<T>().FirstOrDefault();
+	}
+
+	private void Until(float songTime)
+	{
+		while (Find<GameController>().SongTime < songTime)
+		{
+			Host.Frames(1);
+		}
+	}
+
+	[Fact]
+	public void TheSongsNotesPlayedIntoTheMicrophoneHitShowTheFingeringAndWin()
+	{
+		Play(Wav());
+		Do("wait 1.4");
+		Assert.Equal(4, Find<TowerFlames>().transform.Cast<Transform>().Count(f => f.gameObject.activeSelf));
+		Do("wait 11");
+		string screen = Host.Screen();
+		Assert.Contains(End + "Text  \"You won!\"", screen);
+		Assert.Contains(End + "Hit Count  \"16 / 17\"", screen);
+		SongScore best = UserProfile.Active.GetScore(Overlord.SongInfo);
+		Assert.True(best.Score / best.MaxScore > 0.9f);
+		Assert.Contains(End + "Score  \"" + System.Math.Round(best.Score) + "\"", screen);
+	}
+
+	[Fact]
+	public void SilenceMissesEveryNoteTheHealthFallsAndTheSongIsLost()
+	{
+		Play("");
+		Until(3.5f);
+		Assert.Contains("Game/HUD/Health/Indicator  \"Health 3\"", Host.Screen());
+		Do("wait 4");
+		string screen = Host.Screen();
+		Assert.Contains(End + "Text  \"Try again!\"", screen);
+		Assert.Contains(End + "Hit Count  \"0 / 17\"", screen);
+		Assert.Null(UserProfile.Active.GetScore(Overlord.SongInfo));
+		Assert.Contains("\"SongSublevelProgress\": 0", Profile());
+	}
+
+	[Fact]
+	public void AHitScoresTenAndAHeldTailItsLengthWhileAReleasedTailStopsScoring()
+	{
+		Play("");
+		Until(0.6f);
+		Do("hold 6");
+		Until(0.95f);
+		Do("release 6");
+		Until(1.15f);
+		Do("hold 5", "release 5");
+		Until(1.6f);
+		ScoreManager score = Find<ScoreManager>();
+		Assert.Equal(2u, score.notesHit);
+		Assert.Equal(1u, score.tailsCompleted);
+		Assert.Equal(1u, score.tailsDropped);
+		Assert.InRange(score.GetScore(), 20f + 10f * 0.3125f, 20f + 10f * 0.3125f + 10f * 0.8125f / 2f);
+		Assert.True(score.IsTrainingModeEnabled);
+	}
+
+	[Fact]
+	public void AWinCountsOnceTowardsTheLevelAndAGreatOneOffersToSkipIt()
+	{
+		Play(Wav());
+		Do("wait 12.5");
+		Assert.Contains("\"SongSublevelProgress\": 1", Profile());
+		Do("click Retry", "mic " + Wav(), "wait 12.5");
+		Assert.Contains(End + "Text  \"You won!\"", Host.Screen());
+		Assert.Contains("\"SongSublevelProgress\": 1", Profile());
+		Do("click Next", "wait 1");
+		Assert.Contains("Great playing! Skip level 1 and go to level 2?", Host.Screen());
+		Do("click Yes", "wait 3");
+		Assert.Contains("scene: SongSelect", Host.Screen());
+		Assert.Contains("\"SongLevelProgress\": 2", Profile());
+	}
+
+	[Fact]
+	public void WithoutAMicrophoneTheErrorShowsAndTheSongStartsWithoutIt()
+	{
+		Play("none");
+		Do("wait 1");
+		Assert.Contains("No microphone was found.", Host.Screen());
+		Assert.DoesNotContain("audio  Game/Backing", Host.Screen());
+		Do("click OK", "wait 1");
+		Assert.Contains("audio  Game/Backing  \"backing\"", Host.Screen());
+	}
+
+	[Fact]
+	public void OnScreenButtonsPlayTheRecorderAndHitNotes()
+	{
+		Play("", GameInputType.Buttons);
+		Until(2.1f);
+		Do("hold Game/Note Buttons/B", "wait 0.1");
+		Assert.Contains("audio  Game/Buttons Mode/Recorder Note 11  \"B\"", Host.Screen());
+		Do("release Game/Note Buttons/B");
+		Assert.Equal(1u, Find<ScoreManager>().notesHit);
+		Assert.DoesNotContain("Game/Note Buttons/A", Host.Screen());
+	}
+
+	[Fact]
+	public void PauseFreezesTheSongAndResumeCountsDownTheBeats()
+	{
+		Play("");
+		Do("wait 1", "click Pause", "wait 1");
+		float paused = Find<GameController>().SongTime;
+		Do("click Resume", "wait 0.6");
+		Assert.Contains("Game/Pause/Countdown  \"3\"", Host.Screen());
+		Assert.Equal(paused, Find<GameController>().SongTime);
+		Do("wait 2");
+		Assert.True(Find<GameController>().SongTime > paused + 0.5f);
+		Assert.DoesNotContain("Game/HUD/Health/Training", Host.Screen());
+	}
+
+	[Fact]
+	public void SeekingFromTheProgressBarTurnsTrainingOnAndFinishEndsInTraining()
+	{
+		Play("", best: new SongScore { Score = 10, MaxScore = 200, NotesHit = 1, MaxNotesHit = 17 });
+		Do("wait 1", "click +5s", "wait 0.5");
+		Assert.InRange(Find<GameController>().SongTime, 6f, 7f);
+		Assert.Contains("Game/HUD/Training Popup/Text  \"Training mode\"", Host.Screen());
+		Do("click -5s", "wait 0.5");
+		Assert.InRange(Find<GameController>().SongTime, 1.5f, 2.5f);
+		Assert.DoesNotContain("Finish song", Host.Screen());
+		Do("wait 7", "click Finish song", "wait 1");
+		Assert.Contains(End + "Text  \"Training finished\"", Host.Screen());
+	}
+
+	[Fact]
+	public void AWinAtLevelFiveAfterSixWinsAsksForARating()
+	{
+		Play(Wav(), levelProgress: 5);
+		File.WriteAllText(Path.Combine(Data, "Users", UserProfile.Active.Name, "ask_later"), "5");
+		Do("wait 12.5", "click Yes!", "wait 1", "click Rate now", "wait 1");
+		Assert.Equal("true", DataFile("Internal/has_rated"));
+	}
+}

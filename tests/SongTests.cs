@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SongTests : GameTest
+{
+	private const string List = "Music Selection/Main List/Mask/Music List(Clone)/Scroll View/Viewport/Content/";
+	private const string Sheet = "Music Sheet Menu(Clone)/Panel/";
+
+	private void ToSongSelection()
+	{
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12", "click OK", "wait 3", "click Play", "wait 5");
+	}
+
+	private Transform OpenSheet(string song)
+	{
+		Do("click " + List + song + "/Sheet Button", "wait 2");
+		return GameObject.Find("Music Sheet Menu(Clone)").transform.Find("Panel/Mask/Scroll View/Sheet Area/Elements");
+	}
+
+	private static List<T> Laid<T>(Transform elements) where T : Component
+	{
+		return elements.GetComponentsInChildren<T>().ToList();
+	}
+
+	[Fact]
+	public void SheetOpensOnlyWithSheetMusicAndLaysOutNotesRepeatsEndingsBeamsAndTies()
+	{
+		ToSongSelection();
+		Do("click " + List + "1-2: Au Clair de la Lune/Sheet Button", "wait 1");
+		Assert.Contains("Your licence does not include sheet music.", Host.Screen());
+		Assert.DoesNotContain(Sheet, Host.Screen());
+
+		Do("click OK");
+		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
+		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
+		string screen = Host.Screen();
+		Assert.Contains(Sheet + "Title  \"Au Clair de la Lune\"", screen);
+		Assert.Equal(new[] { "1", "120bpm", "4", "4", "2", "3", "4", "1", "5", "2" }, Laid<TMPro.TextMeshProUGUI>(elements).Select(t => t.text));
+		Assert.Equal("G G G A BLong ALong G B A A GLong GLong", string.Join(" ", Laid<NoteEventObject>(elements).Select(n => n.BodyTransform.GetComponent<SpriteRenderer>().sprite.name.Substring(4))));
+		Assert.Equal("RestQuarter", Laid<RestEventObject>(elements).Single().BodyTransform.GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Equal(4, elements.Cast<Transform>().Count(t => t.name == "Repeat Dot Prefab(Clone)"));
+		Assert.Equal(new[] { 3, 2 }, elements.Cast<Transform>().Where(t => t.name == "Bracket").Select(b => b.childCount));
+
+		Do("click " + Sheet + "Colours");
+		Assert.StartsWith("BodyBase", Laid<NoteEventObject>(elements)[0].BodyTransform.GetComponent<SpriteRenderer>().sprite.name);
+		Do("click " + Sheet + "Back", "wait 2");
+		Assert.DoesNotContain(Sheet, Host.Screen());
+		elements = OpenSheet("1-1: Hot Cross Buns");
+		Assert.Contains(Sheet + "Title  \"Hot Cross Buns\"", Host.Screen());
+		Assert.Equal(2, Laid<BeamObject>(elements).Count);
+		Assert.Single(elements.Cast<Transform>(), t => t.name == "Tie(Clone)");
+	}
+
+	[Fact]
+	public void SheetPlaysThroughTheRepeatAndEndingsWithTheStickAndPauses()
+	{
+		ToSongSelection();
+		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
+		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
+		List<float> laid = Laid<LastingEventObject>(elements).Select(o => o.transform.localPosition.x).ToList();
+		Do("click " + Sheet + "Play");
+		Transform stick = elements.Find("Playing Stick Prefab(Clone)");
+		List<float> visited = new List<float>();
+		for (int frame = 0; frame < 60 * 17 && stick.gameObject.activeSelf; frame++)
+		{
+			if (frame == 60 * 3)
+			{
+				Do("click " + Sheet + "Pause");
+				float x = stick.localPosition.x;
+				Do("wait 1");
+				Assert.Equal(x, stick.localPosition.x);
+				Assert.DoesNotContain("Melody Player", Host.Screen());
+				Do("click " + Sheet + "Play");
+			}
+			if (visited.Count == 0 || visited[^1] != stick.localPosition.x)
+			{
+				visited.Add(stick.localPosition.x);
+			}
+			Host.Frames(1);
+		}
+		Assert.False(stick.gameObject.activeSelf);
+		Assert.Equal(laid.Take(11).Concat(laid.Take(10)).Concat(laid.Skip(11)), visited);
+		Do("wait 1");
+		Assert.Contains("button  " + Sheet + "Play", Host.Screen());
+	}
+
+	private static string Score(string measures)
+	{
+		return "<score-partwise version=\"3.1\"><part-list><score-part id=\"P1\"/></part-list><part id=\"P1\">" + measures + "</part></score-partwise>";
+	}
+
+	private const string FirstAttributes = "<attributes><divisions>6</divisions><time><beats>4</beats><beat-type>4</beat-type></time>"
+		+ "<clef><sign>G</sign><line>2</line><clef-octave-change>1</clef-octave-change></clef></attributes>"
+		+ "<direction><direction-type><metronome><beat-unit>quarter</beat-unit><per-minute>60</per-minute></metronome></direction-type></direction>";
+
+	private static string N(string step, int octave, int duration, string type, string extra = "")
+	{
+		return $"<note><pitch><step>{step}</step><octave>{octave}</octave></pitch><duration>{duration}</duration><type>{type}</type>{extra}</note>";
+	}
+
+	[Fact]
+	public void CustomSongIsListedAndConvertsWithRepeatEndingsTieDotAndTuplet()
+	{
+		string triplet = "<time-modification><actual-notes>3</actual-notes><normal-notes>2</normal-notes></time-modification>";
+		string score = Score(
+			"<measure number=\"1\">" + FirstAttributes + "<barline location=\"left\"><repeat direction=\"forward\"/></barline>"
+			+ N("C", 5, 6, "quarter") + N("D", 5, 9, "quarter", "<dot/>") + N("E", 5, 3, "eighth") + N("F", 5, 6, "quarter", "<tie type=\"start\"/>") + "</measure>"
+			+ "<measure number=\"2\">" + N("F", 5, 6, "quarter", "<tie type=\"stop\"/>") + N("G", 5, 2, "eighth", triplet + "<notations><tuplet type=\"start\"/></notations>")
+			+ N("A", 5, 2, "eighth", triplet) + N("B", 5, 2, "eighth", triplet) + "<note><rest/><duration>12</duration><type>half</type></note></measure>"
+			+ "<measure number=\"3\"><barline location=\"left\"><ending number=\"1\" type=\"start\"/></barline>" + N("C", 6, 24, "whole")
+			+ "<barline location=\"right\"><ending number=\"1\" type=\"stop\"/><repeat direction=\"backward\"/></barline></measure>"
+			+ "<measure number=\"4\"><barline location=\"left\"><ending number=\"2\" type=\"start\"/></barline>" + N("D", 6, 24, "whole") + "</measure>");
+		Directory.CreateDirectory(Path.Combine(Data, "Music/Custom/tune"));
+		File.WriteAllText(Path.Combine(Data, "Music/Custom/tune/info.xml"), "<song><name>Tune</name><artist>Me</artist><PreviewStartTime>1.5</PreviewStartTime></song>");
+		File.WriteAllText(Path.Combine(Data, "Music/Custom/tune/score.xml"), score);
+		Host.Start();
+
+		SongInfo info = SongInfo.LoadCustom().Single();
+		Assert.Equal(("Tune", SongGroup.Custom, 1.5f, 11.5f), (info.name, info.Group, info.PreviewStartTime, info.PreviewEndTime));
+		Song song = SongReader.LoadSong(SongFilesReader.LoadScore(info));
+
+		Assert.Equal(60f, song.bpm);
+		string Pass(float at, string ending) => string.Join(" ", new[] { (0f, 0.625f, 0), (1f, 1.125f, 2), (2.5f, 0.125f, 4), (3f, 1.625f, 5),
+			(5f, 1 / 6f, 7), (5 + 1 / 3f, 1 / 6f, 9), (5 + 2 / 3f, 1 / 6f, 11) }.Select(n => FormattableString.Invariant($"{at + n.Item1:0.###}:{n.Item2:0.###}:{n.Item3}"))) + " " + ending;
+		Assert.Equal(Pass(0, "8:3.625:12") + " " + Pass(12, "20:3.625:14"),
+			string.Join(" ", song.notes.Select(n => FormattableString.Invariant($"{n.time:0.###}:{n.length:0.###}:{n.fluteIndex}"))));
+	}
+
+	[Fact]
+	public void ParserLeavesWhatIsAbsentNullButAlwaysGivesAWork()
+	{
+		MusicXml.Domain.ScorePartWise score = SongFilesReader.ParseScoreXML(Score(
+			"<measure number=\"1\">" + FirstAttributes.Replace("<direction>", "<direction><direction-type><words>Gently</words></direction-type></direction><direction>")
+			+ "<note><rest/><duration>24</duration><type>whole</type></note></measure>"
+			+ "<measure number=\"2\">" + N("C", 5, 24, "whole") + "<barline><ending number=\"1, 2\" type=\"start\"/></barline></measure>"));
+		Assert.NotNull(score.Work);
+		Assert.Null(score.Work.WorkTitle);
+		var first = score.Parts[0].Measures[0];
+		var rest = (MusicXml.Domain.Note)first.MeasureElements.Single();
+		Assert.True(rest.IsRest);
+		Assert.Equal(new object[] { null, null, null, null, null }, new object[] { rest.Pitch, rest.Ties, rest.Beams, rest.Notations, rest.TimeModification });
+		Assert.Equal(60, first.Direction.DirectionType.Metronome.PerMinute);
+		Assert.Null(first.Barlines);
+		Assert.Null(first.Attributes.Style);
+		var second = score.Parts[0].Measures[1];
+		Assert.Equal(new object[] { null, null }, new object[] { second.Attributes, second.Direction });
+		Assert.Equal(1, second.Barlines.Single().Ending.Number);
+	}
+
+	[Fact]
+	public void ThreeEqualRestMeasuresCollapseIntoAMultiRestThatKeepsTheSongTimes()
+	{
+		string rest = "<note><rest/><duration>24</duration><type>whole</type></note>";
+		string score = Score("<measure number=\"1\">" + FirstAttributes + N("C", 5, 24, "whole") + "</measure>"
+			+ string.Concat(Enumerable.Range(2, 3).Select(i => $"<measure number=\"{i}\">{rest}</measure>"))
+			+ "<measure number=\"5\">" + N("D", 5, 24, "whole") + "</measure>"
+			+ string.Concat(Enumerable.Range(6, 2).Select(i => $"<measure number=\"{i}\">{rest}</measure>"))
+			+ "<measure number=\"8\">" + N("E", 5, 24, "whole") + "</measure>");
+		MusicXml.Domain.ScorePartWise parsed = SongFilesReader.ParseScoreXML(score);
+		var measures = parsed.Parts[0].Measures;
+		SheetInstantiatorMeasureCollapseChecker.CollapseEmptyMeasures(measures);
+
+		Assert.Equal(3, measures[1].Attributes.Style.MultipleRest);
+		Assert.Equal(new[] { 1, 0, 0, 0, 1, 1, 1, 1 }, measures.Select(m => m.MeasureElements.Count));
+		Assert.Null(measures[5].Attributes?.Style);
+		Assert.Equal(new[] { 0f, 16f, 28f }, SongReader.LoadSong(parsed).notes.Select(n => n.time));
+		Assert.Equal(new[] { 0f, 16f, 28f }, SongReader.LoadSong(SongFilesReader.ParseScoreXML(score)).notes.Select(n => n.time));
+	}
+}
