@@ -15,7 +15,7 @@ public class PlayTests : GameTest
 	}
 
 	// A profile made on the first run, then the first song handed on as the music list hands it on, and its scene with the microphone given.
-	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null)
+	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null, string scene = "Game_PlaySongScreen")
 	{
 		Host.Start();
 		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12", "click OK", "wait 3");
@@ -29,7 +29,7 @@ public class PlayTests : GameTest
 		{
 			UserProfile.Active.SetScore(Overlord.SongInfo, best);
 		}
-		Do("mic " + mic, "load Game_PlaySongScreen");
+		Do("mic " + mic, "load " + scene);
 	}
 
 	private string Profile()
@@ -44,10 +44,22 @@ public class PlayTests : GameTest
 
 	private void Until(float songTime)
 	{
-		while (Find<GameController>().SongTime < songTime)
+		for (int frame = 0; frame < 1200 && Find<GameController>().SongTime < songTime; frame++)
 		{
 			Host.Frames(1);
 		}
+	}
+
+	[Fact]
+	public void TheTowerIntroPlaysItsAnimationIntoTheSongOrIsSkipped()
+	{
+		Play("", scene: "SongDisplay");
+		Do("wait 6");
+		Assert.Contains("scene: SongDisplay", Host.Screen());
+		Do("wait 2");
+		Assert.Contains("scene: Game_PlaySongScreen", Host.Screen());
+		Do("load SongDisplay", "wait 1", "key Escape", "wait 0.5");
+		Assert.Contains("scene: Game_PlaySongScreen", Host.Screen());
 	}
 
 	[Fact]
