@@ -91,6 +91,14 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
+	public void WithoutAMicrophoneThePlayAlongShowsTheErrorDialog()
+	{
+		PickFirstSong(9, 7);
+		Do("mic none", "click Play this note", "wait 1.5", "click OK", "wait 3");
+		Assert.Contains("Error Dialog(Clone)/Panel/Text  \"No microphone was found", Host.Screen());
+	}
+
+	[Fact]
 	public void SkippingAConfirmedNoteMarksItLearned()
 	{
 		PickFirstSong(11, 7);
