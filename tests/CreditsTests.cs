@@ -29,18 +29,22 @@ public class CreditsTests : GameTest
 		File.WriteAllText(path, text);
 	}
 
-	// The built-in songs are of the first two levels: the first one stands in for the last song of level 9, played as PlayTests plays it.
+	// The built-in songs are of the first two levels: the first one stands in for the last song of level 9, played as PlayTests plays it
+	// (with a new profile's options and octave): every note hit, a perfect run from level 7 on.
 	[Fact]
 	public void WinningTheLastSongOfTheLastLevelLeadsThroughTheCreditsToTheMainMenu()
 	{
 		Load("MainMenu");
 		UserProfile.Active.SongLevelProgress = 9;
 		UserProfile.Active.SongSublevelProgress = 2;
+		UserProfile.Active.SetDefaultOptions();
+		UserProfile.Active.PlayingOctave = 5;
 		Overlord.SongInfos = SongInfo.LoadMain();
 		Overlord.SongInfo = Overlord.SongInfos[0];
 		Overlord.SongInfo.level = 9;
-		Do("mic " + Path.Combine(Path.GetDirectoryName(Here()), "data", "hot-cross-buns.wav"), "load Game_PlaySongScreen", "wait 12.5");
+		string played = Do("mic " + Path.Combine(Path.GetDirectoryName(Here()), "data", "hot-cross-buns.wav"), "load Game_PlaySongScreen", "wait 14.5");
 		Assert.Contains("End Screen/Text  \"You won!\"", Host.Screen());
+		Assert.Contains("Achievement unlocked: PerfectAccuracy", played);
 		Assert.Contains("\"SongLevelProgress\": 10", DataFile("Users/Ana/profile.json"));
 		Do("click Next", "wait 2");
 		Assert.Contains("scene: Credits", Host.Screen());

@@ -66,13 +66,14 @@ public class PlayTests : GameTest
 	public void TheSongsNotesPlayedIntoTheMicrophoneHitShowTheFingeringAndWin()
 	{
 		Play(Wav());
-		Do("wait 1.4");
+		Do("wait 3.4");
 		Assert.Equal(4, Find<TowerFlames>().transform.Cast<Transform>().Count(f => f.gameObject.activeSelf));
 		Do("wait 11");
 		string screen = Host.Screen();
 		Assert.Contains(End + "Text  \"You won!\"", screen);
-		Assert.Contains(End + "Hit Count  \"16 / 17\"", screen);
+		Assert.Contains(End + "Hit Count  \"17 / 17\"", screen);
 		SongScore best = UserProfile.Active.GetScore(Overlord.SongInfo);
+		Assert.Equal((17, 17), (best.NotesHit, best.MaxNotesHit));
 		Assert.True(best.Score / best.MaxScore > 0.9f);
 		Assert.Contains(End + "Score  \"" + System.Math.Round(best.Score) + "\"", screen);
 	}
@@ -81,7 +82,7 @@ public class PlayTests : GameTest
 	public void SilenceMissesEveryNoteTheHealthFallsAndTheSongIsLost()
 	{
 		Play("");
-		Until(3.5f);
+		Until(4.5f);
 		Assert.Contains("Game/HUD/Health/Indicator  \"Health 3\"", Host.Screen());
 		Do("wait 4");
 		string screen = Host.Screen();
@@ -95,13 +96,13 @@ public class PlayTests : GameTest
 	public void AHitScoresTenAndAHeldTailItsLengthWhileAReleasedTailStopsScoring()
 	{
 		Play("");
-		Until(0.6f);
+		Until(2.6f);
 		Do("hold 6");
-		Until(0.95f);
+		Until(2.95f);
 		Do("release 6");
-		Until(1.15f);
+		Until(3.15f);
 		Do("hold 5", "release 5");
-		Until(1.6f);
+		Until(3.6f);
 		ScoreManager score = Find<ScoreManager>();
 		Assert.Equal(2u, score.notesHit);
 		Assert.Equal(1u, score.tailsCompleted);
@@ -114,9 +115,9 @@ public class PlayTests : GameTest
 	public void AWinCountsOnceTowardsTheLevelAndAGreatOneOffersToSkipIt()
 	{
 		Play(Wav());
-		Do("wait 12.5");
+		Do("wait 14.5");
 		Assert.Contains("\"SongSublevelProgress\": 1", Profile());
-		Do("click Retry", "mic " + Wav(), "wait 12.5");
+		Do("click Retry", "mic " + Wav(), "wait 14.5");
 		Assert.Contains(End + "Text  \"You won!\"", Host.Screen());
 		Assert.Contains("\"SongSublevelProgress\": 1", Profile());
 		Do("click Next", "wait 1");
@@ -173,7 +174,7 @@ public class PlayTests : GameTest
 		Do("click -5s", "wait 0.5");
 		Assert.InRange(Find<GameController>().SongTime, 1.5f, 2.5f);
 		Assert.DoesNotContain("Finish song", Host.Screen());
-		Do("wait 7", "click Finish song", "wait 1");
+		Do("wait 9", "click Finish song", "wait 1");
 		Assert.Contains(End + "Text  \"Training finished\"", Host.Screen());
 	}
 
@@ -182,7 +183,7 @@ public class PlayTests : GameTest
 	{
 		Play(Wav(), levelProgress: 5);
 		File.WriteAllText(Path.Combine(Data, "Users", UserProfile.Active.Name, "ask_later"), "5");
-		Do("wait 12.5", "click Yes!", "wait 1", "click Rate now", "wait 1");
+		Do("wait 14.5", "click Yes!", "wait 1", "click Rate now", "wait 1");
 		Assert.Equal("true", DataFile("Internal/has_rated"));
 	}
 }

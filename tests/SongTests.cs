@@ -40,9 +40,9 @@ public class SongTests : GameTest
 		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
 		string screen = Host.Screen();
 		Assert.Contains(Sheet + "Title  \"Au Clair de la Lune\"", screen);
-		Assert.Equal(new[] { "1", "120bpm", "4", "4", "2", "3", "4", "1", "5", "2" }, Laid<TMPro.TextMeshProUGUI>(elements).Select(t => t.text));
+		Assert.Equal(new[] { "1", "120bpm", "4", "4", "2", "3", "4", "5", "1", "6", "2" }, Laid<TMPro.TextMeshProUGUI>(elements).Select(t => t.text));
 		Assert.Equal("G G G A BLong ALong G B A A GLong GLong", string.Join(" ", Laid<NoteEventObject>(elements).Select(n => n.BodyTransform.GetComponent<SpriteRenderer>().sprite.name.Substring(4))));
-		Assert.Equal("RestQuarter", Laid<RestEventObject>(elements).Single().BodyTransform.GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Equal(new[] { "RestWhole", "RestQuarter" }, Laid<RestEventObject>(elements).Select(r => r.BodyTransform.GetComponent<SpriteRenderer>().sprite.name));
 		Assert.Equal(4, elements.Cast<Transform>().Count(t => t.name == "Repeat Dot Prefab(Clone)"));
 		Assert.Equal(new[] { 3, 2 }, elements.Cast<Transform>().Where(t => t.name == "Bracket").Select(b => b.childCount));
 
@@ -66,7 +66,7 @@ public class SongTests : GameTest
 		Do("click " + Sheet + "Play");
 		Transform stick = elements.Find("Playing Stick Prefab(Clone)");
 		List<float> visited = new List<float>();
-		for (int frame = 0; frame < 60 * 17 && stick.gameObject.activeSelf; frame++)
+		for (int frame = 0; frame < 60 * 20 && stick.gameObject.activeSelf; frame++)
 		{
 			if (frame == 60 * 3)
 			{
@@ -84,7 +84,7 @@ public class SongTests : GameTest
 			Host.Frames(1);
 		}
 		Assert.False(stick.gameObject.activeSelf);
-		Assert.Equal(laid.Take(11).Concat(laid.Take(10)).Concat(laid.Skip(11)), visited);
+		Assert.Equal(laid.Take(12).Concat(laid.Skip(1).Take(10)).Concat(laid.Skip(12)), visited);
 		Do("wait 1");
 		Assert.Contains("button  " + Sheet + "Play", Host.Screen());
 	}

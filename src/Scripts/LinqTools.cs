@@ -1,7 +1,4 @@
 // MusicList imports this namespace but uses nothing from it.
 namespace LinqTools
 {
-	public static class EnumerableTools
-	{
-	}
 }

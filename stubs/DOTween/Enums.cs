@@ -23,8 +23,7 @@ namespace DG.Tweening
 
     public enum UpdateType
     {
-        Normal,
-        Fixed
+        Fixed = 2
     }
 
     internal static class EaseCurves

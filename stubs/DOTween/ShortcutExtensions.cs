@@ -128,21 +128,21 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return TweenManager.Float(() => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration, target);
+            return Fade(() => target.color, c => target.color = c, endValue, duration, target);
         }
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return TweenManager.Float(() => target.color.a, a =>
+            return Fade(() => target.color, c => target.color = c, endValue, duration, target);
+        }
+
+        private static Tweener Fade(Func<Color> getter, Action<Color> setter, float endValue, float duration, object target)
+        {
+            return TweenManager.Float(() => getter().a, a =>
             {
-                Color c = target.color;
+                Color c = getter();
                 c.a = a;
-                target.color = c;
+                setter(c);
             }, endValue, duration, target);
         }
 

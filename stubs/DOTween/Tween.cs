@@ -17,7 +17,6 @@ namespace DG.Tweening
         internal float elapsedDelay;
         internal bool autoKill = true;
         internal bool isRelative;
-        internal UpdateType updateType = UpdateType.Normal;
         internal TweenCallback onComplete;
         internal TweenCallback onUpdate;
         internal TweenCallback onKill;

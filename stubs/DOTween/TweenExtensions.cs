@@ -13,9 +13,8 @@ namespace DG.Tweening
 
         public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
         {
-            t.ease = ease;
             t.overshoot = overshoot;
-            return t;
+            return t.SetEase(ease);
         }
 
         public static T SetDelay<T>(this T t, float delay) where T : Tween
@@ -35,9 +34,8 @@ namespace DG.Tweening
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
-            t.loops = loops;
             t.loopType = loopType;
-            return t;
+            return t.SetLoops(loops);
         }
 
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
@@ -57,7 +55,6 @@ namespace DG.Tweening
 
         public static T SetUpdate<T>(this T t, UpdateType updateType) where T : Tween
         {
-            t.updateType = updateType;
             return t;
         }
 

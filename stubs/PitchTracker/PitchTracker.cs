@@ -1,7 +1,7 @@
 // Stands in for the "Realtime C# Pitch Tracker" library (its PitchTracker class, here in the namespace PitchTrackerNamespace), with the
 // members the game calls: a streaming pitch detector (YIN: cumulative mean normalized difference over the last 20 ms of the samples it
 // is given) covering the recorder's range, about 500 to 2,400 Hz. PitchRecordsPerSecond times a second of input it raises PitchDetected
-// with a PitchRecord: the pitch in Hz, the MIDI note (A4 = 440 Hz = 69) and the cents off it, all 0 when no pitch is heard.
+// with a PitchRecord: the pitch in Hz, the MIDI note (A4 = 440 Hz = 69), both 0 when no pitch is heard.
 using System;
 
 namespace PitchTrackerNamespace
@@ -25,7 +25,6 @@ namespace PitchTrackerNamespace
         private int maxLag;
         private int samplesPerRecord;
         private int samplesToRecord;
-        private int recordIndex;
 
         public delegate void PitchDetectedHandler(PitchTracker sender, PitchRecord pitchRecord);
 
@@ -33,10 +32,8 @@ namespace PitchTrackerNamespace
 
         public struct PitchRecord
         {
-            public int RecordIndex { get; set; }
             public float Pitch { get; set; }
             public int MidiNote { get; set; }
-            public int MidiCents { get; set; }
         }
 
         public double SampleRate
@@ -69,7 +66,6 @@ namespace PitchTrackerNamespace
             historyPos = 0;
             samplesPerRecord = Math.Max(1, (int)Math.Round(sampleRate / pitchRecordsPerSecond));
             samplesToRecord = samplesPerRecord;
-            recordIndex = 0;
         }
 
         // Takes the next samples of the stream (sampleCount 0: the whole buffer) and raises PitchDetected for every record due in them.
@@ -90,13 +86,12 @@ namespace PitchTrackerNamespace
 
         private PitchRecord MakeRecord(double pitch)
         {
-            var record = new PitchRecord { RecordIndex = recordIndex++ };
+            var record = new PitchRecord();
             if (pitch > 0)
             {
                 double note = 69.0 + 12.0 * Math.Log2(pitch / 440.0);
                 record.Pitch = (float)pitch;
                 record.MidiNote = (int)Math.Round(note);
-                record.MidiCents = (int)Math.Round((note - record.MidiNote) * 100.0);
             }
             return record;
         }

@@ -36,7 +36,8 @@ pack() { # pack ID ENGLISH PORTUGUESE SONG SONG
 		sox "$songs/$song/melody.wav" -r 11025 -C 0 "$work/melody.ogg" trim 0 6
 		sox "$songs/$song/backing.wav" -r 11025 -C 0 "$work/backing.ogg" trim 0 6
 		bundle "$id/$song/content" "$work/score.xml" "$work/melody.ogg" "$work/backing.ogg"
-		sox -m "$songs/$song/melody.wav" "$songs/$song/backing.wav" -r 11025 -C 0 "$work/preview.ogg" trim 0 4
+		start=$(sed -n 's|.*<PreviewStartTime>\(.*\)</PreviewStartTime>.*|\1|p' "$songs/$song/info.xml")
+		sox -m "$songs/$song/melody.wav" "$songs/$song/backing.wav" -r 11025 -C 0 "$work/preview.ogg" trim "${start:-0}" 4
 		bundle "$id/$song/preview" "$work/preview.ogg"
 	done
 }

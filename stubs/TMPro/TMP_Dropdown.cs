@@ -1,5 +1,5 @@
-// Stand-in for TextMesh Pro's TMP_Dropdown: a list of options and the chosen index, reporting each change and showing
-// the chosen option's text in captionText (the pop-up list itself is not shown; the host sets value).
+// Stand-in for TextMesh Pro's TMP_Dropdown: a list of options and the chosen index, reporting each change
+// (nothing is shown; the host sets value).
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -32,8 +32,6 @@ namespace TMPro
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
-        public TMP_Text captionText { get; set; }
-
         public int value
         {
             get { return index; }
@@ -44,7 +42,6 @@ namespace TMPro
                     return;
                 }
                 index = System.Math.Clamp(value, 0, options.Count - 1);
-                RefreshShownValue();
                 onValueChanged.Invoke(index);
             }
         }
@@ -53,15 +50,10 @@ namespace TMPro
         {
             options.Clear();
             index = 0;
-            RefreshShownValue();
         }
 
         public void RefreshShownValue()
         {
-            if (captionText != null)
-            {
-                captionText.text = index < options.Count ? options[index].text : "";
-            }
         }
     }
 }

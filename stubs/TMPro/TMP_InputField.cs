@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMP_InputField: the text (cut to characterLimit), its change, submit and end-of-edit events,
+// Stand-in for TextMesh Pro's TMP_InputField: the text (cut to characterLimit), its change and submit events,
 // and focus; a pointer press or ActivateInputField focuses it, a submit while focused submits it and ends the edit.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -23,8 +23,6 @@ namespace TMPro
         }
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
 
@@ -60,15 +58,6 @@ namespace TMPro
             }
         }
 
-        public void DeactivateInputField()
-        {
-            if (isFocused)
-            {
-                isFocused = false;
-                onEndEdit.Invoke(content);
-            }
-        }
-
         public override void OnPointerDown(PointerEventData eventData)
         {
             base.OnPointerDown(eventData);
@@ -87,7 +76,7 @@ namespace TMPro
                 return;
             }
             onSubmit.Invoke(content);
-            DeactivateInputField();
+            isFocused = false;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace TMPro
 
         public virtual Material fontSharedMaterial { get; set; }
 
-        public float fontSize { get; set; } = 36f;
+        private const float FontSize = 36f;
 
         public float lineSpacing { get; set; }
 
@@ -68,8 +68,8 @@ namespace TMPro
         {
             built = true;
             string plain = Tag.Replace(content ?? "", "");
-            float advance = fontSize * 0.5f;
-            float lineHeight = fontSize * (1.2f + lineSpacing / 100f);
+            float advance = FontSize * 0.5f;
+            float lineHeight = FontSize * (1.2f + lineSpacing / 100f);
             TMP_CharacterInfo[] characters = new TMP_CharacterInfo[plain.Length];
             int visible = 0;
             foreach (char c in plain)
@@ -86,7 +86,6 @@ namespace TMPro
             for (int i = 0; i < plain.Length; i++)
             {
                 char c = plain[i];
-                characters[i].character = c;
                 characters[i].isVisible = !char.IsWhiteSpace(c);
                 if (c == '\n')
                 {
@@ -97,10 +96,10 @@ namespace TMPro
                 if (characters[i].isVisible)
                 {
                     characters[i].vertexIndex = vertex;
-                    vertices[vertex++] = new Vector3(x, top - fontSize, 0f);
+                    vertices[vertex++] = new Vector3(x, top - FontSize, 0f);
                     vertices[vertex++] = new Vector3(x, top, 0f);
                     vertices[vertex++] = new Vector3(x + advance, top, 0f);
-                    vertices[vertex++] = new Vector3(x + advance, top - fontSize, 0f);
+                    vertices[vertex++] = new Vector3(x + advance, top - FontSize, 0f);
                 }
                 x += advance;
             }

@@ -5,7 +5,6 @@ namespace TMPro
 {
     public struct TMP_CharacterInfo
     {
-        public char character;
         public bool isVisible;
         public int materialReferenceIndex;
         public int vertexIndex;

@@ -1,4 +1,4 @@
-// Stand-in for the "Unified IO" asset (namespace UnifiedIO): File and Directory over System.IO, with every path
+// Stand-in for the "Unified IO" asset's File (namespace UnifiedIO): files over System.IO, with every path
 // relative to UnityEngine.Application.persistentDataPath and '/'-separated.
 using System.IO;
 using System.Text;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's legacy Animation and AnimationState: a list of states and a playing flag (nothing is animated).
+// Stand-in for Unity's legacy Animation and AnimationState: a list of states (nothing is animated).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -8,17 +8,13 @@ namespace UnityEngine
     {
         private readonly List<AnimationState> states = new List<AnimationState>();
 
-        public bool isPlaying { get; private set; }
-
         public bool Play()
         {
-            isPlaying = true;
             return true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
             foreach (AnimationState state in states)
             {
                 state.normalizedTime = 0f;

@@ -1,38 +1,24 @@
-// Stand-in for Unity's Animator: remembers the state played and the triggers set, and advances the state's normalized time (one second per cycle);
-// sends the Animation Events given to it as time passes.
+// Stand-in for Unity's Animator: states and triggers are not played (nothing is animated);
+// it sends the Animation Events given to it as time passes.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        private readonly HashSet<string> triggers = new HashSet<string>();
-        private string stateName;
-        private float normalizedTime;
-
         public float speed { get; set; } = 1f;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            this.stateName = stateName;
-            this.normalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
         }
 
         public void SetTrigger(string name)
         {
-            triggers.Add(name);
         }
 
         public void Update(float deltaTime)
         {
-            normalizedTime += deltaTime * speed;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo(stateName, normalizedTime);
         }
 
         // The Animation Events of the clip that the controller plays from the start (Unity keeps them in the clip, set here by the layout):
@@ -56,8 +42,7 @@ namespace UnityEngine
                     }
                     ParameterInfo[] p = m.GetParameters();
                     Type t = p.Length == 0 ? null : p[0].ParameterType;
-                    object arg = t == null ? null : t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter
-                        : t.IsEnum ? Enum.ToObject(t, e.intParameter) : t == typeof(AnimationEvent) ? e : (object)e.intParameter;
+                    object arg = t == null ? null : t.IsEnum ? Enum.ToObject(t, e.intParameter) : (object)e.intParameter;
                     m.Invoke(target, t == null ? null : new[] { arg });
                 }
             }
@@ -69,22 +54,5 @@ namespace UnityEngine
         public float time;
         public string functionName;
         public int intParameter;
-        public float floatParameter;
-        public string stringParameter;
-    }
-
-    public struct AnimatorStateInfo
-    {
-        private readonly string stateName;
-
-        internal AnimatorStateInfo(string stateName, float normalizedTime)
-        {
-            this.stateName = stateName;
-            this.normalizedTime = normalizedTime;
-        }
-
-        public float normalizedTime { get; }
-
-        public bool IsName(string name) => name != null && name == stateName;
     }
 }

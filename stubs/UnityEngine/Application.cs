@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application: the data folder (setting FLUTEMASTER_DATA), the platform, OpenURL (printed) and Quit (a flag and an event the host reads).
+// Stand-in for Unity's Application: the data folder (setting FLUTEMASTER_DATA), the platform, OpenURL (printed) and Quit (a flag the host reads).
 using System;
 using System.IO;
 
@@ -14,8 +14,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static event Action quitting;
-
         public static bool hasQuit { get; set; }
 
         public static bool isPlaying => true;
@@ -57,7 +55,6 @@ namespace UnityEngine
         public static void Quit()
         {
             hasQuit = true;
-            quitting?.Invoke();
         }
     }
 }

@@ -37,34 +37,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (this.data.Length == 0)
-            {
-                return false;
-            }
-            int start = offsetSamples * channels;
-            for (int i = 0; i < data.Length; i++)
-            {
-                data[i] = this.data[(start + i) % this.data.Length];
-            }
-            return true;
-        }
-
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (this.data.Length == 0)
-            {
-                return false;
-            }
-            int start = offsetSamples * channels;
-            for (int i = 0; i < data.Length; i++)
-            {
-                this.data[(start + i) % this.data.Length] = data[i];
-            }
-            return true;
-        }
-
         // The sample of one channel at a frame index (mono clips give the same value on every channel).
         internal float Sample(long frame, int channel)
         {
@@ -91,36 +63,9 @@ namespace UnityEngine
             var next = Engine.LoadAsset;
             Engine.LoadAsset = (path, type) =>
             {
-                string file = type.IsAssignableFrom(typeof(AudioClip)) ? FindResource(path) : null;
+                string file = type.IsAssignableFrom(typeof(AudioClip)) ? Resources.FindEntry(path, ".wav", ".ogg") : null;
                 return (file != null ? Load(file) : null) ?? next?.Invoke(path, type);
             };
-        }
-
-        private static string FindResource(string path)
-        {
-            string current = Engine.ResourcesRoot;
-            string[] parts = path.Replace('\\', '/').Trim('/').Split('/');
-            for (int i = 0; i < parts.Length && current != null; i++)
-            {
-                if (!Directory.Exists(current))
-                {
-                    return null;
-                }
-                bool last = i == parts.Length - 1;
-                string found = null;
-                foreach (string entry in last ? Directory.GetFiles(current) : Directory.GetDirectories(current))
-                {
-                    string ext = Path.GetExtension(entry).ToLowerInvariant();
-                    string name = last ? Path.GetFileNameWithoutExtension(entry) : Path.GetFileName(entry);
-                    if (name.Equals(parts[i], StringComparison.OrdinalIgnoreCase) && (!last || ext == ".wav" || ext == ".ogg"))
-                    {
-                        found = entry;
-                        break;
-                    }
-                }
-                current = found;
-            }
-            return current;
         }
 
         // Loader used by Resources, asset bundles, downloads and the microphone: WAV or Ogg Vorbis, told apart by their header.

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource: a play position that advances with game time; output and spectrum read from the clip.
+// Stand-in for Unity's AudioSource: a play position that advances with game time; its output read from the clip.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -145,28 +145,6 @@ namespace UnityEngine
             }
         }
 
-        // Magnitudes of the windowed DFT (the only window the game asks for is Blackman) of the last 2 * samples.Length output samples: bin k is k * outputSampleRate / (2 * samples.Length) Hz.
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
-        {
-            int n = samples.Length * 2;
-            var re = new float[n];
-            GetOutputData(re, channel);
-            var im = new double[n];
-            var x = new double[n];
-            double windowSum = 0;
-            for (int i = 0; i < n; i++)
-            {
-                double w = Blackman(i, n);
-                windowSum += w;
-                x[i] = re[i] * w;
-            }
-            Fft(x, im);
-            for (int k = 0; k < samples.Length; k++)
-            {
-                samples[k] = (float)(Math.Sqrt(x[k] * x[k] + im[k] * im[k]) * 2 / windowSum);
-            }
-        }
-
         private void OnEnable()
         {
             if (playOnAwake && _clip != null && !isPlaying)
@@ -216,49 +194,6 @@ namespace UnityEngine
                 double frac = f - a;
                 long b = wrap && a + 1 >= clip.samples ? 0 : a + 1;
                 samples[i] += (float)((clip.Sample(a, channel) * (1 - frac) + clip.Sample(b, channel) * frac) * gain);
-            }
-        }
-
-        private static double Blackman(int i, int n)
-        {
-            double p = 2 * Math.PI * i / (n - 1);
-            return 0.42 - 0.5 * Math.Cos(p) + 0.08 * Math.Cos(2 * p);
-        }
-
-        // In-place iterative radix-2 FFT (n is a power of two).
-        private static void Fft(double[] re, double[] im)
-        {
-            int n = re.Length;
-            for (int i = 1, j = 0; i < n; i++)
-            {
-                int bit = n >> 1;
-                for (; (j & bit) != 0; bit >>= 1)
-                {
-                    j ^= bit;
-                }
-                j ^= bit;
-                if (i < j)
-                {
-                    (re[i], re[j]) = (re[j], re[i]);
-                    (im[i], im[j]) = (im[j], im[i]);
-                }
-            }
-            for (int len = 2; len <= n; len <<= 1)
-            {
-                double angle = -2 * Math.PI / len;
-                for (int i = 0; i < n; i += len)
-                {
-                    for (int k = 0; k < len / 2; k++)
-                    {
-                        double wr = Math.Cos(angle * k), wi = Math.Sin(angle * k);
-                        int u = i + k, v = i + k + len / 2;
-                        double xr = re[v] * wr - im[v] * wi, xi = re[v] * wi + im[v] * wr;
-                        re[v] = re[u] - xr;
-                        im[v] = im[u] - xi;
-                        re[u] += xr;
-                        im[u] += xi;
-                    }
-                }
             }
         }
 

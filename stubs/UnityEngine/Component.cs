@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component and Behaviour: the parts attached to a GameObject, and the enabled switch.
-using System;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -64,11 +63,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return owner.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return owner.GetComponentInParent<T>();
         }
     }
 

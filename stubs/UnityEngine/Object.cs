@@ -34,11 +34,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         public override string ToString()
         {
             return (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")";

@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem: a playing flag, and main/emission modules that write through to the system (no particles).
+// Stand-in for Unity's ParticleSystem: main/emission modules that write through to the system (no particles).
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -6,20 +6,12 @@ namespace UnityEngine
         private MinMaxGradient startColor = new MinMaxGradient(Color.white);
         private bool emissionEnabled = true;
 
-        public bool isPlaying { get; private set; }
-
         public MainModule main => new MainModule(this);
 
         public EmissionModule emission => new EmissionModule(this);
 
         public void Play()
         {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
 
         public struct MainModule
@@ -62,8 +54,6 @@ namespace UnityEngine
             {
                 this.color = color;
             }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
 }

@@ -18,16 +18,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Vector2 position
-        {
-            get => new Vector2(x, y);
-            set
-            {
-                x = value.x;
-                y = value.y;
-            }
-        }
-
         public Vector2 size
         {
             get => new Vector2(width, height);

@@ -1,11 +1,8 @@
-// Stand-in for Unity's RectOffset: the four edge offsets of a layout's padding.
+// Stand-in for Unity's RectOffset: the left offset of a layout's padding.
 namespace UnityEngine
 {
     public class RectOffset
     {
         public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
     }
 }

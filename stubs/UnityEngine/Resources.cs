@@ -12,11 +12,6 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset(string text)
-        {
-            data = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             data = bytes;
@@ -29,11 +24,6 @@ namespace UnityEngine
                 bool bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF;
                 return bom ? Encoding.UTF8.GetString(data, 3, data.Length - 3) : Encoding.UTF8.GetString(data);
             }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
     }
 
@@ -74,7 +64,7 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             List<T> found = new List<T>();
-            string dir = FindEntry(path, true);
+            string dir = FindEntry(path);
             if (dir == null)
             {
                 T single = Load<T>(path);
@@ -98,51 +88,33 @@ namespace UnityEngine
 
         private static TextAsset LoadTextAsset(string path)
         {
-            string file = FindEntry(path, false);
+            string file = FindEntry(path, textExtensions);
             return file == null ? null : new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
-        // Finds the folder (directory == true) or the text file at a Resources path, ignoring case and the file's extension.
-        private static string FindEntry(string path, bool directory)
+        // Finds the file at a Resources path whose extension is one of those given (with none given: the folder), ignoring case.
+        internal static string FindEntry(string path, params string[] extensions)
         {
             string current = Engine.ResourcesRoot;
             string[] parts = path.Replace('\\', '/').Trim('/').Split('/');
-            for (int i = 0; i < parts.Length; i++)
+            for (int i = 0; i < parts.Length && current != null; i++)
             {
                 if (!Directory.Exists(current))
                 {
                     return null;
                 }
-                bool last = i == parts.Length - 1;
-                string next = null;
-                if (!last || directory)
+                bool file = i == parts.Length - 1 && extensions.Length > 0;
+                string found = null;
+                foreach (string entry in file ? Directory.GetFiles(current) : Directory.GetDirectories(current))
                 {
-                    foreach (string d in Directory.GetDirectories(current))
+                    string name = file ? Path.GetFileNameWithoutExtension(entry) : Path.GetFileName(entry);
+                    if (name.Equals(parts[i], StringComparison.OrdinalIgnoreCase) && (!file || Array.IndexOf(extensions, Path.GetExtension(entry).ToLowerInvariant()) >= 0))
                     {
-                        if (string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase))
-                        {
-                            next = d;
-                            break;
-                        }
+                        found = entry;
+                        break;
                     }
                 }
-                else
-                {
-                    foreach (string f in Directory.GetFiles(current))
-                    {
-                        string ext = Path.GetExtension(f).ToLowerInvariant();
-                        if (Array.IndexOf(textExtensions, ext) >= 0 && string.Equals(Path.GetFileNameWithoutExtension(f), parts[i], StringComparison.OrdinalIgnoreCase))
-                        {
-                            next = f;
-                            break;
-                        }
-                    }
-                }
-                if (next == null)
-                {
-                    return null;
-                }
-                current = next;
+                current = found;
             }
             return current;
         }

@@ -1,6 +1,4 @@
-// Stand-in for Unity's Texture and Texture2D: a size and a pixel array; LoadImage reads only the size of a PNG or JPEG (pixels stay blank).
-using System;
-
+// Stand-in for Unity's Texture and Texture2D: a size; LoadImage reads only the size of a PNG or JPEG (pixels are not kept).
 namespace UnityEngine
 {
     public enum TextureFormat
@@ -17,8 +15,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        private Color[] pixels;
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
         {
         }
@@ -32,22 +28,10 @@ namespace UnityEngine
         {
             width = w;
             height = h;
-            pixels = new Color[w * h];
         }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (x >= 0 && y >= 0 && x < width && y < height)
-            {
-                pixels[y * width + x] = color;
-            }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return pixels[y * width + x];
         }
 
         public void Apply()

@@ -84,35 +84,14 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        internal float progressValue;
         internal bool doneValue;
         internal bool allowActivation = true;
 
         public bool isDone
         {
             get { return doneValue; }
-        }
-
-        public float progress
-        {
-            get { return progressValue; }
         }
 
         public bool allowSceneActivation

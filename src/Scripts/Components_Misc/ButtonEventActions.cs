@@ -19,42 +19,51 @@ public class ButtonEventActions : MonoBehaviour, IPointerEnterHandler, IPointerE
 	private float pressTime;
 	private bool longPressed;
 
-	private void Awake() {
+	private void Awake()
+	{
 		selectable = GetComponent<Selectable>();
 	}
 
 	private bool Interactable => selectable == null || selectable.IsInteractable();
 
-	public void OnPointerEnter(PointerEventData eventData) {
-		if(Interactable) OnEnter?.Invoke(eventData);
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+		if (Interactable) OnEnter?.Invoke(eventData);
 	}
 
-	public void OnPointerExit(PointerEventData eventData) {
+	public void OnPointerExit(PointerEventData eventData)
+	{
 		OnExit?.Invoke(eventData);
 	}
 
-	public void OnPointerDown(PointerEventData eventData) {
-		if(!Interactable) return;
+	public void OnPointerDown(PointerEventData eventData)
+	{
+		if (!Interactable) return;
 		pressed = eventData;
 		pressTime = Time.unscaledTime;
 		longPressed = false;
 		OnDown?.Invoke(eventData);
 	}
 
-	public void OnPointerUp(PointerEventData eventData) {
+	public void OnPointerUp(PointerEventData eventData)
+	{
 		pressed = null;
 		OnUp?.Invoke(eventData);
 	}
 
-	public void OnPointerClick(PointerEventData eventData) {
-		if(Interactable && !longPressed && eventData.button == PointerEventData.InputButton.Left) {
+	public void OnPointerClick(PointerEventData eventData)
+	{
+		if (Interactable && !longPressed && eventData.button == PointerEventData.InputButton.Left)
+		{
 			OnClick?.Invoke(eventData);
 		}
 		longPressed = false;
 	}
 
-	private void Update() {
-		if(pressed != null && !longPressed && Time.unscaledTime - pressTime >= LongPressDuration) {
+	private void Update()
+	{
+		if (pressed != null && !longPressed && Time.unscaledTime - pressTime >= LongPressDuration)
+		{
 			longPressed = true;
 			OnLongPress?.Invoke(pressed);
 		}

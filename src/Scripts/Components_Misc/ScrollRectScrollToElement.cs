@@ -4,12 +4,14 @@ using UnityEngine.UI;
 [RequireComponent(typeof(ScrollRect))]
 public class ScrollRectScrollToElement : MonoBehaviour
 {
-	public void ScrollToElement(GameObject element) {
+	public void ScrollToElement(GameObject element)
+	{
 		ScrollRect scrollRect = GetComponent<ScrollRect>();
 		RectTransform content = scrollRect.content;
 		RectTransform viewport = scrollRect.viewport != null ? scrollRect.viewport : (RectTransform)scrollRect.transform;
 		float scrollable = content.rect.height - viewport.rect.height;
-		if(scrollable <= 0) {
+		if (scrollable <= 0)
+		{
 			return;
 		}
 		// distance of the element's centre from the content's top, in the content's space

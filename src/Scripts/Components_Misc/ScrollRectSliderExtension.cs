@@ -8,7 +8,8 @@ public class ScrollRectSliderExtension : MonoBehaviour
 
 	private ScrollRect scrollRect;
 
-	private void Awake() {
+	private void Awake()
+	{
 		scrollRect = GetComponent<ScrollRect>();
 		VerticalSlider.minValue = 0;
 		VerticalSlider.maxValue = 1;

@@ -7,7 +7,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         private static readonly List<EventSystem> systems = new List<EventSystem>();
-        private bool selecting;
 
         public static EventSystem current
         {
@@ -18,25 +17,7 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            if (selecting)
-            {
-                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
-                return;
-            }
-            if (selected == currentSelectedGameObject)
-            {
-                return;
-            }
-            selecting = true;
-            ExecuteEvents.Execute(currentSelectedGameObject, pointer, ExecuteEvents.deselectHandler);
             currentSelectedGameObject = selected;
-            ExecuteEvents.Execute(currentSelectedGameObject, pointer, ExecuteEvents.selectHandler);
-            selecting = false;
         }
 
         protected override void OnEnable()

@@ -18,8 +18,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { ConnectTimeout = TimeSpan.FromSeconds(10) }) { Timeout = Timeout.InfiniteTimeSpan };
@@ -51,7 +50,6 @@ namespace UnityEngine.Networking
         public bool isDone => done;
         public string error { get; private set; }
         public Result result { get; private set; }
-        public long responseCode { get; private set; }
         public float downloadProgress => done ? 1f : total > 0 ? (float)Interlocked.Read(ref received) / total : 0f;
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
@@ -62,18 +60,13 @@ namespace UnityEngine.Networking
             return request;
         }
 
-        public void SetRequestHeader(string name, string value)
-        {
-            headers[name] = value;
-        }
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (operation != null)
             {
                 return operation;
             }
-            operation = new UnityWebRequestAsyncOperation(this);
+            operation = new UnityWebRequestAsyncOperation();
             if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
             {
                 ReadFile();
@@ -105,11 +98,11 @@ namespace UnityEngine.Networking
             string path = new Uri(url).LocalPath;
             if (File.Exists(path))
             {
-                Finish(200, File.ReadAllBytes(path), null, Result.Success);
+                Finish(File.ReadAllBytes(path), null, Result.Success);
             }
             else
             {
-                Finish(0, null, "Cannot connect to destination host", Result.ConnectionError);
+                Finish(null, "Cannot connect to destination host", Result.ConnectionError);
             }
         }
 
@@ -157,27 +150,26 @@ namespace UnityEngine.Networking
                         }
                         int code = (int)response.StatusCode;
                         bool ok = code < 400;
-                        Finish(code, memory.ToArray(), ok ? null : $"HTTP/1.1 {code} {response.ReasonPhrase}", ok ? Result.Success : Result.ProtocolError);
+                        Finish(memory.ToArray(), ok ? null : $"HTTP/1.1 {code} {response.ReasonPhrase}", ok ? Result.Success : Result.ProtocolError);
                     }
                 }
                 catch (OperationCanceledException)
                 {
-                    Finish(0, null, cancel.IsCancellationRequested ? "Request aborted" : "Request timeout", Result.ConnectionError);
+                    Finish(null, cancel.IsCancellationRequested ? "Request aborted" : "Request timeout", Result.ConnectionError);
                 }
                 catch (HttpRequestException e) when (e.InnerException is SocketException socket && socket.SocketErrorCode == SocketError.HostNotFound)
                 {
-                    Finish(0, null, "Cannot resolve destination host", Result.ConnectionError);
+                    Finish(null, "Cannot resolve destination host", Result.ConnectionError);
                 }
                 catch (Exception)
                 {
-                    Finish(0, null, "Cannot connect to destination host", Result.ConnectionError);
+                    Finish(null, "Cannot connect to destination host", Result.ConnectionError);
                 }
             }
         }
 
-        private void Finish(long code, byte[] data, string message, Result outcome)
+        private void Finish(byte[] data, string message, Result outcome)
         {
-            responseCode = code;
             if (data != null)
             {
                 downloadHandler?.Receive(data);
@@ -185,18 +177,11 @@ namespace UnityEngine.Networking
             error = message;
             result = outcome;
             done = true;
-            operation.progressValue = 1f;
             operation.doneValue = true;
         }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
-        {
-            webRequest = request;
-        }
-
-        public UnityWebRequest webRequest { get; }
     }
 }

@@ -611,14 +611,12 @@ namespace UnityEngine.StandIn
                 KeyValuePair<string, AsyncOperation> load = sceneLoads[0];
                 if (load.Value != null && !load.Value.allowSceneActivation)
                 {
-                    load.Value.progressValue = 0.9f;
                     return;
                 }
                 sceneLoads.RemoveAt(0);
                 LoadSceneNow(load.Key);
                 if (load.Value != null)
                 {
-                    load.Value.progressValue = 1f;
                     load.Value.doneValue = true;
                 }
             }

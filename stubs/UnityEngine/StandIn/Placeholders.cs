@@ -6,7 +6,6 @@
 // AudioClip, Material, fonts ... -> a blank instance; UnityEvent, AnimationCurve -> new; string -> ""; [Serializable] class -> a new instance
 // filled the same way; arrays -> empty; List<T> -> empty. Placeholders' own components are filled too, a few levels deep.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using TMPro;

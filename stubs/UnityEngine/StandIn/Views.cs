@@ -65,7 +65,7 @@ namespace UnityEngine.StandIn
             {
                 return cached;
             }
-            string file = FindFile(path);
+            string file = Resources.FindEntry(path, ".prefab");
             if (file == null)
             {
                 return null;
@@ -82,25 +82,6 @@ namespace UnityEngine.StandIn
             }
             cache[key] = root;
             return root;
-        }
-
-        // The layout file "<path>.prefab" under the resources root, matched without case.
-        private static string FindFile(string path)
-        {
-            string current = Engine.ResourcesRoot;
-            string[] parts = path.Replace('\\', '/').Trim('/').Split('/');
-            for (int i = 0; i < parts.Length && current != null; i++)
-            {
-                if (!Directory.Exists(current))
-                {
-                    return null;
-                }
-                bool last = i == parts.Length - 1;
-                string wanted = last ? parts[i] + ".prefab" : parts[i];
-                current = (last ? Directory.GetFiles(current) : Directory.GetDirectories(current))
-                    .FirstOrDefault(entry => string.Equals(Path.GetFileName(entry), wanted, StringComparison.OrdinalIgnoreCase));
-            }
-            return current;
         }
 
         // Builds a template from layout text (live: builds live objects of the active scene instead, unfilled: the scene fills them).

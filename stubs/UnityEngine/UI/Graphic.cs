@@ -25,18 +25,13 @@ namespace UnityEngine.UI
         public enum Type
         {
             Simple,
-            Sliced,
-            Tiled,
-            Filled
+            Filled = 3
         }
 
         public enum FillMethod
         {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
+            Vertical = 1,
+            Radial360 = 4
         }
 
         private float fill = 1f;

@@ -80,7 +80,7 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null)
             {
-                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+                EventSystem.current.SetSelectedGameObject(gameObject);
             }
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.Toggle and ToggleGroup: an on/off switch flipped by a click or a submit, reporting each change,
-// and a group that keeps at most one of its active toggles on (and one always on unless allowSwitchOff).
+// and a group that keeps at most one of its active toggles on (and one always on).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -67,7 +67,7 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            if (!value && InActiveGroup() && !toggleGroup.allowSwitchOff && !toggleGroup.AnyOtherToggleOn(this))
+            if (!value && InActiveGroup() && !toggleGroup.AnyOtherToggleOn(this))
             {
                 return;
             }
@@ -112,8 +112,6 @@ namespace UnityEngine.UI
         protected ToggleGroup()
         {
         }
-
-        public bool allowSwitchOff { get; set; }
 
         internal void Register(Toggle toggle)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Classplash;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

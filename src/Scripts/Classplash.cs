@@ -1,0 +1,4 @@
+// The studio's own namespace: some scenes import it but use nothing from it.
+namespace Classplash
+{
+}
