@@ -13,9 +13,7 @@ public class DlcTests : GameTest
 		VisitedPacksData.ClearVisitedPacks();
 		Overlord.PackInfo = null;
 		Overlord.LastMusicListWasDlc = false;
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12",
-			"type Ana", "click OK", "wait 3", "click Play", "wait 5", "click Bonus music", "wait 6");
+		FirstRun("type Ana", "click OK", "wait 3", "click Play", "wait 5", "click Bonus music", "wait 6");
 		return Host.Screen();
 	}
 

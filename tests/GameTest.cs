@@ -31,6 +31,14 @@ public abstract class GameTest : IDisposable
 		server = new StandInServer(port, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data"));
 	}
 
+	// Starts the game in its fresh folder through the first run (privacy policy, English, trial) to the profile chooser, then runs these commands.
+	protected void FirstRun(params string[] then)
+	{
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12");
+		Do(then);
+	}
+
 	// Runs host commands, one per line, and returns what they printed.
 	protected string Do(params string[] lines)
 	{

@@ -17,8 +17,7 @@ public class PlayTests : GameTest
 	// A profile made on the first run, then the first song handed on as the music list hands it on, and its scene with the microphone given.
 	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null, string scene = "Game_PlaySongScreen")
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12", "click OK", "wait 3");
+		FirstRun("click OK", "wait 3");
 		UserProfile.Active.GameInputType = input;
 		UserProfile.Active.SongLevelProgress = levelProgress;
 		Overlord.SongInfos = SongInfo.LoadMain();

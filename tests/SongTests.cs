@@ -12,8 +12,7 @@ public class SongTests : GameTest
 
 	private void ToSongSelection()
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12", "click OK", "wait 3", "click Play", "wait 5");
+		FirstRun("click OK", "wait 3", "click Play", "wait 5");
 	}
 
 	private Transform OpenSheet(string song)

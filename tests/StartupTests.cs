@@ -15,8 +15,7 @@ public class StartupTests : GameTest
 	[Fact]
 	public void SecondRunSkipsThePrivacyPolicy()
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12");
+		FirstRun();
 		Host.Start();
 		Do("wait 1");
 		Assert.DoesNotContain("Privacy Policy Dialog", Host.Screen());

@@ -13,8 +13,7 @@ public class TutorialTests : GameTest
 	// The first run, up to the main menu of a new profile, "root".
 	private void ToMainMenu()
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12", "click OK", "wait 3");
+		FirstRun("click OK", "wait 3");
 	}
 
 	// A new profile that has learned these notes picks the first song (B, A, G) and lands in the tutorial of the others.
