@@ -117,6 +117,34 @@ public class DlcTests : GameTest
 	}
 
 	[Fact]
+	public void OnATrialBuyingAPackOffersTheFullGameFirst()
+	{
+		StartServer(PackData);
+		OpenGallery();
+		Do("click OK", "wait 1", "click " + Covers + "0/Cover Image", "wait 2", "click Buy", "wait 1");
+		Assert.Contains(Language.Get("dlcs-not-available-on-trial"), Host.Screen());
+		Do("click Yes", "wait 1");
+		Assert.Contains("dialogs: Unlock Full Version Dialog(Clone)", Host.Screen());
+	}
+
+	[Fact]
+	public void TheCoverTitlesAreInTheProfilesLanguage()
+	{
+		StartServer(PackData);
+		OpenGallery();
+		UserProfile.Active.Language = LanguageZone.PortuguesePT;
+		UserProfile.Save();
+		Overlord.PackInfo = null;
+		Overlord.LastMusicListWasDlc = false;
+		Host.Start();
+		Do("wait 2", "click Continue as trial", "wait 8", "click Main Menu/Play", "wait 5", "click Music Selection/Global/Bonus Music", "wait 6");
+		string screen = Host.Screen();
+		Language.Load(LanguageZone.English);
+		Assert.Contains(Covers + "0/Name  \"Canções de Embalar\"", screen);
+		Assert.Contains(Covers + "1/Name  \"Canções Francesas\"", screen);
+	}
+
+	[Fact]
 	public void WithTheFullGameAPackOpensItsPurchasePageAndTheServerRefusesItsKey()
 	{
 		StartServer(PackData);

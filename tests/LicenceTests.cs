@@ -50,6 +50,29 @@ public class LicenceTests : GameTest
 	}
 
 	[Fact]
+	public void AnEmptyKeyIsRefusedToo()
+	{
+		StartServer();
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click I have a licence key", "wait 1", "click OK", "wait 2");
+		Assert.Contains("Information Dialog(Clone)/Panel/Text  \"This licence key is not valid.\"", Host.Screen());
+		Assert.False(Userdata.HasFeature(AppFeatures.FullVersion));
+	}
+
+	[Fact]
+	public void PurchaseOpensItsPageAndExitQuitsEachAfterItsConfirmation()
+	{
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2");
+		Assert.DoesNotContain("[OpenURL]", Do("click I want to buy it", "wait 1", "click No", "wait 1"));
+		Assert.Contains("iap-purchase/flutemaster", Do("click I want to buy it", "wait 1", "click Yes", "wait 1"));
+		Do("click Exit", "wait 1", "click No", "wait 1");
+		Assert.False(Host.HasQuit);
+		Do("click Exit", "wait 1", "click Yes", "wait 1");
+		Assert.True(Host.HasQuit);
+	}
+
+	[Fact]
 	public void WithTheServerStoppedTheCheckEndsInTheConnectionError()
 	{
 		Assert.Contains("\"Could not connect to the licence server. Check your internet connection.\"", EnterKeyAtFirstStart());

@@ -114,6 +114,19 @@ public class OptionsTests : GameTest
 		Assert.Contains("dialogs: Unlock Full Version Dialog", Host.Screen());
 	}
 
+	[Fact]
+	public void AnExpiredLicenceShowsItsDatesAndItsRefreshEndsInTheServersRefusal()
+	{
+		StartServer();
+		OpenFromMainMenu();
+		Do("click Options Menu(Clone)/Back", "wait 1");
+		Userdata.License = new LicenseData("ana@example.com", "ABCD", LicenseFeatures.SheetMusic, new System.DateTime(2020, 1, 2), null);
+		Do("click Options", "wait 1");
+		Assert.Matches("Full Game/License Information/Text  \"Licence expires on: .*2020-01-02", Host.Screen());
+		Do("click " + O + "Full Game/License Information/Refresh License", "wait 2");
+		Assert.Contains("Information Dialog(Clone)/Panel/Text  \"This licence key is not valid.\"", Host.Screen());
+	}
+
 	// As "Bo", who has learned the notes of the first song, from a start straight to that song.
 	private string PlayFirstSong(string settings)
 	{
@@ -136,6 +149,21 @@ public class OptionsTests : GameTest
 		Assert.Contains("audio  Game/Melody  \"melody\"", screen);
 		Assert.Matches("audio  Game/Melody .*\\(muted\\)", screen);
 		Assert.DoesNotMatch("audio  Game/Backing .*\\(muted\\)", screen);
+	}
+
+	[Fact]
+	public void TheMusicSpeedAsksForARestartOfTheSongOnItsOwnAndLeavesTheNoteSpeed()
+	{
+		PlayFirstSong("\"MusicSpeed\": 100");
+		Do("click Pause", "wait 1", "click Game/Pause/Pause Menu/Buttons/Options", "wait 1", "click " + O + "Music Speed/Slider", "type 60");
+		Assert.Contains("Needs Restart Warning  \"Restart the song to apply these changes\"", Host.Screen());
+		Do("type 100");
+		Assert.DoesNotContain("Needs Restart Warning", Host.Screen());
+		Do("click " + O + "Note Speed/Slider", "type 150", "click " + O + "Music Speed/Slider", "type 60", "type 100");
+		Assert.Contains("Needs Restart Warning", Host.Screen());
+		Do("type 60", "click Options Menu(Clone)/Back", "wait 1");
+		Assert.Contains("\"MusicSpeed\": 60", Profile());
+		Assert.Contains("\"NoteSpeed\": 150", Profile());
 	}
 
 	[Fact]

@@ -185,4 +185,27 @@ public class PlayTests : GameTest
 		Do("wait 14.5", "click Yes!", "wait 1", "click Rate now", "wait 1");
 		Assert.Equal("true", DataFile("Internal/has_rated"));
 	}
+
+	[Fact]
+	public void AWinSubmitsItsScoreToTheLeaderboard()
+	{
+		Play(Wav());
+		string played = Do("wait 14.5");
+		Assert.Contains("Achievement unlocked: WinSong", played);
+		Assert.Contains("Leaderboard MainGame score submitted: " + UserProfile.Active.GetScore(Overlord.SongInfo).Score, played);
+	}
+
+	[Fact]
+	public void ThePauseMenuOpensTheFingeringChartAndTheOptionsRetriesAndLeavesForTheMusicList()
+	{
+		Play("");
+		Do("wait 3", "click Pause", "wait 1", "click Fingering chart", "wait 1", "key B");
+		Assert.Contains("Finger Tutorial(Clone)/Albert/Note Name  \"<color=#D63D99>B <size=60>(Si)</size></color>\"", Host.Screen());
+		Do("click Back", "wait 1", "click Options", "wait 1");
+		Assert.Contains("Options Menu(Clone)/Papyrus/Mask/Content/Note Speed/Slider", Host.Screen());
+		Do("click Options Menu(Clone)/Back", "wait 1", "click Retry", "wait 1");
+		Assert.InRange(Find<GameController>().SongTime, 0f, 1.5f);
+		Do("click Pause", "wait 1", "click Music list", "wait 2");
+		Assert.Contains("scene: SongSelect", Host.Screen());
+	}
 }

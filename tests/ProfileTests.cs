@@ -38,6 +38,14 @@ public class ProfileTests : GameTest
 	}
 
 	[Fact]
+	public void TheSystemNameIsNotOfferedWhenAProfileHasItAlready()
+	{
+		Start(Environment.UserName);
+		Do("click New Profile", "wait 1");
+		Assert.Contains("Username Input Dialog(Clone)/Panel/Name  \"\" (focused)", Host.Screen());
+	}
+
+	[Fact]
 	public void EmptyAndTakenNamesAreIgnoredAndBadCharactersReplaced()
 	{
 		Start("Ana");

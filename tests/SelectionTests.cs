@@ -152,4 +152,26 @@ public class SelectionTests : GameTest
 		Assert.Contains("\"New songs unlocked!\"", screen);
 		Assert.DoesNotContain("Full Game Features Dialog", screen);
 	}
+
+	[Fact]
+	public void AnExpiredLicenceAndThenExpiredSongPackAccessAreEachNoticedOnce()
+	{
+		Write("Internal/version.txt", "35501");
+		Write("Internal/language.txt", "en-GB");
+		Write("Internal/last_user.txt", "Ana");
+		Write("Users/Ana/profile.json", "{\"Name\": \"Ana\", \"Language\": \"English\", \"SongLevelProgress\": 1}");
+		Host.Start();
+		Userdata.License = new LicenseData("id", "key", LicenseFeatures.SheetMusic, new System.DateTime(2020, 1, 2), null);
+		Do("wait 2", "click Continue as trial", "wait 8", "click Play", "wait 3");
+		Assert.Contains("\"Your licence expired on 2020/01/02.\"", Host.Screen());
+		Do("click OK", "wait 1");
+		Assert.Contains("dialogs: Unlock Full Version Dialog(Clone)", Host.Screen());
+
+		Userdata.License = new LicenseData("id", "key", LicenseFeatures.AllDlcAccess, new System.DateTime(2020, 1, 2), new System.DateTime(2020, 3, 4));
+		Userdata.LicenseDynamicData.HasShownLicenseExpiredMessage = true;
+		Do("load SongSelect", "wait 3");
+		Assert.Contains("\"Your song pack access expired on 2020/03/04.\"", Host.Screen());
+		Do("click OK", "load SongSelect", "wait 3");
+		Assert.DoesNotContain("expired", Host.Screen());
+	}
 }

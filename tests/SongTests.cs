@@ -88,6 +88,28 @@ public class SongTests : GameTest
 		Assert.Contains("button  " + Sheet + "Play", Host.Screen());
 	}
 
+	[Fact]
+	public void SheetScrollsWithTheArrowKeysAndRestartsFromTheStart()
+	{
+		ToSongSelection();
+		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
+		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
+		UnityEngine.UI.Slider bar = GameObject.Find("Music Sheet Menu(Clone)").transform.Find("Panel/Scroll Bar").GetComponent<UnityEngine.UI.Slider>();
+		Do("hold DownArrow", "wait 0.5", "release DownArrow", "wait 1");
+		float down = bar.value;
+		Assert.True(down < 0.9f, down.ToString());
+		Do("hold UpArrow", "wait 0.3", "release UpArrow", "wait 1");
+		Assert.True(bar.value > down);
+
+		Do("click " + Sheet + "Play", "wait 3");
+		Transform stick = elements.Find("Playing Stick Prefab(Clone)");
+		float played = stick.localPosition.x;
+		Do("click " + Sheet + "Restart", "wait 0.5");
+		Assert.True(stick.localPosition.x < played);
+		Assert.Contains("audio  Music Sheet Menu(Clone)/Melody Player  \"melody\" at 0.5", Host.Screen());
+		Assert.Contains("button  " + Sheet + "Pause", Host.Screen());
+	}
+
 	private static string Score(string measures)
 	{
 		return "<score-partwise version=\"3.1\"><part-list><score-part id=\"P1\"/></part-list><part id=\"P1\">" + measures + "</part></score-partwise>";

@@ -13,6 +13,15 @@ public class StartupTests : GameTest
 	}
 
 	[Fact]
+	public void TheLanguageChosenAtTheFirstRunNamesTheScreensAndIsKept()
+	{
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click Português", "wait 2", "click Continue as trial", "wait 12");
+		Assert.Contains("Profile Chooser/Title  \"Perfis\"", Host.Screen());
+		Assert.Equal("pt-PT", DataFile("Internal/language.txt").Trim());
+	}
+
+	[Fact]
 	public void SecondRunSkipsThePrivacyPolicy()
 	{
 		FirstRun();

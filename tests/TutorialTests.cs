@@ -69,6 +69,11 @@ public class TutorialTests : GameTest
 		return GameObject.Find(path).GetComponent<Image>().sprite.name;
 	}
 
+	private static string Hint()
+	{
+		return GameObject.Find("Finger Tutorial/Hints/Text").GetComponent<TMPro.TextMeshProUGUI>().text;
+	}
+
 	[Fact]
 	public void HoldingTheNoteLearnsItSavesItAndThenPlaysTheSong()
 	{
@@ -138,5 +143,37 @@ public class TutorialTests : GameTest
 		Do("click Back", "wait 2");
 		Assert.Contains("scene: SongSelect", Host.Screen());
 		Assert.Equal((int)RecorderType.Baroque, (int)Saved()["RecorderType"]);
+	}
+
+	[Fact]
+	public void AClickOrAKeyWithDownChoosesTheNoteOrItsFlat()
+	{
+		OpenBoard();
+		Do("click Show all notes", "click " + Vampies + "G");
+		Assert.Contains("Vampies/G  on", Host.Screen());
+		Assert.Contains("audio  Finger Tutorial(Clone)/Audio  \"G\"", Host.Screen());
+		Do("hold DownArrow", "key E", "release DownArrow");
+		Assert.Contains("Vampies/Eb  on", Host.Screen());
+	}
+
+	[Fact]
+	public void TheHintsChangeByClickAndEveryTwelveSeconds()
+	{
+		PickFirstSong(9, 7);
+		Do("click Play this note", "wait 1.5", "click OK", "wait 1");
+		string first = Hint();
+		Do("click Finger Tutorial/Hints/Text");
+		string second = Hint();
+		Assert.NotEqual(first, second);
+		Do("wait 12.1");
+		Assert.NotEqual(second, Hint());
+	}
+
+	[Fact]
+	public void BackFromTheNoteToLearnGoesToTheSong()
+	{
+		PickFirstSong(9, 7);
+		Do("click Back", "wait 2");
+		Assert.Contains("scene: Game_PlaySongScreen", Host.Screen());
 	}
 }

@@ -1,9 +1,12 @@
 // Stand-in for Unity's AssetBundle: the stand-in format is a zip whose entries are the named assets
 // ("x.txt" and unknown kinds -> TextAsset, "x.wav"/"x.ogg" -> AudioClip, "x.png" -> Texture2D or Sprite placeholder).
+// The same placeholders serve Resources.Load of a "path.png" under the resources root (the game's missing art).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Runtime.CompilerServices;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -121,6 +124,19 @@ namespace UnityEngine
             }
             return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(bytes) { name = name } : null;
         }
+
+#pragma warning disable CA2255
+        [ModuleInitializer]
+        internal static void RegisterImageLoader()
+        {
+            var next = Engine.LoadAsset;
+            Engine.LoadAsset = (path, type) =>
+            {
+                string file = type != typeof(Object) ? Resources.FindEntry(path, ".png") : null;
+                return (file != null ? Create(file, File.ReadAllBytes(file), type) : null) ?? next?.Invoke(path, type);
+            };
+        }
+#pragma warning restore CA2255
 
         private static Texture2D BlankTexture(string name, byte[] png)
         {

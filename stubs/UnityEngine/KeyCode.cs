@@ -21,6 +21,7 @@ namespace UnityEngine
         B = 98,
         C = 99,
         D = 100,
+        E = 101,
         F = 102,
         G = 103,
         S = 115,

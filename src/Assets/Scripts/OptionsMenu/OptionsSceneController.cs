@@ -146,6 +146,9 @@ public class OptionsSceneController : MonoBehaviour
     private int originalSpeed;
     private int currentSpeed;
 
+    private int originalMusicSpeed;
+    private int currentMusicSpeed;
+
     private string originalMicrophone;
     private string currentMicrophone;
 
@@ -189,6 +192,9 @@ public class OptionsSceneController : MonoBehaviour
 
         originalSpeed = UserProfile.Active.NoteSpeed;
         currentSpeed = originalSpeed;
+
+        originalMusicSpeed = UserProfile.Active.MusicSpeed;
+        currentMusicSpeed = originalMusicSpeed;
 
         originalMicrophone = UserProfile.Active.SelectedMicrophone;
         currentMicrophone = originalMicrophone;
@@ -455,9 +461,9 @@ public class OptionsSceneController : MonoBehaviour
         }
 
         float val = musicSpeedSlider.value;
-        int musicSpeed = RoundNum((int) val, 5);
-        musicSpeedValueLabel.text = musicSpeed + "%";
-        UserProfile.Active.MusicSpeed = musicSpeed;
+        currentMusicSpeed = RoundNum((int) val, 5);
+        musicSpeedValueLabel.text = currentMusicSpeed + "%";
+        UserProfile.Active.MusicSpeed = currentMusicSpeed;
         UpdateNeedsRestartWarningVisibility();
     }
 
@@ -509,6 +515,7 @@ public class OptionsSceneController : MonoBehaviour
         bool needsWarning =
             currentSpeed != originalSpeed
             || currentDelay != originalDelay
+            || currentMusicSpeed != originalMusicSpeed
             || currentMicrophone != originalMicrophone;
         
         if (needsRestartWarningText.enabled != needsWarning)
