@@ -1,7 +1,7 @@
+// Steam is not rebuilt: the achievements the game reports are kept in memory and logged.
 using System.Collections.Generic;
 using UnityEngine;
 
-// Steam is not rebuilt: the achievements the game reports are kept in memory and logged.
 public static class Achievements
 {
 	public static readonly HashSet<AchievementType> Unlocked = new HashSet<AchievementType>();

@@ -1,7 +1,7 @@
+// Steam is not rebuilt: the scores the game submits are kept in memory (the best per leaderboard) and logged.
 using System.Collections.Generic;
 using UnityEngine;
 
-// Steam is not rebuilt: the scores the game submits are kept in memory (the best per leaderboard) and logged.
 public static class Leaderboards
 {
 	public static readonly Dictionary<LeaderboardType, float> Scores = new Dictionary<LeaderboardType, float>();

@@ -1,10 +1,10 @@
+// Stand-in for the game's store module (Unity IAP): there is no store here. It answers unpaid: it never initialises,
+// owns no product, and a purchase fails with the billing-unavailable message. Only a test's own call
+// (TestOnlyMarkProductBought) may mark a product bought.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Stand-in for the game's store module (Unity IAP): there is no store here. It answers unpaid: it never initialises,
-// owns no product, and a purchase fails with the billing-unavailable message. Only a test's own call
-// (TestOnlyMarkProductBought) may mark a product bought.
 public abstract class PurchasingModule : MonoBehaviour
 {
     static readonly List<PurchasingModule> modules = new List<PurchasingModule>();
