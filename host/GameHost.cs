@@ -475,11 +475,7 @@ namespace FluteMaster.Host
 			TMP_InputField field = FocusedInput();
 			if (field == null)
 			{
-				List<TMP_InputField> fields = new List<TMP_InputField>();
-				foreach (GameObject root in Engine.Roots())
-				{
-					fields.AddRange(root.GetComponentsInChildren<TMP_InputField>().Where(f => f.isActiveAndEnabled));
-				}
+				List<TMP_InputField> fields = UnityEngine.Object.FindObjectsOfType<TMP_InputField>().Where(f => f.isActiveAndEnabled).ToList();
 				if (fields.Count != 1)
 				{
 					Console.Out.WriteLine("[Host] " + (fields.Count == 0 ? "no input field to type into" : "several input fields: click one first"));

@@ -62,13 +62,12 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        internal static Scene BeginScene(string sceneName)
+        internal static void BeginScene(string sceneName)
         {
             Scene old = GetActiveScene();
             activeHandle = nextHandle++;
             names[activeHandle] = sceneName;
             sceneUnloaded?.Invoke(old);
-            return GetActiveScene();
         }
     }
 }

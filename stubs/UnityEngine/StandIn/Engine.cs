@@ -51,35 +51,20 @@ namespace UnityEngine.StandIn
             ApplyInput();
             ProcessSceneLoads();
             RunStarts();
-            foreach (Behaviour b in behaviours.ToArray())
-            {
-                if (b.started && b.enableCalled && !b.destroyed)
-                {
-                    Send(b, "Update");
-                }
-            }
+            SendToStarted("Update");
             RunCoroutines(false);
             RunInvokes();
             FrameUpdate?.Invoke();
-            foreach (Behaviour b in behaviours.ToArray())
-            {
-                if (b.started && b.enableCalled && !b.destroyed)
-                {
-                    Send(b, "LateUpdate");
-                }
-            }
+            SendToStarted("LateUpdate");
             RunCoroutines(true);
             ProcessDestroys();
         }
 
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
+            foreach (GameObject go in Roots())
             {
-                if (go.transformComponent.parentTransform == null)
-                {
-                    DestroyNow(go);
-                }
+                DestroyNow(go);
             }
             objects.Clear();
             behaviours.Clear();
@@ -271,6 +256,18 @@ namespace UnityEngine.StandIn
                     }
                     b.started = true;
                     Send(b, "Start");
+                }
+            }
+        }
+
+        // Sends a frame message (Update, LateUpdate) to every started behaviour that is enabled.
+        private static void SendToStarted(string message)
+        {
+            foreach (Behaviour b in behaviours.ToArray())
+            {
+                if (b.started && b.enableCalled && !b.destroyed)
+                {
+                    Send(b, message);
                 }
             }
         }
@@ -624,9 +621,9 @@ namespace UnityEngine.StandIn
 
         private static void LoadSceneNow(string name)
         {
-            foreach (GameObject go in objects.ToArray())
+            foreach (GameObject go in Roots())
             {
-                if (!go.destroyed && go.transformComponent.parentTransform == null && go.sceneHandle != SceneManager.DontDestroyOnLoadHandle)
+                if (go.sceneHandle != SceneManager.DontDestroyOnLoadHandle)
                 {
                     DestroyNow(go);
                 }

@@ -168,22 +168,12 @@ namespace UnityEngine.StandIn
                 return cached;
             }
             Type found = null;
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            try
             {
-                if (a.GetName().Name == "Assembly-CSharp")
-                {
-                    found = a.GetType(name);
-                }
+                found = Assembly.Load("Assembly-CSharp").GetType(name);
             }
-            if (found == null)
+            catch (Exception)
             {
-                try
-                {
-                    found = Assembly.Load("Assembly-CSharp").GetType(name);
-                }
-                catch (Exception)
-                {
-                }
             }
             Assembly standIn = typeof(Views).Assembly;
             found = found ?? standIn.GetType(name);
