@@ -32,10 +32,7 @@ namespace DG.Tweening
                 {
                     t.CompleteNow(true);
                 }
-                if (t.active)
-                {
-                    t.Kill();
-                }
+                t.Kill();
                 count++;
             }
             return count;

@@ -111,7 +111,7 @@ namespace TMPro
             }
             info.meshInfo[0].vertices = vertices;
             info.meshInfo[0].vertexCount = vertices.Length;
-            info.meshInfo[0].mesh.vertices = (Vector3[])vertices.Clone();
+            info.meshInfo[0].mesh.vertices = vertices;
         }
 
         public virtual void UpdateGeometry(Mesh mesh, int index)

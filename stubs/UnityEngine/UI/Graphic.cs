@@ -45,7 +45,7 @@ namespace UnityEngine.UI
         public float fillAmount
         {
             get { return fill; }
-            set { fill = value < 0f ? 0f : value > 1f ? 1f : value; }
+            set { fill = Mathf.Clamp01(value); }
         }
     }
 

@@ -78,9 +78,9 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null)
+            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable())
             {
-                EventSystem.current.SetSelectedGameObject(gameObject);
+                Select();
             }
         }
     }

@@ -63,7 +63,7 @@ namespace UnityEngine.UI
 
         private void Set(float input, bool notify)
         {
-            float v = input < min ? min : input > max ? max : input;
+            float v = Mathf.Clamp(input, min, max);
             if (whole)
             {
                 v = System.MathF.Round(v);
