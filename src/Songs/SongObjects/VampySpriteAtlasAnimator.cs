@@ -6,6 +6,7 @@ public class VampySpriteAtlasAnimator : MonoBehaviour {
     [SerializeField] private float framesPerSecond = 12f;
 
     private VampySpritesBody body;
+    private SpriteRenderer spriteRenderer;
     private Sprite[] frames = new Sprite[0];
     private float time;
 
@@ -38,8 +39,11 @@ public class VampySpriteAtlasAnimator : MonoBehaviour {
 
     private void showFrame() {
         if (frames.Length > 0) {
+            if (spriteRenderer == null) {
+                spriteRenderer = GetComponent<SpriteRenderer>();
+            }
             int frame = (int)System.Math.Floor(time * framesPerSecond) % frames.Length;
-            GetComponent<SpriteRenderer>().sprite = frames[frame < 0 ? frame + frames.Length : frame];
+            spriteRenderer.sprite = frames[frame < 0 ? frame + frames.Length : frame];
         }
     }
 }
