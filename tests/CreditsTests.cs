@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using FluteMaster.Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -11,22 +9,9 @@ public class CreditsTests : GameTest
 	// A returning player (the trial dialog passed) in the main menu, then the scene asked for.
 	private string Load(string scene, string name = "Ana", int inputType = 0)
 	{
-		Write("Internal/version.txt", "35501");
-		Write("Internal/language.txt", "en-GB");
-		Write("Internal/last_user.txt", name);
-		Write("Users/" + name + "/profile.json", "{\"Name\": \"" + name + "\", \"Language\": \"English\", \"GameInputType\": " + inputType + "}");
-		UserProfile.UnLoad();
-		Overlord.CompletedGame = false;
-		Host.Start();
-		Do("wait 1", "click Continue as trial", "wait 12", "load " + scene, "wait 1");
+		Returning(name, "\"GameInputType\": " + inputType);
+		Restart("load " + scene, "wait 1");
 		return Host.Screen();
-	}
-
-	private void Write(string relativePath, string text)
-	{
-		string path = Path.Combine(Data, relativePath);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
 	}
 
 	// The built-in songs are of the first two levels: the first one stands in for the last song of level 9, played as PlayTests plays it
@@ -42,7 +27,7 @@ public class CreditsTests : GameTest
 		Overlord.SongInfos = SongInfo.LoadMain();
 		Overlord.SongInfo = Overlord.SongInfos[0];
 		Overlord.SongInfo.level = 9;
-		string played = Do("mic " + Path.Combine(Path.GetDirectoryName(Here()), "data", "hot-cross-buns.wav"), "load Game_PlaySongScreen", "wait 14.5");
+		string played = Do("mic " + Wav(), "load Game_PlaySongScreen", "wait 14.5");
 		Assert.Contains("End Screen/Text  \"You won!\"", Host.Screen());
 		Assert.Contains("Achievement unlocked: PerfectAccuracy", played);
 		Assert.Contains("\"SongLevelProgress\": 10", DataFile("Users/Ana/profile.json"));
@@ -51,8 +36,6 @@ public class CreditsTests : GameTest
 		Do("wait 42");
 		Assert.Contains("scene: MainMenu", Host.Screen());
 	}
-
-	private static string Here([CallerFilePath] string path = "") => path;
 
 	[Fact]
 	public void CreditsPlayTheSwarmAndTheScrollingCreditsThenTheMainMenu()

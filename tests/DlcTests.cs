@@ -10,20 +10,16 @@ public class DlcTests : GameTest
 	// The game's first run to a new profile, then the music selection's bonus music gallery (as in a new process: nothing visited, no pack chosen).
 	string OpenGallery()
 	{
-		VisitedPacksData.ClearVisitedPacks();
-		Overlord.PackInfo = null;
-		Overlord.LastMusicListWasDlc = false;
 		FirstRun("type Ana", "click OK", "wait 3", "click Play", "wait 5", "click Bonus music", "wait 6");
 		return Host.Screen();
 	}
 
-	// The game's next run, with the same profile, to the gallery.
+	// The game's next run, with the same profile, to the gallery (by paths, which hold in any language).
 	void ReopenGallery()
 	{
 		Overlord.PackInfo = null;
 		Overlord.LastMusicListWasDlc = false;
-		Host.Start();
-		Do("wait 2", "click Continue as trial", "wait 8", "click Play", "wait 5", "click Bonus music", "wait 6");
+		Restart("click Main Menu/Play", "wait 5", "click Music Selection/Global/Bonus Music", "wait 6");
 	}
 
 	[Fact]
@@ -134,10 +130,7 @@ public class DlcTests : GameTest
 		OpenGallery();
 		UserProfile.Active.Language = LanguageZone.PortuguesePT;
 		UserProfile.Save();
-		Overlord.PackInfo = null;
-		Overlord.LastMusicListWasDlc = false;
-		Host.Start();
-		Do("wait 2", "click Continue as trial", "wait 8", "click Main Menu/Play", "wait 5", "click Music Selection/Global/Bonus Music", "wait 6");
+		ReopenGallery();
 		string screen = Host.Screen();
 		Language.Load(LanguageZone.English);
 		Assert.Contains(Covers + "0/Name  \"Canções de Embalar\"", screen);
@@ -217,7 +210,7 @@ public class DlcTests : GameTest
 		OpenGallery();
 		PurchasingModule.TestOnlyMarkProductBought("nursery-rhymes");
 		Do("click OK", "wait 1", "click " + Covers + "0/Cover Image", "wait 2", "click Download", "wait 5");
-		File.WriteAllText(Path.Combine(Data, "Internal/version.txt"), "33000");
+		Write("Internal/version.txt", "33000");
 
 		Host.Start();
 		Do("wait 1");
@@ -232,8 +225,9 @@ public class DlcTests : GameTest
 	{
 		StartServer(PackData);
 		OpenGallery();
-		Host.Start();
-		Do("wait 2", "click Continue as trial", "wait 8", "click Options", "wait 3", "click Delete all downloaded bonus music", "wait 1", "click Yes", "wait 1");
+		Do("click OK", "wait 1", "click " + Covers + "0/Cover Image", "wait 2");
+		Assert.NotNull(DataFile("Internal/visited_packs"));
+		Restart("click Options", "wait 3", "click Delete all downloaded bonus music", "wait 1", "click Yes", "wait 1");
 		Assert.False(Directory.Exists(Path.Combine(Data, "Music/DLC")));
 		Assert.Null(DataFile("Internal/visited_packs"));
 	}

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using FluteMaster.Host;
 using Xunit;
 
@@ -31,12 +32,51 @@ public abstract class GameTest : IDisposable
 		server = new StandInServer(port, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data"));
 	}
 
+	// Starts the game in its fresh folder through the first run's privacy policy and English to its unlock dialog.
+	protected void ToUnlockDialog()
+	{
+		Host.Start();
+		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2");
+	}
+
 	// Starts the game in its fresh folder through the first run (privacy policy, English, trial) to the profile chooser, then runs these commands.
 	protected void FirstRun(params string[] then)
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click Continue as trial", "wait 12");
+		ToUnlockDialog();
+		Do("click Continue as trial", "wait 12");
 		Do(then);
+	}
+
+	// A start after the first run (no privacy policy): English in the language chooser, shown when no last user loads, the trial dialog, then these commands.
+	protected void StartAfterFirstRun(params string[] then)
+	{
+		Write("Internal/version.txt", "35501");
+		Host.Start();
+		Do("wait 1", "click English", "wait 2", "click Continue as trial", "wait 8");
+		Do(then);
+	}
+
+	// Starts the game again, as a new start after the first run, through the trial dialog, then runs these commands.
+	protected void Restart(params string[] then)
+	{
+		Host.Start();
+		Do("wait 1", "click Continue as trial", "wait 8");
+		Do(then);
+	}
+
+	// The data of a returning player: the first run done in English, and this profile, with these fields, the last one used.
+	protected void Returning(string name, string fields)
+	{
+		Write("Internal/version.txt", "35501");
+		Write("Internal/language.txt", "en-GB");
+		Write("Internal/last_user.txt", name);
+		Write("Users/" + name + "/profile.json", "{\"Name\": \"" + name + "\", \"Language\": \"English\", " + fields + "}");
+	}
+
+	// Hot Cross Buns as a recorder plays it, made with sox from the song's converted notes (each note a sine of its pitch for its length).
+	protected static string Wav([CallerFilePath] string here = "")
+	{
+		return Path.Combine(Path.GetDirectoryName(here), "data", "hot-cross-buns.wav");
 	}
 
 	// Runs host commands, one per line, and returns what they printed.
@@ -49,6 +89,13 @@ public abstract class GameTest : IDisposable
 	{
 		string path = Path.Combine(Data, relativePath);
 		return File.Exists(path) ? File.ReadAllText(path) : null;
+	}
+
+	protected void Write(string relativePath, string text)
+	{
+		string path = Path.Combine(Data, relativePath);
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllText(path, text);
 	}
 
 	private static int FreePort()

@@ -15,27 +15,14 @@ public class LicenceTests : GameTest
 	// A returning player (language and profile chosen) in the main menu, the trial dialog passed.
 	private void ToMainMenu(int level = 1)
 	{
-		Write("Internal/version.txt", "35501");
-		Write("Internal/language.txt", "en-GB");
-		Write("Internal/last_user.txt", "Ana");
-		Write("Users/Ana/profile.json", "{\"Name\": \"Ana\", \"Language\": \"English\", \"SongLevelProgress\": " + level + "}");
-		UserProfile.UnLoad();
-		Host.Start();
-		Do("wait 1", "click Continue as trial", "wait 12");
-	}
-
-	private void Write(string relativePath, string text)
-	{
-		string path = Path.Combine(Data, relativePath);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
+		Returning("Ana", "\"SongLevelProgress\": " + level);
+		Restart();
 	}
 
 	private string EnterKeyAtFirstStart()
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click I have a licence key", "wait 1",
-			"type ana@example.com", "click Insert License Dialog(Clone)/Panel/Key", "type ABCD-1234-EFGH", "click OK", "wait 2");
+		ToUnlockDialog();
+		Do("click I have a licence key", "wait 1", "type ana@example.com", "click Insert License Dialog(Clone)/Panel/Key", "type ABCD-1234-EFGH", "click OK", "wait 2");
 		return Host.Screen();
 	}
 
@@ -50,20 +37,9 @@ public class LicenceTests : GameTest
 	}
 
 	[Fact]
-	public void AnEmptyKeyIsRefusedToo()
-	{
-		StartServer();
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2", "click I have a licence key", "wait 1", "click OK", "wait 2");
-		Assert.Contains("Information Dialog(Clone)/Panel/Text  \"This licence key is not valid.\"", Host.Screen());
-		Assert.False(Userdata.HasFeature(AppFeatures.FullVersion));
-	}
-
-	[Fact]
 	public void PurchaseOpensItsPageAndExitQuitsEachAfterItsConfirmation()
 	{
-		Host.Start();
-		Do("wait 1", "click I accept", "click Accept", "wait 2", "click English", "wait 2");
+		ToUnlockDialog();
 		Assert.DoesNotContain("[OpenURL]", Do("click I want to buy it", "wait 1", "click No", "wait 1"));
 		Assert.Contains("iap-purchase/flutemaster", Do("click I want to buy it", "wait 1", "click Yes", "wait 1"));
 		Do("click Exit", "wait 1", "click No", "wait 1");

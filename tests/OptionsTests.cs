@@ -13,11 +13,7 @@ public class OptionsTests : GameTest
 	// A start after the first run (no privacy policy), as a new profile "Bo" made in the dialog, then the options from the main menu.
 	private void OpenFromMainMenu()
 	{
-		Directory.CreateDirectory(Path.Combine(Data, "Internal"));
-		File.WriteAllText(Path.Combine(Data, "Internal/version.txt"), "35501");
-		UserProfile.UnLoad();
-		Host.Start();
-		Do("wait 1", "click English", "wait 2", "click Continue as trial", "wait 8", "type Bo", "click OK", "wait 3", "click Options", "wait 1");
+		StartAfterFirstRun("type Bo", "click OK", "wait 3", "click Options", "wait 1");
 	}
 
 	[Fact]
@@ -38,8 +34,7 @@ public class OptionsTests : GameTest
 			Assert.Contains(field, profile);
 		}
 		UserProfile.UnLoad();
-		Host.Start();
-		Do("wait 1", "click Continue as trial", "wait 8", "click Options", "wait 1");
+		Restart("click Options", "wait 1");
 		string screen = Host.Screen();
 		Assert.Contains("Note Speed/Value  \"145%\"", screen);
 		Assert.Contains("Music Speed/Value  \"80%\"", screen);
@@ -96,8 +91,7 @@ public class OptionsTests : GameTest
 	public void DownloadedDlcIsDeletedAfterItsConfirmation()
 	{
 		string pack = Path.Combine(Data, "Music/DLC/pack");
-		Directory.CreateDirectory(pack);
-		File.WriteAllText(Path.Combine(pack, "base"), "x");
+		Write("Music/DLC/pack/base", "x");
 		OpenFromMainMenu();
 		Do("click " + O + "Delete DLC", "wait 1", "click No", "wait 1");
 		Assert.True(Directory.Exists(pack));
@@ -130,15 +124,8 @@ public class OptionsTests : GameTest
 	// As "Bo", who has learned the notes of the first song, from a start straight to that song.
 	private string PlayFirstSong(string settings)
 	{
-		Directory.CreateDirectory(Path.Combine(Data, "Users/Bo"));
-		Directory.CreateDirectory(Path.Combine(Data, "Internal"));
-		File.WriteAllText(Path.Combine(Data, "Internal/last_user.txt"), "Bo");
-		File.WriteAllText(Path.Combine(Data, "Users/Bo/profile.json"), "{\"Name\": \"Bo\", \"Language\": \"English\", \"SongLevelProgress\": 1, "
-			+ "\"LearnedNotes\": [11, 9, 7], \"NoteSpeed\": 100, " + settings + "}");
-		File.WriteAllText(Path.Combine(Data, "Internal/version.txt"), "35501");
-		UserProfile.UnLoad();
-		Host.Start();
-		Do("wait 1", "click Continue as trial", "wait 8", "click Play", "wait 3", "click Hot Cross Buns", "wait 9");
+		Returning("Bo", "\"SongLevelProgress\": 1, \"LearnedNotes\": [11, 9, 7], \"NoteSpeed\": 100, " + settings);
+		Restart("click Play", "wait 3", "click Hot Cross Buns", "wait 9");
 		return Host.Screen();
 	}
 

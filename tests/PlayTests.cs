@@ -1,18 +1,10 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 public class PlayTests : GameTest
 {
 	private const string End = "End Screen/";
-
-	// Hot Cross Buns as a recorder plays it, made with sox from the song's converted notes (each note a sine of its pitch for its length).
-	private static string Wav([CallerFilePath] string here = "")
-	{
-		return Path.Combine(Path.GetDirectoryName(here), "data", "hot-cross-buns.wav");
-	}
 
 	// A profile made on the first run, then the first song handed on as the music list hands it on, and its scene with the microphone given.
 	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null, string scene = "Game_PlaySongScreen")
@@ -22,8 +14,6 @@ public class PlayTests : GameTest
 		UserProfile.Active.SongLevelProgress = levelProgress;
 		Overlord.SongInfos = SongInfo.LoadMain();
 		Overlord.SongInfo = Overlord.SongInfos[0];
-		Overlord.PackInfo = null;
-		Overlord.CompletedGame = false;
 		if (best != null)
 		{
 			UserProfile.Active.SetScore(Overlord.SongInfo, best);
@@ -181,7 +171,7 @@ public class PlayTests : GameTest
 	public void AWinAtLevelFiveAfterSixWinsAsksForARating()
 	{
 		Play(Wav(), levelProgress: 5);
-		File.WriteAllText(Path.Combine(Data, "Users", UserProfile.Active.Name, "ask_later"), "5");
+		Write("Users/" + UserProfile.Active.Name + "/ask_later", "5");
 		Do("wait 14.5", "click Yes!", "wait 1", "click Rate now", "wait 1");
 		Assert.Equal("true", DataFile("Internal/has_rated"));
 	}

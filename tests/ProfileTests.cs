@@ -4,24 +4,14 @@ using Xunit;
 
 public class ProfileTests : GameTest
 {
-	private void Write(string relativePath, string text)
-	{
-		string path = Path.Combine(Data, relativePath);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
-	}
-
-	// A start after the first run: no privacy policy; the language chooser when no last user loads; the trial dialog.
+	// These profiles, then a start after the first run.
 	private string Start(params string[] users)
 	{
-		Write("Internal/version.txt", "35501");
 		foreach (string user in users)
 		{
 			Write("Users/" + user + "/profile.json", "{\"Name\": \"" + user + "\", \"Language\": \"English\", \"SongLevelProgress\": 1}");
 		}
-		UserProfile.UnLoad(); // a new process starts with no profile
-		Host.Start();
-		Do("wait 1", "click English", "wait 2", "click Continue as trial", "wait 8");
+		StartAfterFirstRun();
 		return Host.Screen();
 	}
 
@@ -67,8 +57,7 @@ public class ProfileTests : GameTest
 		Do("key DownArrow", "key DownArrow", "key Return", "wait 3");
 		Assert.Contains("[Jogar]", Host.Screen());
 		Assert.Equal("Bo", DataFile("Internal/last_user.txt"));
-		Host.Start();
-		Do("wait 1", "click Continue as trial", "wait 8");
+		Restart();
 		Assert.Contains("scene: MainMenu", Host.Screen());
 		Assert.Equal("Bo", UserProfile.Active.Name);
 	}
@@ -96,25 +85,20 @@ public class ProfileTests : GameTest
 		Assert.DoesNotContain(song.name, file);
 		Assert.Contains(song.name, Obfuscation.Xor(file, ProtectedData.GetScoresXorKey()));
 		UserProfile.UnLoad();
-		Host.Start();
-		Do("wait 1", "click Continue as trial", "wait 8");
+		Restart();
 		Assert.Equal(80, UserProfile.Active.GetScore(song).Score);
 	}
 
 	[Fact]
 	public void OldVersionDataIsCopiedAndItsXmlProfileConvertedWithItsRecorderType()
 	{
-		string old = Path.Combine(Data, "Brarolor Labs/Flute Master");
-		Directory.CreateDirectory(Path.Combine(old, "Users/Olga"));
-		Directory.CreateDirectory(Path.Combine(old, "Internal"));
-		File.WriteAllText(Path.Combine(old, "Internal/last_user.txt"), "Olga");
-		File.WriteAllText(Path.Combine(old, "Users/Olga/profile.xml"), "<profile><name>Olga</name><language>pt-pt</language>"
+		Write("Brarolor Labs/Flute Master/Internal/last_user.txt", "Olga");
+		Write("Brarolor Labs/Flute Master/Users/Olga/profile.xml", "<profile><name>Olga</name><language>pt-pt</language>"
 			+ "<isFirstTime>False</isFirstTime><didThisNoteTutorial>False</didThisNoteTutorial><useMelody>True</useMelody>"
 			+ "<useBacking>True</useBacking><useAmbient>True</useAmbient><useSfx>True</useSfx>"
 			+ "<songLevelProgress>3</songLevelProgress><recorderType>Baroque</recorderType></profile>");
 		string data = Path.Combine(Data, "a", "b");
 		Environment.SetEnvironmentVariable("FLUTEMASTER_DATA", data);
-		UserProfile.UnLoad();
 		Host.Start();
 		Do("wait 1", "click I accept", "click Aceitar", "wait 2", "click Continue as trial", "wait 8");
 		Assert.Contains("[Jogar]", Host.Screen());

@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,23 +8,11 @@ public class SelectionTests : GameTest
 {
 	const string List = "Music Selection/Main List/Mask/Music List(Clone)/Scroll View/Viewport/Content/";
 
-	void Write(string relativePath, string text)
-	{
-		string path = Path.Combine(Data, relativePath);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
-	}
-
 	// A start after the first run, into the profile Ana with these settings, through the trial dialog and the main menu's Play.
 	string Open(string profile)
 	{
-		Write("Internal/version.txt", "35501");
-		Write("Internal/language.txt", "en-GB");
-		Write("Internal/last_user.txt", "Ana");
-		Write("Users/Ana/profile.json", "{\"Name\": \"Ana\", \"Language\": \"English\", " + profile + "}");
-		Overlord.SongInfo = null;
-		Host.Start();
-		Do("wait 2", "click Continue as trial", "wait 8", "click Play", "wait 3");
+		Returning("Ana", profile);
+		Restart("click Play", "wait 3");
 		return Host.Screen();
 	}
 
@@ -156,10 +143,7 @@ public class SelectionTests : GameTest
 	[Fact]
 	public void AnExpiredLicenceAndThenExpiredSongPackAccessAreEachNoticedOnce()
 	{
-		Write("Internal/version.txt", "35501");
-		Write("Internal/language.txt", "en-GB");
-		Write("Internal/last_user.txt", "Ana");
-		Write("Users/Ana/profile.json", "{\"Name\": \"Ana\", \"Language\": \"English\", \"SongLevelProgress\": 1}");
+		Returning("Ana", "\"SongLevelProgress\": 1");
 		Host.Start();
 		Userdata.License = new LicenseData("id", "key", LicenseFeatures.SheetMusic, new System.DateTime(2020, 1, 2), null);
 		Do("wait 2", "click Continue as trial", "wait 8", "click Play", "wait 3");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -136,9 +135,8 @@ public class SongTests : GameTest
 			+ "<measure number=\"3\"><barline location=\"left\"><ending number=\"1\" type=\"start\"/></barline>" + N("C", 6, 24, "whole")
 			+ "<barline location=\"right\"><ending number=\"1\" type=\"stop\"/><repeat direction=\"backward\"/></barline></measure>"
 			+ "<measure number=\"4\"><barline location=\"left\"><ending number=\"2\" type=\"start\"/></barline>" + N("D", 6, 24, "whole") + "</measure>");
-		Directory.CreateDirectory(Path.Combine(Data, "Music/Custom/tune"));
-		File.WriteAllText(Path.Combine(Data, "Music/Custom/tune/info.xml"), "<song><name>Tune</name><artist>Me</artist><PreviewStartTime>1.5</PreviewStartTime></song>");
-		File.WriteAllText(Path.Combine(Data, "Music/Custom/tune/score.xml"), score);
+		Write("Music/Custom/tune/info.xml", "<song><name>Tune</name><artist>Me</artist><PreviewStartTime>1.5</PreviewStartTime></song>");
+		Write("Music/Custom/tune/score.xml", score);
 		Host.Start();
 
 		SongInfo info = SongInfo.LoadCustom().Single();
