@@ -107,6 +107,9 @@ public class SongTests : GameTest
 		Assert.True(stick.localPosition.x < played);
 		Assert.Contains("audio  Music Sheet Menu(Clone)/Melody Player  \"melody\" at 0.5", Host.Screen());
 		Assert.Contains("button  " + Sheet + "Pause", Host.Screen());
+		Do("wait 19");
+		Assert.Contains("button  " + Sheet + "Play", Host.Screen());
+		Assert.DoesNotContain("button  " + Sheet + "Pause", Host.Screen());
 	}
 
 	private static string Score(string measures)

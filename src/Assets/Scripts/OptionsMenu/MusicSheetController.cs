@@ -232,6 +232,8 @@ public class MusicSheetController : MonoBehaviour, IInputMapper
         BackingPlayer.Stop();
         MelodyPlayer.Play();
         BackingPlayer.Play();
+        waitForAudioSourcesRoutine = waitForAudioSources();
+        StartCoroutine(waitForAudioSourcesRoutine);
 
         SheetPlayButton.SetActive(false);
         SheetPauseButton.SetActive(true);
