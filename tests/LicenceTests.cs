@@ -37,6 +37,25 @@ public class LicenceTests : GameTest
 	}
 
 	[Fact]
+	public void AReplyThatDoesNotSayItsResultIsNoAnswer()
+	{
+		using var server = new System.Net.HttpListener();
+		server.Prefixes.Add(Environment.GetEnvironmentVariable("FLUTEMASTER_SERVER") + "/");
+		server.Start();
+		System.Threading.Tasks.Task.Run(async () =>
+		{
+			while (true)
+			{
+				var request = await server.GetContextAsync();
+				request.Response.OutputStream.Write("{\"Features\": 3}"u8);
+				request.Response.Close();
+			}
+		});
+		Assert.Contains("\"The licence could not be checked. Please try again later.\"", EnterKeyAtFirstStart());
+		Assert.Null(DataFile("Internal/userdata"));
+	}
+
+	[Fact]
 	public void PurchaseOpensItsPageAndExitQuitsEachAfterItsConfirmation()
 	{
 		ToUnlockDialog();

@@ -1,5 +1,5 @@
 // Stand-in for the game's web server (the licence server and the DLC download server), on 127.0.0.1 only.
-// - POST /license/check and /license/confirm (the game's and the DLC checker's licence URLs, from ProtectedData):
+// - any POST (the game's and the DLC checker's licence checks, /license/check and /license/confirm, whatever the address):
 //   every key is refused, with {"Result":"InvalidKey"}, which the game reads as an invalid key.
 // - GET /dlc/<path>: the DLC list (/dlc/dlclist) and the pack bundles (/dlc/Desktop/<bundle id>) served as they are
 //   from the data folder (data/dlclist, data/Desktop/...); an empty list when the folder has no dlclist. make-data.sh makes data/:
@@ -67,12 +67,12 @@ public sealed class StandInServer : IDisposable
         string path = context.Request.Url.AbsolutePath;
         Console.WriteLine(context.Request.HttpMethod + " " + path);
 
-        if (path == "/license/check" || path == "/license/confirm")
+        if (context.Request.HttpMethod == "POST")
         {
             Send(context.Response, 200, "application/json", Encoding.UTF8.GetBytes(Refusal));
             return;
         }
-        if (path.StartsWith("/dlc/"))
+        if (context.Request.HttpMethod == "GET" && path.StartsWith("/dlc/"))
         {
             string relative = Uri.UnescapeDataString(path.Substring("/dlc/".Length));
             string file = Path.GetFullPath(Path.Combine(dataFolder, relative));
