@@ -14,8 +14,7 @@ public class CreditsTests : GameTest
 		return Host.Screen();
 	}
 
-	// The built-in songs are of the first two levels: the first one stands in for the last song of level 9, played as PlayTests plays it
-	// (with a new profile's options and octave): every note hit, a perfect run from level 7 on.
+	// The last song of level 9, played as PlayTests plays it (with a new profile's options and octave): every note hit, a perfect run from level 7 on.
 	[Fact]
 	public void WinningTheLastSongOfTheLastLevelLeadsThroughTheCreditsToTheMainMenu()
 	{
@@ -25,9 +24,8 @@ public class CreditsTests : GameTest
 		UserProfile.Active.SetDefaultOptions();
 		UserProfile.Active.PlayingOctave = 5;
 		Overlord.SongInfos = SongInfo.LoadMain();
-		Overlord.SongInfo = Overlord.SongInfos[0];
-		Overlord.SongInfo.level = 9;
-		string played = Do("mic " + Wav(), "load Game_PlaySongScreen", "wait 14.5");
+		Overlord.SongInfo = Overlord.SongInfos.Find(song => song.level == 9);
+		string played = Do("mic " + Wav("mary-had-a-little-lamb"), "load Game_PlaySongScreen", "wait 20.5");
 		Assert.Contains("End Screen/Text  \"You won!\"", Host.Screen());
 		Assert.Contains("Achievement unlocked: PerfectAccuracy", played);
 		Assert.Contains("\"SongLevelProgress\": 10", DataFile("Users/Ana/profile.json"));

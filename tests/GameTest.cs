@@ -73,10 +73,10 @@ public abstract class GameTest : IDisposable
 		Write("Users/" + name + "/profile.json", "{\"Name\": \"" + name + "\", \"Language\": \"English\", " + fields + "}");
 	}
 
-	// Hot Cross Buns as a recorder plays it, made with sox from the song's converted notes (each note a sine of its pitch for its length).
-	protected static string Wav([CallerFilePath] string here = "")
+	// A built-in song as a recorder plays it: its own melody, each note a sine of its pitch for its length.
+	protected static string Wav(string song = "hello-b", [CallerFilePath] string here = "")
 	{
-		return Path.Combine(Path.GetDirectoryName(here), "data", "hot-cross-buns.wav");
+		return Path.Combine(Path.GetDirectoryName(here), "..", "src", "Resources", "Songs", "Main", song, "melody.wav");
 	}
 
 	// Runs host commands, one per line, and returns what they printed.

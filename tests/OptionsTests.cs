@@ -124,8 +124,8 @@ public class OptionsTests : GameTest
 	// As "Bo", who has learned the notes of the first song, from a start straight to that song.
 	private string PlayFirstSong(string settings)
 	{
-		Returning("Bo", "\"SongLevelProgress\": 1, \"LearnedNotes\": [11, 9, 7], \"NoteSpeed\": 100, " + settings);
-		Restart("click Play", "wait 3", "click Hot Cross Buns", "wait 9");
+		Returning("Bo", "\"SongLevelProgress\": 1, \"LearnedNotes\": [11], \"NoteSpeed\": 100, " + settings);
+		Restart("click Play", "wait 3", "click Hello B", "wait 9");
 		return Host.Screen();
 	}
 

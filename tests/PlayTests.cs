@@ -56,13 +56,13 @@ public class PlayTests : GameTest
 	{
 		Play(Wav());
 		Do("wait 3.4");
-		Assert.Equal(4, Find<TowerFlames>().transform.Cast<Transform>().Count(f => f.gameObject.activeSelf));
+		Assert.Equal(2, Find<TowerFlames>().transform.Cast<Transform>().Count(f => f.gameObject.activeSelf));
 		Do("wait 11");
 		string screen = Host.Screen();
 		Assert.Contains(End + "Text  \"You won!\"", screen);
-		Assert.Contains(End + "Hit Count  \"17 / 17\"", screen);
+		Assert.Contains(End + "Hit Count  \"13 / 13\"", screen);
 		SongScore best = UserProfile.Active.GetScore(Overlord.SongInfo);
-		Assert.Equal((17, 17), (best.NotesHit, best.MaxNotesHit));
+		Assert.Equal((13, 13), (best.NotesHit, best.MaxNotesHit));
 		Assert.True(best.Score / best.MaxScore > 0.9f);
 		Assert.Contains(End + "Score  \"" + System.Math.Round(best.Score) + "\"", screen);
 	}
@@ -73,10 +73,10 @@ public class PlayTests : GameTest
 		Play("");
 		Until(4.5f);
 		Assert.Contains("Game/HUD/Health/Indicator  \"Health 3\"", Host.Screen());
-		Do("wait 4");
+		Do("wait 4.5");
 		string screen = Host.Screen();
 		Assert.Contains(End + "Text  \"Try again!\"", screen);
-		Assert.Contains(End + "Hit Count  \"0 / 17\"", screen);
+		Assert.Contains(End + "Hit Count  \"0 / 13\"", screen);
 		Assert.Null(UserProfile.Active.GetScore(Overlord.SongInfo));
 		Assert.Contains("\"SongSublevelProgress\": 0", Profile());
 	}
@@ -86,11 +86,11 @@ public class PlayTests : GameTest
 	{
 		Play("");
 		Until(2.6f);
-		Do("hold 6");
+		Do("hold 7");
 		Until(2.95f);
-		Do("release 6");
+		Do("release 7");
 		Until(3.15f);
-		Do("hold 5", "release 5");
+		Do("hold 7", "release 7");
 		Until(3.6f);
 		ScoreManager score = Find<ScoreManager>();
 		Assert.Equal(2u, score.notesHit);
@@ -182,6 +182,7 @@ public class PlayTests : GameTest
 		Play(Wav());
 		string played = Do("wait 14.5");
 		Assert.Contains("Achievement unlocked: WinSong", played);
+		Assert.DoesNotContain("CompleteGame", played); // the level-9 song is not played yet
 		Assert.Contains("Leaderboard MainGame score submitted: " + UserProfile.Active.GetScore(Overlord.SongInfo).Score, played);
 	}
 

@@ -31,8 +31,10 @@ public class SelectionTests : GameTest
 	{
 		string screen = Open("\"SongLevelProgress\": 1");
 		Assert.Contains(List + "1/Text  \"Level 1\"", screen);
-		Assert.Contains(List + "1-1: Hot Cross Buns/Main Button  [Hot Cross Buns]\n", screen.Replace("\r", ""));
-		Assert.Contains(List + "2-1: Mary Had a Little Lamb/Main Button  [Complete level 1 to unlock] (disabled)", screen);
+		Assert.Contains(List + "1-1: Hello B/Main Button  [Hello B]\n", screen.Replace("\r", ""));
+		Assert.Contains(List + "2-1: See-Saw/Main Button  [Complete level 1 to unlock] (disabled)", screen);
+		Assert.Contains(List + "3-1: Hot Cross Buns/Main Button  [Unlock the full game to play] (disabled)", screen);
+		Assert.Contains(List + "9-1: Mary Had a Little Lamb/Main Button  [Unlock the full game to play] (disabled)", screen);
 		Assert.Equal(3, GameObject.Find(List + "1/Vampies").transform.childCount); // the wings and B, the level's one note
 		Assert.Equal(0, GameObject.Find(List + "2/Vampies").transform.childCount);
 
@@ -40,8 +42,8 @@ public class SelectionTests : GameTest
 		Do("wait 1");
 		screen = Host.Screen();
 		Language.Load(LanguageZone.English);
-		Assert.Contains("[Pãezinhos Quentes]", screen);
-		Assert.Contains("2-1: Mary Had a Little Lamb/Main Button  [Completa o nível 1 para desbloquear] (disabled)", screen);
+		Assert.Contains("[Olá Si]", screen);
+		Assert.Contains("2-1: See-Saw/Main Button  [Completa o nível 1 para desbloquear] (disabled)", screen);
 	}
 
 	[Fact]
@@ -70,10 +72,10 @@ public class SelectionTests : GameTest
 	[Fact]
 	public void HoveringASongPlaysItsPreviewSliceAndSlidesInItsSavedScore()
 	{
-		string scores = "{\"Hot Cross Buns\": {\"Version\": 35501, \"Score\": 850, \"MaxScore\": 1000, \"NotesHit\": 17, \"MaxNotesHit\": 20}}";
+		string scores = "{\"Hello B\": {\"Version\": 35501, \"Score\": 850, \"MaxScore\": 1000, \"NotesHit\": 17, \"MaxNotesHit\": 20}}";
 		Write("Users/Ana/Scores/scores_main", Obfuscation.Xor(scores, ProtectedData.GetScoresXorKey()));
 		Open("\"SongLevelProgress\": 1");
-		Do("hover " + List + "1-1: Hot Cross Buns/Main Button", "wait 1");
+		Do("hover " + List + "1-1: Hello B/Main Button", "wait 1");
 		float first = PreviewTime(Host.Screen());
 		Do("wait 1");
 		string screen = Host.Screen();
@@ -81,6 +83,14 @@ public class SelectionTests : GameTest
 		Assert.Contains("Score Medal/Score  \"850\"", screen);
 		Assert.Contains("Score Medal/Percentage  \"85%\"", screen);
 		Assert.Contains("Score Medal/Hits  \"17 / 20\"", screen);
+		float last = PreviewTime(screen), now = last; // past its end and the fade-out, the preview starts again
+		for (int i = 0; i < 16 && now >= last; i++)
+		{
+			last = now;
+			Do("wait 0.5");
+			now = PreviewTime(Host.Screen());
+		}
+		Assert.InRange(now, 2f, 3f);
 	}
 
 	static float PreviewTime(string screen)
@@ -93,28 +103,28 @@ public class SelectionTests : GameTest
 	[Fact]
 	public void ChoosingASongWithNotesNotLearnedGoesToTheNoteTutorialForThem()
 	{
-		Open("\"SongLevelProgress\": 1, \"LearnedNotes\": [11, 9]");
-		Do("click Hot Cross Buns", "wait 1");
+		Open("\"SongLevelProgress\": 2, \"LearnedNotes\": [11]");
+		Do("click See-Saw", "wait 1");
 		Assert.Contains("scene: NoteLearningIntro", Host.Screen());
-		Assert.Equal("Hot Cross Buns", Overlord.SongInfo.name);
-		Assert.Equal(3, Overlord.SongInfos.Count);
-		Assert.Equal(new[] { 7 }, Overlord.NotesToLearn);
+		Assert.Equal("See-Saw", Overlord.SongInfo.name);
+		Assert.Equal(9, Overlord.SongInfos.Count);
+		Assert.Equal(new[] { 9 }, Overlord.NotesToLearn);
 	}
 
 	[Fact]
 	public void ChoosingASongWhoseNotesAreLearnedGoesToItsIntro()
 	{
-		Open("\"SongLevelProgress\": 1, \"LearnedNotes\": [11, 9, 7]");
+		Open("\"SongLevelProgress\": 1, \"LearnedNotes\": [11]");
 		Do("key DownArrow", "key DownArrow", "key Return", "wait 1");
 		Assert.Contains("scene: SongDisplay", Host.Screen());
-		Assert.Equal("Au Clair de la Lune", Overlord.SongInfo.name);
+		Assert.Equal("B March", Overlord.SongInfo.name);
 	}
 
 	[Fact]
 	public void TheSheetButtonAsksForItsLicenceAndBackReturnsToTheMenu()
 	{
 		Open("\"SongLevelProgress\": 1");
-		Do("click " + List + "1-1: Hot Cross Buns/Sheet Button", "wait 1");
+		Do("click " + List + "1-1: Hello B/Sheet Button", "wait 1");
 		Assert.Contains("\"Your licence does not include sheet music.\"", Host.Screen());
 		Do("click OK", "wait 1", "click Back", "wait 2");
 		Assert.Contains("scene: MainMenu", Host.Screen());

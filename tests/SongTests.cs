@@ -9,9 +9,13 @@ public class SongTests : GameTest
 	private const string List = "Music Selection/Main List/Mask/Music List(Clone)/Scroll View/Viewport/Content/";
 	private const string Sheet = "Music Sheet Menu(Clone)/Panel/";
 
+	// A new profile moved to level 3, with the full game bought by the test, so that the level-3 songs open.
 	private void ToSongSelection()
 	{
-		FirstRun("click OK", "wait 3", "click Play", "wait 5");
+		FirstRun("click OK", "wait 3");
+		UserProfile.Active.SongLevelProgress = 3;
+		PurchasingModule.TestOnlyMarkProductBought("fullmaingame");
+		Do("click Play", "wait 5");
 	}
 
 	private Transform OpenSheet(string song)
@@ -29,13 +33,13 @@ public class SongTests : GameTest
 	public void SheetOpensOnlyWithSheetMusicAndLaysOutNotesRepeatsEndingsBeamsAndTies()
 	{
 		ToSongSelection();
-		Do("click " + List + "1-2: Au Clair de la Lune/Sheet Button", "wait 1");
+		Do("click " + List + "3-2: Au Clair de la Lune/Sheet Button", "wait 1");
 		Assert.Contains("Your licence does not include sheet music.", Host.Screen());
 		Assert.DoesNotContain(Sheet, Host.Screen());
 
 		Do("click OK");
 		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
-		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
+		Transform elements = OpenSheet("3-2: Au Clair de la Lune");
 		string screen = Host.Screen();
 		Assert.Contains(Sheet + "Title  \"Au Clair de la Lune\"", screen);
 		Assert.Equal(new[] { "1", "120bpm", "4", "4", "2", "3", "4", "5", "1", "6", "2" }, Laid<TMPro.TextMeshProUGUI>(elements).Select(t => t.text));
@@ -48,7 +52,7 @@ public class SongTests : GameTest
 		Assert.StartsWith("BodyBase", Laid<NoteEventObject>(elements)[0].BodyTransform.GetComponent<SpriteRenderer>().sprite.name);
 		Do("click " + Sheet + "Back", "wait 2");
 		Assert.DoesNotContain(Sheet, Host.Screen());
-		elements = OpenSheet("1-1: Hot Cross Buns");
+		elements = OpenSheet("3-1: Hot Cross Buns");
 		Assert.Contains(Sheet + "Title  \"Hot Cross Buns\"", Host.Screen());
 		Assert.Equal(2, Laid<BeamObject>(elements).Count);
 		Assert.Single(elements.Cast<Transform>(), t => t.name == "Tie(Clone)");
@@ -59,7 +63,7 @@ public class SongTests : GameTest
 	{
 		ToSongSelection();
 		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
-		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
+		Transform elements = OpenSheet("3-2: Au Clair de la Lune");
 		List<float> laid = Laid<LastingEventObject>(elements).Select(o => o.transform.localPosition.x).ToList();
 		Do("click " + Sheet + "Play");
 		Transform stick = elements.Find("Playing Stick Prefab(Clone)");
@@ -92,7 +96,7 @@ public class SongTests : GameTest
 	{
 		ToSongSelection();
 		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
-		Transform elements = OpenSheet("1-2: Au Clair de la Lune");
+		Transform elements = OpenSheet("3-2: Au Clair de la Lune");
 		UnityEngine.UI.Slider bar = GameObject.Find("Music Sheet Menu(Clone)").transform.Find("Panel/Scroll Bar").GetComponent<UnityEngine.UI.Slider>();
 		Do("hold DownArrow", "wait 0.5", "release DownArrow", "wait 1");
 		float down = bar.value;

@@ -16,12 +16,13 @@ public class TutorialTests : GameTest
 		FirstRun("click OK", "wait 3");
 	}
 
-	// A new profile that has learned these notes picks the first song (B, A, G) and lands in the tutorial of the others.
+	// A new profile at level 2 that has learned these notes picks the level's first song (B, A) and lands in the tutorial of the others.
 	private void PickFirstSong(params int[] learned)
 	{
 		ToMainMenu();
+		UserProfile.Active.SongLevelProgress = 2;
 		UserProfile.Active.LearnedNotes.UnionWith(learned);
-		Do("click Play", "wait 3", "click Hot Cross Buns", "wait 3");
+		Do("click Play", "wait 3", "click See-Saw", "wait 3");
 		Assert.Contains("scene: NoteLearningIntro", Host.Screen());
 	}
 
@@ -77,7 +78,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void HoldingTheNoteLearnsItSavesItAndThenPlaysTheSong()
 	{
-		PickFirstSong(9, 7);
+		PickFirstSong(9);
 		PlayAlong(987.77);
 		Assert.Contains("You have learned a new note", Host.Screen());
 		Assert.Contains(11, Saved()["LearnedNotes"].ToObject<int[]>());
@@ -88,7 +89,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void AnotherNoteDoesNotFillTheMeter()
 	{
-		PickFirstSong(9, 7);
+		PickFirstSong(9);
 		PlayAlong(523.25);
 		Assert.Equal(0f, GameObject.Find("Finger Tutorial/Right Menu UI/Meter/Fill").GetComponent<Image>().fillAmount);
 		Assert.DoesNotContain("learned", Host.Screen());
@@ -97,7 +98,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void WithoutAMicrophoneThePlayAlongShowsTheErrorDialog()
 	{
-		PickFirstSong(9, 7);
+		PickFirstSong(9);
 		Do("mic none", "click Play this note", "wait 1.5", "click OK", "wait 3");
 		Assert.Contains("Error Dialog(Clone)/Panel/Text  \"No microphone was found", Host.Screen());
 	}
@@ -105,7 +106,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void SkippingAConfirmedNoteMarksItLearned()
 	{
-		PickFirstSong(11, 7);
+		PickFirstSong(11);
 		Do("click Play this note", "wait 1.5", "click OK", "wait 1", "click Skip", "wait 1", "click Yes", "wait 2");
 		Assert.Contains(9, Saved()["LearnedNotes"].ToObject<int[]>());
 		Assert.Contains("scene: FluteGameCompleted", Host.Screen());
@@ -159,7 +160,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void TheHintsChangeByClickAndEveryTwelveSeconds()
 	{
-		PickFirstSong(9, 7);
+		PickFirstSong(9);
 		Do("click Play this note", "wait 1.5", "click OK", "wait 1");
 		string first = Hint();
 		Do("click Finger Tutorial/Hints/Text");
@@ -172,7 +173,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void BackFromTheNoteToLearnGoesToTheSong()
 	{
-		PickFirstSong(9, 7);
+		PickFirstSong(9);
 		Do("click Back", "wait 2");
 		Assert.Contains("scene: Game_PlaySongScreen", Host.Screen());
 	}
