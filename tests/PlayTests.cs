@@ -7,13 +7,13 @@ public class PlayTests : GameTest
 	private const string End = "End Screen/";
 
 	// A profile made on the first run, then the first song handed on as the music list hands it on, and its scene with the microphone given.
-	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null, string scene = "Game_PlaySongScreen")
+	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null, string scene = "Game_PlaySongScreen", int song = 0)
 	{
 		FirstRun("click OK", "wait 3");
 		UserProfile.Active.GameInputType = input;
 		UserProfile.Active.SongLevelProgress = levelProgress;
 		Overlord.SongInfos = SongInfo.LoadMain();
-		Overlord.SongInfo = Overlord.SongInfos[0];
+		Overlord.SongInfo = Overlord.SongInfos[song];
 		if (best != null)
 		{
 			UserProfile.Active.SetScore(Overlord.SongInfo, best);
@@ -137,6 +137,26 @@ public class PlayTests : GameTest
 		Do("release Game/Note Buttons/B");
 		Assert.Equal(1u, Find<ScoreManager>().notesHit);
 		Assert.DoesNotContain("Game/Note Buttons/A", Host.Screen());
+	}
+
+	[Fact]
+	public void AtLevelTwoTheFirstSongIsWonWithTheBAndAButtons()
+	{
+		Play("", GameInputType.Buttons, levelProgress: 2, song: 3);
+		Assert.Equal("See-Saw", Overlord.SongInfo.name);
+		float time = 2f; // B and A in turn, quarters but for the fifth, sixth and last notes
+		for (int i = 0; i < 13; i++)
+		{
+			string button = "Game/Note Buttons/" + (i % 2 == 0 ? "B" : "A");
+			float length = i == 4 || i == 5 || i == 12 ? 1f : 0.5f;
+			Until(time + 0.1f);
+			Do("hold " + button);
+			Until(time + length - 0.1f);
+			Do("release " + button);
+			time += length;
+		}
+		Do("wait 2");
+		Assert.Contains(End + "Hit Count  \"13 / 13\"", Host.Screen());
 	}
 
 	[Fact]
