@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using FluteMaster.Host;
 using Xunit;
 
@@ -74,9 +73,9 @@ public abstract class GameTest : IDisposable
 	}
 
 	// A built-in song as a recorder plays it: its own melody, each note a sine of its pitch for its length.
-	protected static string Wav(string song = "hello-b", [CallerFilePath] string here = "")
+	protected static string Wav(string song = "hello-b")
 	{
-		return Path.Combine(Path.GetDirectoryName(here), "..", "src", "Resources", "Songs", "Main", song, "melody.wav");
+		return Path.Combine(AppContext.BaseDirectory, "Resources", "Songs", "Main", song, "melody.wav");
 	}
 
 	// Runs host commands, one per line, and returns what they printed.

@@ -6,7 +6,7 @@ public class PlayTests : GameTest
 {
 	private const string End = "End Screen/";
 
-	// A profile made on the first run, then the first song handed on as the music list hands it on, and its scene with the microphone given.
+	// A profile made on the first run, then a song of the list (the first unless asked) handed on as the music list hands it on, and its scene with the microphone given.
 	private void Play(string mic, GameInputType input = GameInputType.Recorder, int levelProgress = 1, SongScore best = null, string scene = "Game_PlaySongScreen", int song = 0)
 	{
 		FirstRun("click OK", "wait 3");
