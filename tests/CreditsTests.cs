@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using FluteMaster.Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -49,6 +50,21 @@ public class CreditsTests : GameTest
 		Assert.Contains("scene: Credits", Host.Screen());
 		Do("wait 2");
 		Assert.Contains("scene: MainMenu", Host.Screen());
+	}
+
+	[Fact]
+	public void TheCreditsSizesKeepTheirPointWhereTheLocaleWritesADecimalComma()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("pt-PT");
+		try
+		{
+			Assert.Contains("<size=64.799995>Flute Master</size>", Load("Credits"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

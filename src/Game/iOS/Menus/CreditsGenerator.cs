@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using DG.Tweening;
 using TMPro;
@@ -246,7 +247,7 @@ public class CreditsGenerator : MonoBehaviour
 
     private string getSizedText(string text, float size)
     {
-        return string.Format("<size={1}>{0}</size>", text, size);
+        return string.Format(CultureInfo.InvariantCulture, "<size={1}>{0}</size>", text, size);
     }
 
     private string getColoredText(string text, string color)
@@ -256,6 +257,6 @@ public class CreditsGenerator : MonoBehaviour
 
     private string getGraphics(string spriteAssetName, string imageName, float imageSize)
     {
-        return string.Format("<size={2}><sprite=\"{0}\" name={1}></size>", spriteAssetName, imageName, imageSize);
+        return string.Format(CultureInfo.InvariantCulture, "<size={2}><sprite=\"{0}\" name={1}></size>", spriteAssetName, imageName, imageSize);
     }
 }
