@@ -1,4 +1,4 @@
-// Scenes are loaded by name (ToString of the first name of each value); the other names of a value are the same scene.
+// Scenes are loaded by name (the first declared name of each value); the other names of a value are the same scene.
 public enum SceneId
 {
 	Opening_LAB_TODO_RENAME = 100,		// the logos

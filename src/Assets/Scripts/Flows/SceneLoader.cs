@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -24,7 +26,7 @@ public static class SceneLoader
 	// createsLoadingSession: a loading screen kept up while the scene loads; the stand-in loads a scene within a frame, so there is none to show
 	public static void LoadScene(SceneId id, bool createsLoadingSession = true, float fadeOutDuration = DefaultFadeOutDuration, float fadeInDuration = DefaultFadeInDuration, bool useTransitionAnimation = true)
 	{
-		string sceneName = id.ToString();
+		string sceneName = SceneName(id);
 		if (useTransitionAnimation)
 		{
 			Transition(fadeOutDuration, fadeInDuration, () => LoadScene(sceneName));
@@ -37,7 +39,7 @@ public static class SceneLoader
 
 	public static void StartLoadSceneAsync(SceneId id)
 	{
-		asyncLoad = SceneManager.LoadSceneAsync(id.ToString());
+		asyncLoad = SceneManager.LoadSceneAsync(SceneName(id));
 		asyncLoad.allowSceneActivation = false;
 	}
 
@@ -56,6 +58,12 @@ public static class SceneLoader
 			AudioOverlord.SetMuteStatesFromProfile();
 			operation.allowSceneActivation = true;
 		});
+	}
+
+	// the scene's name: the first declared name of its value (ToString may give any of a value's names)
+	private static string SceneName(SceneId id)
+	{
+		return typeof(SceneId).GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(field => (SceneId)field.GetValue(null) == id)?.Name ?? id.ToString();
 	}
 
 	// fades the "Scene Transitioner" (made by ApplicationInitializer) in, loads, and fades it out again
