@@ -28,16 +28,16 @@ public class OptionsTests : GameTest
 		Do("click Options Menu(Clone)/Back", "wait 1");
 		Assert.DoesNotContain("Options Menu(Clone)", Host.Screen());
 		string profile = Profile();
-		foreach (string field in new[] { "\"UseMelody\": true", "\"UseAmbient\": false", "\"UseSfx\": false", "\"NoteDelay\": -100", "\"NoteSpeed\": 145",
-			"\"MusicSpeed\": 80", "\"VampyNameDisplay\": 3", "\"SelectedMicrophone\": \"Stand-in Microphone\"" })
+		foreach (string field in new[] { "\"UseMelody\": true", "\"UseAmbient\": false", "\"UseSfx\": false", "\"NoteDelay\": -100", "\"NoteSpeed\": 140",
+			"\"MusicSpeed\": 75", "\"VampyNameDisplay\": 3", "\"SelectedMicrophone\": \"Stand-in Microphone\"" })
 		{
 			Assert.Contains(field, profile);
 		}
 		UserProfile.UnLoad();
 		Restart("click Options", "wait 1");
 		string screen = Host.Screen();
-		Assert.Contains("Note Speed/Value  \"145%\"", screen);
-		Assert.Contains("Music Speed/Value  \"80%\"", screen);
+		Assert.Contains("Note Speed/Value  \"140%\"", screen);
+		Assert.Contains("Music Speed/Value  \"75%\"", screen);
 		Assert.Contains("Dropdown  \"Note names (Do Re Mi Fa Sol La Si)\"", screen);
 		Assert.Contains("Dropdown  \"Stand-in Microphone\"", screen);
 	}

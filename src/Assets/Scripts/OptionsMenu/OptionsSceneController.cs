@@ -475,7 +475,7 @@ public class OptionsSceneController : MonoBehaviour
             remainder += to;
         }
 
-        if (remainder < to / 2)
+        if (remainder * 2 < to)
         {
             return num - remainder;
         }
@@ -502,7 +502,7 @@ public class OptionsSceneController : MonoBehaviour
 
         if (IsMicrophoneChangeAllowed())
         {
-            UserProfile.Active.SelectedMicrophone = value == 0 ? null : Microphone.devices[value-1];
+            UserProfile.Active.SelectedMicrophone = value == 0 ? null : MicrophoneDropdown.options[value].text;
             currentMicrophone = UserProfile.Active.SelectedMicrophone;
             UpdateNeedsRestartWarningVisibility();
         }
