@@ -87,6 +87,7 @@ public class GameCompletedSceneController : MonoBehaviour
         }
         else if (hasPlayedBookAnimation && currentTime - startTime > 2f)
         {
+            startTime = float.PositiveInfinity; // leaving: later presses start nothing
             FaderImage.DOFade(1f, 0.8f);
             while (GetComponent<AudioSource>().volume > 0f)
             {
