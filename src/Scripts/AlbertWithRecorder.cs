@@ -60,7 +60,10 @@ public class AlbertWithRecorder : MonoBehaviour {
 		Language.OnLanguageChanged += OnLanguageChanged;
 	}
 	
-	private void OnDestroy() => Language.OnLanguageChanged -= OnLanguageChanged;
+	private void OnDestroy(){
+		Language.OnLanguageChanged -= OnLanguageChanged;
+		recorderTextSequence?.Kill();
+	}
 	
 	public void SetActive_HoleStates(bool active) => holeStatesController.gameObject.SetActive(active);
 	
