@@ -323,18 +323,18 @@ public class UserProfile
         bool success = true;
         if (dirtyExtra)
         {
-            dirtyExtra = false;
-            saveScores(scoresExtra, folder, "scores_extra");
+            dirtyExtra = !saveScores(scoresExtra, folder, "scores_extra");
+            success &= !dirtyExtra;
         }
         if (dirtyCustom)
         {
-            dirtyCustom = false;
-            saveScores(scoresCustom, folder, "scores_custom");
+            dirtyCustom = !saveScores(scoresCustom, folder, "scores_custom");
+            success &= !dirtyCustom;
         }
         if (dirtyMain)
         {
-            dirtyMain = false;
-            success = saveScores(scoresMain, folder, "scores_main");
+            dirtyMain = !saveScores(scoresMain, folder, "scores_main");
+            success &= !dirtyMain;
         }
         return success;
     }
