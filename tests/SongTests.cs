@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -114,6 +115,23 @@ public class SongTests : GameTest
 		Do("wait 19");
 		Assert.Contains("button  " + Sheet + "Play", Host.Screen());
 		Assert.DoesNotContain("button  " + Sheet + "Pause", Host.Screen());
+	}
+
+	[Fact]
+	public async Task ANoteEndingJustShortOfTheBarStillEndsItsMeasure()
+	{
+		var note = new NoteEvent(0, new BeatLength(4 - 1 / 32f), 11, 5);
+		Task<List<Measure>> measures = Task.Run(() => Measure.GenerateMeasuresFrom(new List<LastingEvent> { note },
+			new List<TimeSignatureEvent> { new TimeSignatureEvent(0, 4, 4) }, new List<TempoEvent>()));
+		Assert.Same(measures, await Task.WhenAny(measures, Task.Delay(5000)));
+		Assert.Same(note, (await measures).Single().LastingEvents.Single());
+	}
+
+	[Fact]
+	public void ADottedLengthIsHalfAgainItsType()
+	{
+		Assert.Equal(1.5f, new BeatLength(BeatLengthType.Quarter, true).Value);
+		Assert.Equal(0f, BeatLength.CreateFromPowerOfTwo(8, true).DiffToValueOfType());
 	}
 
 	private static string Score(string measures)

@@ -344,7 +344,7 @@ public class BeatLength
 
     public BeatLength(BeatLengthType type, bool isDotted = false)
     {
-        Value = type.ToFloatValue();
+        Value = isDotted ? type.ToFloatValue() * 1.5f : type.ToFloatValue();
         Type = type;
         IsDotted = isDotted;
     }
@@ -352,7 +352,7 @@ public class BeatLength
     private BeatLength(int powerOfTwo, bool isDotted = false)
     {
         Type = BeatLengthTypeExtensions.TypeFromPowerOfTwo(powerOfTwo);
-        Value = Type.ToFloatValue();
+        Value = isDotted ? Type.ToFloatValue() * 1.5f : Type.ToFloatValue();
         IsDotted = isDotted;
     }
 
@@ -470,7 +470,7 @@ public class Measure
             fillWithTempos(measure, tempos, ref ttInd);
         }
 
-        while (measure.EndTime > restTime)
+        while (measure.EndTime - MinRestLength > restTime)
         {
             if (measure.EndTime > restTime)
             {

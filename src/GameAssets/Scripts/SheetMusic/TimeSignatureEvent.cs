@@ -81,7 +81,7 @@ public class TimeSignatureEvent : TimedEvent
         // We only care about 3 sizes of beat intervals, strong, normal(unit) and semi-unit.
         // If beats are multiple of three, the semi-unit interval becomes one third of the unit interval
         // not dividing the unit interval by half.
-        if (BeatsPerMeasure % 3 == 0)
+        if (BeatsPerMeasure != 3 && BeatsPerMeasure % 3 == 0)
         {
             return BeatNoteValue.Value;
         }
