@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -115,6 +117,43 @@ public class SongTests : GameTest
 		Do("wait 19");
 		Assert.Contains("button  " + Sheet + "Play", Host.Screen());
 		Assert.DoesNotContain("button  " + Sheet + "Pause", Host.Screen());
+	}
+
+	[Fact]
+	public void SheetPlayedAlongItsAudioKeepsToTheSongsTempo()
+	{
+		ToSongSelection();
+		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
+		Transform elements = OpenSheet("1-1: Hello B");
+		SheetInstantiator sheet = GameObject.Find("Music Sheet Menu(Clone)").GetComponentInChildren<SheetInstantiator>();
+		object Field(string name) => typeof(SheetInstantiator).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sheet);
+		var objs = (List<List<LastingEventObject>>)Field("sheetObjs");
+		AudioSource melody = GameObject.Find("Music Sheet Menu(Clone)/Melody Player").GetComponent<AudioSource>();
+		melody.Play();
+		sheet.SheetPlayer.Play((MusicXml.Domain.ScorePartWise)Field("score"), objs, sheet.SheetElementsParent, sheet.GeneralConfig, Vector2.one,
+			sheet.SheetConfig.NOfMeasuresInLine, sheet.SheetConfig.StaffHeight, sheet.SheetConfig.StaffSpacingY, melody);
+		Do("wait 2.25"); // at 120 quarters a minute, past the first measure's whole rest into the first B
+		Assert.Equal(objs[1][0].transform.localPosition.x, elements.Find("Playing Stick Prefab(Clone)").localPosition.x);
+	}
+
+	[Fact]
+	public void SheetOfASongWithoutAMetronomeMarkPlaysAtADefaultTempo()
+	{
+		string attributes = FirstAttributes.Substring(0, FirstAttributes.IndexOf("<direction>"));
+		Write("Music/Custom/tune/info.xml", "<song><name>Tune</name><artist>Me</artist><level>1</level><sublevel>1</sublevel></song>");
+		Write("Music/Custom/tune/score.xml", Score("<measure number=\"1\">" + attributes + string.Concat(Enumerable.Repeat(N("B", 5, 6, "quarter"), 4)) + "</measure>"));
+		foreach (string track in new[] { "melody", "backing" })
+		{
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "Music", "Credits.ogg"), Path.Combine(Data, "Music", "Custom", "tune", track + ".ogg"));
+		}
+		ToSongSelection();
+		PurchasingModule.TestOnlyMarkProductBought("sheetmusic");
+		GameObject.Find("Music Selection").transform.Find("Global/Custom Songs").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		Do("wait 1");
+		Transform elements = OpenSheet("1-1: Tune");
+		Do("click " + Sheet + "Play", "wait 1.25");
+		Assert.Equal(Laid<LastingEventObject>(elements)[2].transform.localPosition.x, elements.Find("Playing Stick Prefab(Clone)").localPosition.x);
+		Assert.Equal(new[] { 0f, 0.5f, 1f, 1.5f }, SongReader.LoadSong(SongFilesReader.LoadScore(SongInfo.LoadCustom().Single())).notes.Select(n => n.time));
 	}
 
 	[Fact]

@@ -97,7 +97,7 @@ public class SheetPlayer : MonoBehaviour {
 		int nDivisions = 0;
 		Time ts = null;
 		Metronome tempo = null;
-		float bpm = 0f;
+		float bpm = 120f; // quarters a minute until a metronome mark sets it
 		time = 0f;
 		LastingEventObject nextLE = null;
 		float eventTime = 0f;
@@ -242,7 +242,7 @@ public class SheetPlayer : MonoBehaviour {
 	/// Waits until time of audio or internal time reaches <paramref name="eventTime"/>.
 	/// </summary>
 	private IEnumerator playUntilTime(AudioSource audioSource, float eventTime, float bpm) {
-		while ((audioSource != null ? audioSource.time : time) < eventTime) {
+		while ((audioSource != null ? audioSource.time * bpm / 60f : time) < eventTime) {
 			if (isPlaying && audioSource == null) time += UnityEngine.Time.unscaledDeltaTime * bpm / 60f * PlayingSpeed;
 			yield return null;
 		}

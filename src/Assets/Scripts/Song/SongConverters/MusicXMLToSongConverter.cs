@@ -65,6 +65,7 @@ public struct MusicXMLToSongConverter
     {
         this.score = score;
         timeData = default;
+        timeData.Bpm = 120f; // quarters a minute until a metronome mark sets it
         repeatData = default;
         tieData = default;
         otherData = default;
