@@ -93,6 +93,15 @@ public class SelectionTests : GameTest
 		Assert.InRange(now, 2f, 3f);
 	}
 
+	[Fact]
+	public void ACustomSongWithoutABackingTrackStillPlaysItsPreview()
+	{
+		OpenCustom("\"SongLevelProgress\": 1", 1);
+		System.IO.File.Copy(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "Music", "Credits.ogg"), System.IO.Path.Combine(Data, "Music", "Custom", "tune", "melody.ogg"));
+		Do("hover " + List + "1-1: Tune/Main Button", "wait 2");
+		Assert.Contains("Melody Player  \"Tune (Melody)\" at", Host.Screen());
+	}
+
 	static float PreviewTime(string screen)
 	{
 		Match m = Regex.Match(screen, "Melody Player  \"melody\" at ([0-9.]+) s");

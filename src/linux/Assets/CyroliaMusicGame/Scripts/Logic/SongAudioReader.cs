@@ -79,13 +79,21 @@ public class SongAudioReader
         var www = GetRequest(basePath, songInfo.MelodyFilePath);
         yield return www.SendWebRequest();
 
-        var melody = ((DownloadHandlerAudioClip)www.downloadHandler).audioClip;
-        melody.name = $"{songInfo.name} (Melody)";
+        var melody = www.result == UnityWebRequest.Result.Success ? ((DownloadHandlerAudioClip)www.downloadHandler).audioClip : null;
+        if (melody != null)
+        {
+            melody.name = $"{songInfo.name} (Melody)";
+        }
+        www.Dispose();
 
         www = GetRequest(basePath, songInfo.BackingFilePath);
         yield return www.SendWebRequest();
-        var backing = ((DownloadHandlerAudioClip)www.downloadHandler).audioClip;
-        backing.name = $"{songInfo.name} (Backing)";
+        var backing = www.result == UnityWebRequest.Result.Success ? ((DownloadHandlerAudioClip)www.downloadHandler).audioClip : null;
+        if (backing != null)
+        {
+            backing.name = $"{songInfo.name} (Backing)";
+        }
+        www.Dispose();
 
         callback(melody, backing, songInfo);
     }
