@@ -30,7 +30,7 @@ using UnityEngine.UI;
 
     void OnValidate()
     {
-        if (wasLoadedFromFileAtLeastOnce && Application.isPlaying && this.gameObject.activeSelf)
+        if (wasLoadedFromFileAtLeastOnce && score != null && Application.isPlaying && this.gameObject.activeSelf)
         {
             loadScore();
         }
@@ -56,6 +56,7 @@ using UnityEngine.UI;
         if (score == null)
         {
             Debug.LogError("ERROR: Music track has no MusicXML file for sheet. Displaying blank.");
+            sheetObjs = new List<List<LastingEventObject>>();
 
             foreach (Transform c in SheetElementsParent)
             {
@@ -114,15 +115,15 @@ using UnityEngine.UI;
     private void onSheetPlayingPositionChanged(OnSheetPlayingPositionChangedEvent ev)
     {
         float contentHeight = ScrollRect.content.rect.height;
-        float scrolledPercentage = 1 - (-ev.Position.y / (contentHeight - SheetAreaTopPadding - SheetAreaBottomPadding));
+        float scrolledPercentage = 1 - (-ev.Position.y / (contentHeight - SheetAreaTopPadding - SheetAreaBottomPadding)) - SheetAreaTopPadding / contentHeight;
         
         if (!Mathf.Approximately(ScrollRect.verticalNormalizedPosition, scrolledPercentage))
         {
-            DOTween.To(() => ScrollRect.verticalNormalizedPosition, x => ScrollRect.verticalNormalizedPosition = x, scrolledPercentage - SheetAreaTopPadding / contentHeight, .5f);
+            DOTween.To(() => ScrollRect.verticalNormalizedPosition, x => ScrollRect.verticalNormalizedPosition = x, scrolledPercentage, .5f);
         }
     }
 
-    private List<List<LastingEventObject>> sheetObjs;
+    private List<List<LastingEventObject>> sheetObjs = new List<List<LastingEventObject>>();
     
     private void loadScore() {
         foreach (Transform c in SheetElementsParent) {

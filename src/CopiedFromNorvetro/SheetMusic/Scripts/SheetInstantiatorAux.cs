@@ -397,7 +397,7 @@ public class SheetInstantiatorAux
         setupAndAdvanceChords(ref chordIndex, chords, measure);
                 
         if (chords.Count > 0) {
-            float endOfMeasureX = config.InitialPosition.x + widthOfMeasure - sheetConfig.MeasureEndPadding;
+            float endOfMeasureX = xOfStaffStart + (m + 1) * widthOfMeasure - sheetConfig.MeasureEndPadding;
             createChords(chords, endOfMeasureX, ref lastChordX, false);
         }
     }
