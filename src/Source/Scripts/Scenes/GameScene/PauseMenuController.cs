@@ -294,7 +294,7 @@ public class PauseMenuController : MonoBehaviour
             }
             else
             {
-                sequence.Join(child.DOScale(scaleUp ? Vector2.one : Vector2.zero, duration).SetEase(ease));
+                sequence.Join(child.DOScale(scaleUp ? Vector3.one : Vector3.zero, duration).SetEase(ease));
             }
         }
         return sequence;

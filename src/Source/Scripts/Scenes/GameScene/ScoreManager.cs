@@ -91,6 +91,7 @@ public class ScoreManager : MonoBehaviour
     {
         notesHit = 0;
         notesFailed = 0;
+        notesMissed = 0;
         tailsDropped = 0;
         tailsCompleted = 0;
         tailsHoldTime = 0f;

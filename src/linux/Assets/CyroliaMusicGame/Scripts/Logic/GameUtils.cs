@@ -35,7 +35,7 @@ public class GameUtils
 		var j = 0;
 		for (var i = 0; i < size; i++)
 		{
-			short sample = (short)(inBuffer[i] * 32768);
+			short sample = (short)(inBuffer[i] * 32767);
 			outBuffer[j++] = (byte)(sample & 0xff);
 			outBuffer[j++] = (byte)(sample >> 8);
 		}

@@ -73,7 +73,7 @@ public class SongAudioPlayer
 
     public bool IsPlaying()
     {
-        return isPlaying(melodySource);
+        return isPlaying(melodySource) || isPlaying(backingSource);
     }
 
     public bool HasAudio()
