@@ -54,6 +54,13 @@ public class DlcTests : GameTest
 	}
 
 	[Fact]
+	public void WithNoCoversEnterArrowsAndWheelDoNothing()
+	{
+		OpenGallery();
+		Assert.DoesNotContain("Exception", Do("click OK", "key Return", "key RightArrow", "scroll 1", "wait 1"));
+	}
+
+	[Fact]
 	public void WithNoPacksOnTheServerTheGallerySaysComingSoon()
 	{
 		StartServer(Path.Combine(Data, "no list"));

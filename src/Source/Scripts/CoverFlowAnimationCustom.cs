@@ -51,7 +51,7 @@ public class CoverFlowAnimationCustom : CoverFlowAnimation
 
 	public override float ElapsedPercentage()
 	{
-		return currentDuration / totalDuration;
+		return totalDuration == 0 ? 0 : currentDuration / totalDuration;
 	}
 
 	//Calc functions

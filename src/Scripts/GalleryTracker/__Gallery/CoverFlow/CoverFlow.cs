@@ -253,7 +253,7 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
     }
 
     private bool CheckInputEnter(KeyCode key, KeyState state) {
-        if (AreCoverDetailsOpen || !canClick) {
+        if (AreCoverDetailsOpen || !canClick || numberOfCovers == 0) {
             return false;
         }
 
@@ -344,7 +344,7 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
     private void MoveCoverFlowRight() {
         completeTweens();
 
-        if (SelectedCoverIndex != coverList.Count - 1) {
+        if (SelectedCoverIndex < numberOfCovers - 1) {
             SelectedCoverIndex++;
 
             moveCoverFlowToRespectivePosition(SelectedCoverIndex);
@@ -442,6 +442,7 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
         if (MusicDlcManager.HasUpdatedDlcList() && packs.Count == 0) {
             createBackgroundInfoText();
             backgroundInfoText.text = Language.Get("flute-master/main-menu/coming-soon");
+            numberOfCovers = 0;
             return;
         }
 
