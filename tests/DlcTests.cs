@@ -184,6 +184,19 @@ public class DlcTests : GameTest
 	}
 
 	[Fact]
+	public void AnOwnedPacksSongButtonsShowAndAPreviewAfterACutSlicePlaysAtFullVolume()
+	{
+		StartServer(PackData);
+		OpenGallery();
+		PurchasingModule.TestOnlyMarkProductBought("nursery-rhymes");
+		Do("click OK", "wait 1", "click " + Covers + "0/Cover Image", "wait 2", "click Download", "wait 5", "click " + Covers + "0/Cover Image", "wait 2");
+		string song = "Music Selection/Cover Details/Songs/Music List(Clone)/Scroll View/Viewport/Content/0: Hot Cross Buns/Main Button";
+		Assert.Equal(1f, UnityEngine.GameObject.Find(song).GetComponent<UnityEngine.UI.Button>().colors.normalColor.a);
+		Do("hover " + song, "wait 0.9", "click Close", "wait 1", "key RightArrow", "wait 1", "key Return", "wait 2", "click Au Clair de la Lune", "wait 2");
+		Assert.Matches("\"preview\" at [0-9.]+ s, volume 1.00", Host.Screen());
+	}
+
+	[Fact]
 	public void AnOwnedPackIsUpdatedWhenTheServerHasNewerBundles()
 	{
 		string served = Directory.CreateTempSubdirectory("flutemaster-dlc-").FullName;

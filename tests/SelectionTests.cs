@@ -58,6 +58,14 @@ public class SelectionTests : GameTest
 	}
 
 	[Fact]
+	public void ArrowKeysInAListWithNoPlayableSongKeepItLocked()
+	{
+		OpenCustom("\"SongLevelProgress\": 1", 3);
+		Do("key DownArrow", "key UpArrow", "wait 1");
+		Assert.Contains("3-1: Tune/Main Button  [Unlock the full game to play] (disabled)", Host.Screen());
+	}
+
+	[Fact]
 	public void InButtonsModeSongsPastLevelTwoAskForARecorderAndTheSwitchSavesRecorderMode()
 	{
 		PurchasingModule.TestOnlyMarkProductBought("fullmaingame");

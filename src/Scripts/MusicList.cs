@@ -224,6 +224,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 		{
 			MelodyPlayer.clip = melody;
 			MelodyPlayer.time = 0;
+			MelodyPlayer.volume = defaultMelodyPlayerVolume;
 			MelodyPlayer.PlayDelayed(0.4f);
 		}
 
@@ -231,6 +232,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 		{
 			BackingPlayer.clip = backing;
 			BackingPlayer.time = 0;
+			BackingPlayer.volume = defaultBackingPlayerVolume;
 			BackingPlayer.PlayDelayed(0.4f);
 		}
 	}
@@ -464,7 +466,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 				return current;
 			}
 		}
-		return getNextSongDown(-1);
+		return songs.Exists(s => s.MainButton.interactable) ? getNextSongDown(-1) : KeyboardSelector.SelectedIndex;
 	}
 	
 	private int getNextSongUp(int current)
@@ -477,7 +479,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 				return current;
 			}
 		}
-		return getNextSongUp(songs.Count);
+		return songs.Exists(s => s.MainButton.interactable) ? getNextSongUp(songs.Count) : KeyboardSelector.SelectedIndex;
 	}
 
 	private void loadSongInfos(SongGroup type)
@@ -732,7 +734,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 	
 	private void changePlayableSongButtonColor(PlayableSongObject playPackSong)
 	{
-		var mainButtonColors = new ColorBlock();
+		var mainButtonColors = playPackSong.MainButton.colors;
 		if(ColorUtility.TryParseHtmlString(ActivePack.MusicButtonNormalColor, out Color parsedHtmlColor)) {
 			mainButtonColors.normalColor = parsedHtmlColor;
 		}
@@ -749,16 +751,18 @@ public class MusicList : MonoBehaviour, IInputMapper
 	private void changePlayableSongTextColor(PlayableSongObject song)
 	{
 		if(ActivePack.MusicTextColor != null) {
-			ColorUtility.TryParseHtmlString(ActivePack.MusicTextColor, out Color parsedHtmlColor);
-			song.Text.color = parsedHtmlColor;
+			if(ColorUtility.TryParseHtmlString(ActivePack.MusicTextColor, out Color parsedHtmlColor)) {
+				song.Text.color = parsedHtmlColor;
+			}
 		}
 	}
 	
 	private void changePreviewableSongTextColor(PreviewableSongObject song)
 	{
 		if(ActivePack.MusicTextNotAvailableColor != null) {
-			ColorUtility.TryParseHtmlString(ActivePack.MusicTextNotAvailableColor, out Color parsedHtmlColor);
-			song.Text.color = parsedHtmlColor;
+			if(ColorUtility.TryParseHtmlString(ActivePack.MusicTextNotAvailableColor, out Color parsedHtmlColor)) {
+				song.Text.color = parsedHtmlColor;
+			}
 		}
 	}
 	
@@ -976,6 +980,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 			MusicDlcManager.CancelPreviewDownload(previewDownloading.SongInfo.path);
 			previewDownloading.MainButton.image.fillAmount = 1f;
 			previewDownloading.MainButton.interactable = true;
+			((PreviewableSongObject) previewDownloading).PreviewButtonDark.gameObject.SetActive(false);
 			previewDownloading = null;
 		}
 		if(checkPreviewDownloadCoroutine != null) {
