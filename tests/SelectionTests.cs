@@ -66,6 +66,13 @@ public class SelectionTests : GameTest
 	}
 
 	[Fact]
+	public void ACustomFolderWithoutASongIsSkipped()
+	{
+		Write("Music/Custom/notes/readme.txt", "");
+		Assert.Contains("1-1: Tune/Main Button  [Tune]", OpenCustom("\"SongLevelProgress\": 1", 1));
+	}
+
+	[Fact]
 	public void InButtonsModeSongsPastLevelTwoAskForARecorderAndTheSwitchSavesRecorderMode()
 	{
 		PurchasingModule.TestOnlyMarkProductBought("fullmaingame");

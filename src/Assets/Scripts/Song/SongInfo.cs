@@ -154,8 +154,15 @@ public class SongInfo
 
         foreach (var dtitle in list)
         {
-            var song = loadSingleFromFolder(folder + "/" + dtitle);
-            songs.Add(song);
+            try
+            {
+                var song = loadSingleFromFolder(folder + "/" + dtitle);
+                songs.Add(song);
+            }
+            catch (Exception)
+            {
+                // not a song: skip the folder
+            }
         }
         
         return songs;
