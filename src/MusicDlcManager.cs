@@ -678,7 +678,8 @@ public class MusicDlcManager : MonoBehaviour
 	/// <param name="assetName">Asset name which identifies the custom asset file in the bundle file</param>
 	private static T getAsset<T>(string path, string bundleName, string assetName) where T : UnityEngine.Object
 	{
-		return getAssetBundleFromCache(path + bundleName).LoadAsset<T>(assetName);
+		AssetBundle assetBundle = getAssetBundleFromCache(path + bundleName);
+		return assetBundle != null ? assetBundle.LoadAsset<T>(assetName) : null;
 	}
 
 	/// <summary>

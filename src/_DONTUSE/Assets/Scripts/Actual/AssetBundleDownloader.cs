@@ -106,7 +106,7 @@ public class AssetBundleDownloader : MonoBehaviour
                 Download download =
                     new Download(bundleInfo.Id,
                         downloadAndSaveFile(bundleInfo.Id, relativeDlcPath, downloadUrl, parameters,
-                            generateOnFinishedCallback(i, dlcListFileName, relativeDlcPath)));
+                            generateOnFinishedCallback(bundleInfo.Id, dlcListFileName, relativeDlcPath)));
 
                 downloadList.Add(download);
 
@@ -527,14 +527,14 @@ public class AssetBundleDownloader : MonoBehaviour
         onFinished(www);
     }
 
-    private Action<ExtendedWWW> generateOnFinishedCallback(int i, string dlcListFileName, string relativeDlcPath)
+    private Action<ExtendedWWW> generateOnFinishedCallback(string id, string dlcListFileName, string relativeDlcPath)
     {
         return res =>
         {
             AssetBundleList localList = getLocalList(relativeDlcPath);
-            AssetBundleInfo localBundleInfo = localList.AssetBundles[i];
+            AssetBundleInfo localBundleInfo = localList.AssetBundles.Find(x => x.Id == id);
 
-            if (res.isDisposed)
+            if (res.isDisposed || localBundleInfo == null)
             {
                 return;
             }
