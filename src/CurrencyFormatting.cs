@@ -40,7 +40,7 @@ public static class CurrencyFormatting
 		string decimalSeparator;
 		string thousandsSeperator;
 
-		FindSeparators(priceString, indexOfFirstDigit, indexOfLastDigit, decimalPlaces, out decimalSeparator, out thousandsSeperator, useThousandsSeparator ? null : " ");
+		FindSeparators(priceString, indexOfFirstDigit, indexOfLastDigit, decimalPlaces, out decimalSeparator, out thousandsSeperator, useThousandsSeparator ? null : "");
 
 		string formatString = ReplaceNumberWithArgumentFormatter(priceString, indexOfFirstDigit, indexOfLastDigit);
 
