@@ -58,6 +58,21 @@ public class SelectionTests : GameTest
 	}
 
 	[Fact]
+	public void ArrowKeysInAListWithNoPlayableSongKeepItLocked()
+	{
+		OpenCustom("\"SongLevelProgress\": 1", 3);
+		Do("key DownArrow", "key UpArrow", "wait 1");
+		Assert.Contains("3-1: Tune/Main Button  [Unlock the full game to play] (disabled)", Host.Screen());
+	}
+
+	[Fact]
+	public void ACustomFolderWithoutASongIsSkipped()
+	{
+		Write("Music/Custom/notes/readme.txt", "");
+		Assert.Contains("1-1: Tune/Main Button  [Tune]", OpenCustom("\"SongLevelProgress\": 1", 1));
+	}
+
+	[Fact]
 	public void InButtonsModeSongsPastLevelTwoAskForARecorderAndTheSwitchSavesRecorderMode()
 	{
 		PurchasingModule.TestOnlyMarkProductBought("fullmaingame");
