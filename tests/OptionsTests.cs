@@ -3,7 +3,7 @@ using Xunit;
 
 public class OptionsTests : GameTest
 {
-	private const string O = "Options Menu(Clone)/Papyrus/Mask/Content/";
+	private const string Options = "Options Menu(Clone)/Papyrus/Mask/Content/";
 
 	private string Profile()
 	{
@@ -22,8 +22,8 @@ public class OptionsTests : GameTest
 		OpenFromMainMenu();
 		Do("click Melody", "click Ambient", "click Sound effects");
 		Assert.True(AudioOverlord.MuteAmbient && AudioOverlord.MuteSfx && !AudioOverlord.MuteMelody);
-		Do("click " + O + "Note Delay/Slider", "type -103", "click " + O + "Note Speed/Slider", "type 142", "click " + O + "Music Speed/Slider", "type 77",
-			"click " + O + "Note Names/Dropdown", "type Note names (Do Re Mi Fa Sol La Si)", "click " + O + "Microphone/Dropdown", "type Stand-in Microphone");
+		Do("click " + Options + "Note Delay/Slider", "type -103", "click " + Options + "Note Speed/Slider", "type 142", "click " + Options + "Music Speed/Slider", "type 77",
+			"click " + Options + "Note Names/Dropdown", "type Note names (Do Re Mi Fa Sol La Si)", "click " + Options + "Microphone/Dropdown", "type Stand-in Microphone");
 		Assert.Contains("Version  \"3.55.1\"", Host.Screen());
 		Do("click Options Menu(Clone)/Back", "wait 1");
 		Assert.DoesNotContain("Options Menu(Clone)", Host.Screen());
@@ -46,12 +46,12 @@ public class OptionsTests : GameTest
 	public void ResetAsksFirstAndPutsBackTheDefaultsOnScreenAndInTheProfile()
 	{
 		OpenFromMainMenu();
-		Do("click " + O + "Note Speed/Slider", "type 200", "click " + O + "Note Names/Dropdown", "type Note names (C D E F G A H)");
-		Do("click " + O + "Reset", "wait 1");
+		Do("click " + Options + "Note Speed/Slider", "type 200", "click " + Options + "Note Names/Dropdown", "type Note names (C D E F G A H)");
+		Do("click " + Options + "Reset", "wait 1");
 		Assert.Contains("Reset all options to their defaults?", Host.Screen());
 		Do("click No", "wait 1");
 		Assert.Contains("Note Speed/Value  \"200%\"", Host.Screen());
-		Do("click " + O + "Reset", "wait 1", "click Yes", "wait 1");
+		Do("click " + Options + "Reset", "wait 1", "click Yes", "wait 1");
 		string screen = Host.Screen();
 		Assert.Contains("Note Speed/Value  \"100%\"", screen);
 		Assert.Contains("Dropdown  \"No note names\"", screen);
@@ -64,7 +64,7 @@ public class OptionsTests : GameTest
 	public void TheLanguageChosenInTheOptionsRenamesTheTextsAndIsSaved()
 	{
 		OpenFromMainMenu();
-		Do("click " + O + "Language", "wait 1", "click Português", "wait 2");
+		Do("click " + Options + "Language", "wait 1", "click Português", "wait 2");
 		string screen = Host.Screen();
 		Assert.Contains("Language  [Português]", screen);
 		Assert.Contains("Dropdown  \"Sem nomes das notas\"", screen);
@@ -82,7 +82,7 @@ public class OptionsTests : GameTest
 		Do("click Play without a recorder (on-screen buttons)", "wait 1", "click Yes", "wait 1");
 		string screen = Host.Screen();
 		Assert.Contains("No Recorder Mode  on", screen);
-		Assert.DoesNotContain(O + "Microphone", screen);
+		Assert.DoesNotContain(Options + "Microphone", screen);
 		Do("click Options Menu(Clone)/Back", "wait 1");
 		Assert.Contains("\"GameInputType\": 1", Profile());
 	}
@@ -93,9 +93,9 @@ public class OptionsTests : GameTest
 		string pack = Path.Combine(Data, "Music/DLC/pack");
 		Write("Music/DLC/pack/base", "x");
 		OpenFromMainMenu();
-		Do("click " + O + "Delete DLC", "wait 1", "click No", "wait 1");
+		Do("click " + Options + "Delete DLC", "wait 1", "click No", "wait 1");
 		Assert.True(Directory.Exists(pack));
-		Do("click " + O + "Delete DLC", "wait 1", "click Yes", "wait 1");
+		Do("click " + Options + "Delete DLC", "wait 1", "click Yes", "wait 1");
 		Assert.False(Directory.Exists(pack));
 	}
 
@@ -117,7 +117,7 @@ public class OptionsTests : GameTest
 		Userdata.License = new LicenseData("ana@example.com", "ABCD", LicenseFeatures.SheetMusic, new System.DateTime(2020, 1, 2), null);
 		Do("click Options", "wait 1");
 		Assert.Matches("Full Game/License Information/Text  \"Licence expires on: .*2020-01-02", Host.Screen());
-		Do("click " + O + "Full Game/License Information/Refresh License", "wait 2");
+		Do("click " + Options + "Full Game/License Information/Refresh License", "wait 2");
 		Assert.Contains("Information Dialog(Clone)/Panel/Text  \"This licence key is not valid.\"", Host.Screen());
 	}
 
@@ -142,11 +142,11 @@ public class OptionsTests : GameTest
 	public void TheMusicSpeedAsksForARestartOfTheSongOnItsOwnAndLeavesTheNoteSpeed()
 	{
 		PlayFirstSong("\"MusicSpeed\": 100");
-		Do("click Pause", "wait 1", "click Game/Pause/Pause Menu/Buttons/Options", "wait 1", "click " + O + "Music Speed/Slider", "type 60");
+		Do("click Pause", "wait 1", "click Game/Pause/Pause Menu/Buttons/Options", "wait 1", "click " + Options + "Music Speed/Slider", "type 60");
 		Assert.Contains("Needs Restart Warning  \"Restart the song to apply these changes\"", Host.Screen());
 		Do("type 100");
 		Assert.DoesNotContain("Needs Restart Warning", Host.Screen());
-		Do("click " + O + "Note Speed/Slider", "type 150", "click " + O + "Music Speed/Slider", "type 60", "type 100");
+		Do("click " + Options + "Note Speed/Slider", "type 150", "click " + Options + "Music Speed/Slider", "type 60", "type 100");
 		Assert.Contains("Needs Restart Warning", Host.Screen());
 		Do("type 60", "click Options Menu(Clone)/Back", "wait 1");
 		Assert.Contains("\"MusicSpeed\": 60", Profile());
