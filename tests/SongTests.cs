@@ -141,7 +141,7 @@ public class SongTests : GameTest
 	{
 		string attributes = FirstAttributes.Substring(0, FirstAttributes.IndexOf("<direction>"));
 		Write("Music/Custom/tune/info.xml", "<song><name>Tune</name><artist>Me</artist><level>1</level><sublevel>1</sublevel></song>");
-		Write("Music/Custom/tune/score.xml", Score("<measure number=\"1\">" + attributes + string.Concat(Enumerable.Repeat(N("B", 5, 6, "quarter"), 4)) + "</measure>"));
+		Write("Music/Custom/tune/score.xml", Score("<measure number=\"1\">" + attributes + string.Concat(Enumerable.Repeat(Note("B", 5, 6, "quarter"), 4)) + "</measure>"));
 		foreach (string track in new[] { "melody", "backing" })
 		{
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "Music", "Credits.ogg"), Path.Combine(Data, "Music", "Custom", "tune", track + ".ogg"));
@@ -182,7 +182,7 @@ public class SongTests : GameTest
 		+ "<clef><sign>G</sign><line>2</line><clef-octave-change>1</clef-octave-change></clef></attributes>"
 		+ "<direction><direction-type><metronome><beat-unit>quarter</beat-unit><per-minute>60</per-minute></metronome></direction-type></direction>";
 
-	private static string N(string step, int octave, int duration, string type, string extra = "")
+	private static string Note(string step, int octave, int duration, string type, string extra = "")
 	{
 		return $"<note><pitch><step>{step}</step><octave>{octave}</octave></pitch><duration>{duration}</duration><type>{type}</type>{extra}</note>";
 	}
@@ -193,12 +193,12 @@ public class SongTests : GameTest
 		string triplet = "<time-modification><actual-notes>3</actual-notes><normal-notes>2</normal-notes></time-modification>";
 		string score = Score(
 			"<measure number=\"1\">" + FirstAttributes + "<barline location=\"left\"><repeat direction=\"forward\"/></barline>"
-			+ N("C", 5, 6, "quarter") + N("D", 5, 9, "quarter", "<dot/>") + N("E", 5, 3, "eighth") + N("F", 5, 6, "quarter", "<tie type=\"start\"/>") + "</measure>"
-			+ "<measure number=\"2\">" + N("F", 5, 6, "quarter", "<tie type=\"stop\"/>") + N("G", 5, 2, "eighth", triplet + "<notations><tuplet type=\"start\"/></notations>")
-			+ N("A", 5, 2, "eighth", triplet) + N("B", 5, 2, "eighth", triplet) + "<note><rest/><duration>12</duration><type>half</type></note></measure>"
-			+ "<measure number=\"3\"><barline location=\"left\"><ending number=\"1\" type=\"start\"/></barline>" + N("C", 6, 24, "whole")
+			+ Note("C", 5, 6, "quarter") + Note("D", 5, 9, "quarter", "<dot/>") + Note("E", 5, 3, "eighth") + Note("F", 5, 6, "quarter", "<tie type=\"start\"/>") + "</measure>"
+			+ "<measure number=\"2\">" + Note("F", 5, 6, "quarter", "<tie type=\"stop\"/>") + Note("G", 5, 2, "eighth", triplet + "<notations><tuplet type=\"start\"/></notations>")
+			+ Note("A", 5, 2, "eighth", triplet) + Note("B", 5, 2, "eighth", triplet) + "<note><rest/><duration>12</duration><type>half</type></note></measure>"
+			+ "<measure number=\"3\"><barline location=\"left\"><ending number=\"1\" type=\"start\"/></barline>" + Note("C", 6, 24, "whole")
 			+ "<barline location=\"right\"><ending number=\"1\" type=\"stop\"/><repeat direction=\"backward\"/></barline></measure>"
-			+ "<measure number=\"4\"><barline location=\"left\"><ending number=\"2\" type=\"start\"/></barline>" + N("D", 6, 24, "whole") + "</measure>");
+			+ "<measure number=\"4\"><barline location=\"left\"><ending number=\"2\" type=\"start\"/></barline>" + Note("D", 6, 24, "whole") + "</measure>");
 		Write("Music/Custom/tune/info.xml", "<song><name>Tune</name><artist>Me</artist><PreviewStartTime>1.5</PreviewStartTime></song>");
 		Write("Music/Custom/tune/score.xml", score);
 		Host.Start();
@@ -220,7 +220,7 @@ public class SongTests : GameTest
 		MusicXml.Domain.ScorePartWise score = SongFilesReader.ParseScoreXML(Score(
 			"<measure number=\"1\">" + FirstAttributes.Replace("<direction>", "<direction><direction-type><words>Gently</words></direction-type></direction><direction>")
 			+ "<note><rest/><duration>24</duration><type>whole</type></note></measure>"
-			+ "<measure number=\"2\">" + N("C", 5, 24, "whole") + "<barline><ending number=\"1, 2\" type=\"start\"/></barline></measure>"));
+			+ "<measure number=\"2\">" + Note("C", 5, 24, "whole") + "<barline><ending number=\"1, 2\" type=\"start\"/></barline></measure>"));
 		Assert.NotNull(score.Work);
 		Assert.Null(score.Work.WorkTitle);
 		var first = score.Parts[0].Measures[0];
@@ -239,11 +239,11 @@ public class SongTests : GameTest
 	public void ThreeEqualRestMeasuresCollapseIntoAMultiRestThatKeepsTheSongTimes()
 	{
 		string rest = "<note><rest/><duration>24</duration><type>whole</type></note>";
-		string score = Score("<measure number=\"1\">" + FirstAttributes + N("C", 5, 24, "whole") + "</measure>"
+		string score = Score("<measure number=\"1\">" + FirstAttributes + Note("C", 5, 24, "whole") + "</measure>"
 			+ string.Concat(Enumerable.Range(2, 3).Select(i => $"<measure number=\"{i}\">{rest}</measure>"))
-			+ "<measure number=\"5\">" + N("D", 5, 24, "whole") + "</measure>"
+			+ "<measure number=\"5\">" + Note("D", 5, 24, "whole") + "</measure>"
 			+ string.Concat(Enumerable.Range(6, 2).Select(i => $"<measure number=\"{i}\">{rest}</measure>"))
-			+ "<measure number=\"8\">" + N("E", 5, 24, "whole") + "</measure>");
+			+ "<measure number=\"8\">" + Note("E", 5, 24, "whole") + "</measure>");
 		MusicXml.Domain.ScorePartWise parsed = SongFilesReader.ParseScoreXML(score);
 		var measures = parsed.Parts[0].Measures;
 		SheetInstantiatorMeasureCollapseChecker.CollapseEmptyMeasures(measures);
