@@ -57,17 +57,17 @@ namespace DG.Tweening
             }
             else
             {
-                int la = LoopOf(from);
-                int lb = LoopOf(to);
-                if (la == lb)
+                int fromLoop = LoopOf(from);
+                int toLoop = LoopOf(to);
+                if (fromLoop == toLoop)
                 {
-                    Render(Local(from, la), Local(to, lb), withCallbacks);
+                    Render(Local(from, fromLoop), Local(to, toLoop), withCallbacks);
                 }
                 else
                 {
-                    int step = lb > la ? 1 : -1;
-                    Render(Local(from, la), step > 0 ? CycleEnd(la) : CycleStart(la), withCallbacks);
-                    for (int l = la + step; active; l += step)
+                    int step = toLoop > fromLoop ? 1 : -1;
+                    Render(Local(from, fromLoop), step > 0 ? CycleEnd(fromLoop) : CycleStart(fromLoop), withCallbacks);
+                    for (int loop = fromLoop + step; active; loop += step)
                     {
                         if (loopType == LoopType.Restart)
                         {
@@ -77,10 +77,10 @@ namespace DG.Tweening
                                 rendered = false;
                             }
                         }
-                        float enter = step > 0 ? CycleStart(l) : CycleEnd(l);
-                        float leave = l == lb ? Local(to, l) : (step > 0 ? CycleEnd(l) : CycleStart(l));
+                        float enter = step > 0 ? CycleStart(loop) : CycleEnd(loop);
+                        float leave = loop == toLoop ? Local(to, loop) : (step > 0 ? CycleEnd(loop) : CycleStart(loop));
                         Render(enter, leave, withCallbacks);
-                        if (l == lb)
+                        if (loop == toLoop)
                         {
                             break;
                         }
@@ -104,8 +104,8 @@ namespace DG.Tweening
 
         private int LoopOf(float p)
         {
-            int l = (int)Math.Floor(p / duration);
-            return loops > 0 && l >= loops ? loops - 1 : l;
+            int loop = (int)Math.Floor(p / duration);
+            return loops > 0 && loop >= loops ? loops - 1 : loop;
         }
 
         private bool Mirrored(int loop)
