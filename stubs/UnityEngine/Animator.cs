@@ -42,7 +42,7 @@ namespace UnityEngine
                     }
                     ParameterInfo[] p = m.GetParameters();
                     Type t = p.Length == 0 ? null : p[0].ParameterType;
-                    object arg = t == null ? null : t.IsEnum ? Enum.ToObject(t, e.intParameter) : (object)e.intParameter;
+                    object arg = t == null ? null : t.IsEnum ? Enum.ToObject(t, e.intParameter) : e.intParameter;
                     m.Invoke(target, t == null ? null : new[] { arg });
                 }
             }
