@@ -195,7 +195,7 @@ public class FingerTutorialPlaySong : SongPlayer, IInputMapper
 
             var note = new SongNote();
             note.time = 0;
-            note.length = 3;
+            note.length = NoteLength;
             note.fluteIndex = fluteIndex;
             instantiateNote(note);
         }

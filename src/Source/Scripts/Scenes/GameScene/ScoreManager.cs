@@ -196,7 +196,7 @@ public class ScoreManager : MonoBehaviour
             Indicator.Increment();
 
             notesFailedBalance -= 1;
-            indicatorLevel = Mathf.Min(indicatorLevel + 1, 4);
+            indicatorLevel = Mathf.Min(indicatorLevel + 1, maxIndicatorLevel);
         }
         else if (notesFailedBalance <= 0)
         {
