@@ -484,11 +484,10 @@ public class MusicList : MonoBehaviour, IInputMapper
 
 	private void loadSongInfos(SongGroup type)
 	{
-		var newSongInfos = 
+		songInfos = 
 			type == SongGroup.Main ? SongInfo.LoadMain() :
 			type == SongGroup.Custom ? SongInfo.LoadCustom() :
 			null;
-		songInfos = newSongInfos;
 	}
 	
 	private void loadSongInfosFromPack(string packName)
@@ -516,7 +515,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 			return a.sublevel.CompareTo(b.sublevel);
 		});
 		
-		var prefabs = Resources.Load<MiniVampySprites>("Prefabs/Mini Vampy Sprites Cache");
+		var miniVampySprites = Resources.Load<MiniVampySprites>("Prefabs/Mini Vampy Sprites Cache");
 		
 		songs.Clear();
 		for(int i = 0; i < songInfos.Count; i++)
@@ -525,7 +524,7 @@ public class MusicList : MonoBehaviour, IInputMapper
 			
 			if(songInfo.sublevel == 1)
 			{
-				instantiateLevelHeader(prefabs, songInfo.level);
+				instantiateLevelHeader(miniVampySprites, songInfo.level);
                 if (UserProfile.Active.GameInputType == GameInputType.Buttons && songInfo.level == lastNoRecorderModeSongLevel + 1)
                 {
 					instantiateNoRecorderEndButton();
@@ -838,8 +837,8 @@ public class MusicList : MonoBehaviour, IInputMapper
 		
 		SceneId sceneId = SceneId.SongDisplay;
         Song song = SongReader.LoadSong(songScore);
-	    bool isNormalAfa = songObj.SongInfo.Group == SongGroup.Main;
-	    var notesToLearn = LearnedNotes.GetNotYetLearnedNotesFromSong(song, !isNormalAfa);
+	    bool isMainSong = songObj.SongInfo.Group == SongGroup.Main;
+	    var notesToLearn = LearnedNotes.GetNotYetLearnedNotesFromSong(song, !isMainSong);
         if (notesToLearn.Count > 0)
         {
             Overlord.NotesToLearn = notesToLearn;
