@@ -91,18 +91,18 @@ public class AlbertWithRecorder : MonoBehaviour {
 		for(int i=0;i<fingerPositions.Length;i++){
 			Image finger = fingers[i];
 			int holeState = fingerPositions[i];
-			string tempText = holeState switch {
+			string holeStateName = holeState switch {
 				0 => "Open",
 				1 => "Closed",
 				_ => "Half Closed"
 			};
 			
 			UpdateHalfHoleIndicator(finger, holeState);
-			finger.sprite = fingerSprites.Get($"{fingerNames[i]} {tempText}");
+			finger.sprite = fingerSprites.Get($"{fingerNames[i]} {holeStateName}");
 		}
 		
-		string halfClosedText = fingerPositions[4] == 0 ? "L4 Open" : "L4 Closed";
-		fingerL4.sprite = fingerSprites.Get(halfClosedText);
+		string fingerL4SpriteName = fingerPositions[4] == 0 ? "L4 Open" : "L4 Closed";
+		fingerL4.sprite = fingerSprites.Get(fingerL4SpriteName);
 
 		if(holeStatesController.isActiveAndEnabled) holeStatesController.SetFluteNoteIndex(fluteNoteIndex);
 	}
@@ -111,10 +111,10 @@ public class AlbertWithRecorder : MonoBehaviour {
 		for(int i=0;i<fingers.Length;i++){
 			Image finger = fingers[i];
 			int holeState = 0; //open
-			string tempText = "Open";
+			string holeStateName = "Open";
 
 			UpdateHalfHoleIndicator(finger, holeState);
-			finger.sprite = fingerSprites.Get($"{fingerNames[i]} {tempText}");
+			finger.sprite = fingerSprites.Get($"{fingerNames[i]} {holeStateName}");
 		}
 		
 		fingerL4.sprite = fingerSprites.Get("L4 Closed");

@@ -176,9 +176,9 @@ public class CoverObject : MonoBehaviour
 
 		// update download progress position Y
 		var progressTransform = downloadProgress.rectTransform;
-		float fullWidth = CoverImage.rectTransform.rect.height;
+		float fullHeight = CoverImage.rectTransform.rect.height;
 		Vector2 progressPosition = progressTransform.anchoredPosition;
-		progressPosition.y = Mathf.Min(fullWidth * progressPercent + 50, fullWidth - progressTransform.rect.height/2);
+		progressPosition.y = Mathf.Min(fullHeight * progressPercent + 50, fullHeight - progressTransform.rect.height/2);
 		progressTransform.anchoredPosition = progressPosition;
 
 		// show dark layer and download progress bar

@@ -74,8 +74,8 @@ public class MiniLevelVampies : MonoBehaviour
 
 	private void UpdateText() {
 		// hack for normalizing x character for level 10 (english and unknown geometry characters may conflict)
-		string pwnz = (level == 10 && Language.CurrentZone != LanguageZone.Unknown) ? "X" : level.ToString();
-		string levelString = string.Format(Language.Get("level-x"), pwnz);
+		string levelNumber = (level == 10 && Language.CurrentZone != LanguageZone.Unknown) ? "X" : level.ToString();
+		string levelString = string.Format(Language.Get("level-x"), levelNumber);
 		text.text = levelString;
 	}
 

@@ -711,12 +711,12 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
 
     void ChangeRecorderTypeButtonSprites()
     {
-        RecorderType atualRecorderType = UserProfile.Active.RecorderType == RecorderType.German ? RecorderType.Baroque : RecorderType.German;
+        RecorderType otherRecorderType = UserProfile.Active.RecorderType == RecorderType.German ? RecorderType.Baroque : RecorderType.German;
 
         SpriteState spriteState = new SpriteState();
-        spriteState.pressedSprite = Resources.Load<Sprite>("Textures/Recorders/Recorder" + atualRecorderType + " Down");
+        spriteState.pressedSprite = Resources.Load<Sprite>("Textures/Recorders/Recorder" + otherRecorderType + " Down");
         RecorderTypeChangeButton.spriteState = spriteState;
-        RecorderTypeChangeButton.gameObject.GetComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Recorders/Recorder" + atualRecorderType + " Up");
+        RecorderTypeChangeButton.gameObject.GetComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Recorders/Recorder" + otherRecorderType + " Up");
     }
 
     string[] getOrderedMainNotes()
