@@ -22,23 +22,23 @@ public class CoverFlowAnimationCustom : CoverFlowAnimation
 		totalDuration = lastIndex * duration;
 	}
 
-	public override void Goto(float duration)
+	public override void Goto(float time)
 	{
 		if (lastIndex <= 0) return;
-		currentDuration = Mathf.Clamp(duration, 0f, totalDuration);
-		float t = currentDuration / totalDuration;
+		currentDuration = Mathf.Clamp(time, 0f, totalDuration);
+		float currentPercent = currentDuration / totalDuration;
 
 		for (int i = 0; i <= lastIndex; i++)
 		{
-			float pf = (float)i / (float)lastIndex;
+			float coverPercent = (float)i / lastIndex;
 			CoverObject co = coverList[i];
 			Transform tr = co.transform;
 
-			tr.SetLocalPositionX(CalculateX(pf, t));
-			tr.SetLocalPositionZ(CalculateZ(pf,t));
-			Quaternion newQua = Quaternion.Euler(0f,CalculateRotationY(pf,t),0f);
+			tr.SetLocalPositionX(CalculateX(coverPercent, currentPercent));
+			tr.SetLocalPositionZ(CalculateZ(coverPercent,currentPercent));
+			Quaternion newQua = Quaternion.Euler(0f,CalculateRotationY(coverPercent,currentPercent),0f);
 			if(tr.localRotation != newQua)	tr.localRotation = newQua;
-			float alpha = CalculateAlpha(pf,t);
+			float alpha = CalculateAlpha(coverPercent,currentPercent);
 			co.CoverNameText.SetAlpha(alpha);
 			co.InformationText.SetAlpha(alpha);
 		}

@@ -286,7 +286,7 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
             }
 
             Vector3 euler = downloadingIndicator.transform.localRotation.eulerAngles;
-            euler.z -= VelocityMultiplier * Time.deltaTime;
+            euler.z -= 100f * Time.deltaTime;
             downloadingIndicator.transform.localRotation = Quaternion.Euler(euler);
         }
         else {
@@ -383,8 +383,8 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
                     backgroundInfoText.text = string.Format(Language.Get("additional-gallery-pack-download-failed"));
                 }
                 else {
-                    float percR = Mathf.Round(progress.Progress * VelocityMultiplier);
-                    backgroundInfoText.text = string.Format(Language.Get("additional-gallery-updating-covers-information"), percR);
+                    float percent = Mathf.Round(progress.Progress * 100);
+                    backgroundInfoText.text = string.Format(Language.Get("additional-gallery-updating-covers-information"), percent);
                 }
             }
 
@@ -662,14 +662,14 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
     }
 
     private void snapToCover() {
-        float index = Mathf.RoundToInt(coverFlowAnimation.Elapsed() / animationCoverDuration) * animationCoverDuration;
+        float nearestCoverPosition = Mathf.RoundToInt(coverFlowAnimation.Elapsed() / animationCoverDuration) * animationCoverDuration;
         float gotoPosition = coverFlowAnimation.Elapsed();
         snapToCoverTween = DOTween.To(() => gotoPosition, x => {
             gotoPosition = x;
             gotoAnimationPosition(gotoPosition);
-        }, index, 0.7f).SetUpdate(UpdateType.Fixed).OnComplete(() => ShowInformationForSelectedCover());
+        }, nearestCoverPosition, 0.7f).SetUpdate(UpdateType.Fixed).OnComplete(() => ShowInformationForSelectedCover());
 
-        if (coverFlowAnimation.Elapsed() == index) {
+        if (coverFlowAnimation.Elapsed() == nearestCoverPosition) {
             snapToCoverTween.Complete();
         }
     }
