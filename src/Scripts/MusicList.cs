@@ -618,8 +618,8 @@ public class MusicList : MonoBehaviour, IInputMapper
 	
 	private SongObject instantiateSong(SongInfo songInfo, string gameObjectName, int index, PackState? packState = null)
 	{
-        GameObject songObject = InstantiateSongObjectPrefab(songInfo, gameObjectName, packState);
-		SongObject songObj = songObject.GetComponent<SongObject>();
+        GameObject songGameObject = InstantiateSongObjectPrefab(songInfo, gameObjectName, packState);
+		SongObject songObj = songGameObject.GetComponent<SongObject>();
 		SetupSongObjectData(songObj, songInfo, index);
 		SetupSongObjectVisuals(songObj);
 		return songObj;

@@ -336,10 +336,10 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
 
     void instantiateMeasureSeparator(Vector3 position) 
     {
-        GameObject compassSepatator = Instantiate(CompassSeparator);
-        compassSepatator.transform.SetParent(CompassSeparatorParent, false);
-        compassSepatator.transform.SetLocalScaleX(1.75f);
-        compassSepatator.transform.localPosition = position;
+        GameObject measureSeparator = Instantiate(CompassSeparator);
+        measureSeparator.transform.SetParent(CompassSeparatorParent, false);
+        measureSeparator.transform.SetLocalScaleX(1.75f);
+        measureSeparator.transform.localPosition = position;
     }
 
     GameObject instantiateVampy(int i)
@@ -660,15 +660,15 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
     {
         bool hasSharp = Flute.IsAccidental(fluteIndex);
 
-        VampyNameDisplayType firstSwitchIndex = Language.CurrentZone == LanguageZone.Brazil ? VampyNameDisplayType.Name : VampyNameDisplayType.NameNeoLatin;
-        VampyNameDisplayType secondSwitchIndex = Language.CurrentZone == LanguageZone.Germany ? VampyNameDisplayType.NameH : VampyNameDisplayType.Name;
+        VampyNameDisplayType firstDisplayType = Language.CurrentZone == LanguageZone.Brazil ? VampyNameDisplayType.Name : VampyNameDisplayType.NameNeoLatin;
+        VampyNameDisplayType secondDisplayType = Language.CurrentZone == LanguageZone.Germany ? VampyNameDisplayType.NameH : VampyNameDisplayType.Name;
 
         string noteString = "";
 
         if (hasSharp)
         {
-            string lFluteName = Flute.FluteIndexToLocalizedName(firstSwitchIndex, fluteIndex + 1, -1);
-            string rFluteName = Flute.FluteIndexToLocalizedName(secondSwitchIndex, fluteIndex + 1, -1);
+            string lFluteName = Flute.FluteIndexToLocalizedName(firstDisplayType, fluteIndex + 1, -1);
+            string rFluteName = Flute.FluteIndexToLocalizedName(secondDisplayType, fluteIndex + 1, -1);
 
             string colorHTML = UnityEngine.ColorUtility.ToHtmlStringRGB(Flute.FluteIndexToColor(fluteIndex + 1));
 
@@ -677,8 +677,8 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
 
         int accidental = hasSharp ? 1 : 0;
 
-        string LFluteName = Flute.FluteIndexToLocalizedName(firstSwitchIndex, fluteIndex, accidental);
-        string RFluteName = Flute.FluteIndexToLocalizedName(secondSwitchIndex, fluteIndex, accidental);
+        string LFluteName = Flute.FluteIndexToLocalizedName(firstDisplayType, fluteIndex, accidental);
+        string RFluteName = Flute.FluteIndexToLocalizedName(secondDisplayType, fluteIndex, accidental);
         string fluteColorHTML = UnityEngine.ColorUtility.ToHtmlStringRGB(Flute.FluteIndexToColor(fluteIndex));
 
         noteString += string.Format("<color=#{0}>{1} <size=60>({2})</size></color>", fluteColorHTML, RFluteName, LFluteName);
