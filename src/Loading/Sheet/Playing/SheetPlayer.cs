@@ -20,7 +20,7 @@ public class SheetPlayer : MonoBehaviour {
 	public float PlayingSpeed = 1f;
 	private Transform playingStick;
 	private bool isPlaying;
-	private IEnumerator routine, routine2;
+	private IEnumerator routine, waitRoutine;
 	private float time;
 
 	private static GameObject _playingStickPrefab;
@@ -55,9 +55,9 @@ public class SheetPlayer : MonoBehaviour {
 		}
 
 		// Clear a previous waiting routine.
-		if (routine2 != null) {
-			StopCoroutine(routine2);
-			routine2 = null;
+		if (waitRoutine != null) {
+			StopCoroutine(waitRoutine);
+			waitRoutine = null;
 		}
 		routine = playScoreRoutine(score.Parts[0].Measures, objs, nMeasuresPerStaff, staffHeight, staffSpacing, audioSource);
 		StartCoroutine(routine);
@@ -73,9 +73,9 @@ public class SheetPlayer : MonoBehaviour {
 			StopCoroutine(routine);
 			routine = null;
 		}
-		if (routine2 != null) {
-			StopCoroutine(routine2);
-			routine2 = null;
+		if (waitRoutine != null) {
+			StopCoroutine(waitRoutine);
+			waitRoutine = null;
 		}
 		if (playingStick != null) playingStick.gameObject.SetActive(false);
 	}
@@ -107,14 +107,14 @@ public class SheetPlayer : MonoBehaviour {
 		int nOfMeasuresToCollapse = 0;
 
 		int graphicMeasureIndex = -1;
-		List<int> nNOfGraphicMeasures = new List<int>();
+		List<int> graphicMeasureIndices = new List<int>();
 		for (int measureIndex = 0; measureIndex < objs.Count; measureIndex++) {
 			if (nOfMeasuresToCollapse == 0 && indexOfNextEndingStart == -1)
 				graphicMeasureIndex++;
 			MeasureBase measure = measures[measureIndex];
 
-			if(measureIndex >= nNOfGraphicMeasures.Count) nNOfGraphicMeasures.Add(graphicMeasureIndex);
-			float y = - nNOfGraphicMeasures[measureIndex] / nMeasuresPerStaff * (staffHeight + staffSpacing) - staffHeight / 2f;
+			if(measureIndex >= graphicMeasureIndices.Count) graphicMeasureIndices.Add(graphicMeasureIndex);
+			float y = - graphicMeasureIndices[measureIndex] / nMeasuresPerStaff * (staffHeight + staffSpacing) - staffHeight / 2f;
 
 			//Determine repeat.
 			if (measure.Barlines != null) {
@@ -172,8 +172,8 @@ public class SheetPlayer : MonoBehaviour {
 				if(objs[measureIndex].Count == 0) {
 					float emptyMeasureTime = (ts.Beats * 4f) / ts.BeatType; //Example: 3/4 => 3, 4/4 => 4
 					eventTime += emptyMeasureTime;
-					routine2 = playUntilTime(audioSource, eventTime, bpm);
-					yield return StartCoroutine(routine2);
+					waitRoutine = playUntilTime(audioSource, eventTime, bpm);
+					yield return StartCoroutine(waitRoutine);
 				}
 				nOfMeasuresToCollapse--;
 			}
@@ -194,8 +194,8 @@ public class SheetPlayer : MonoBehaviour {
 
 				movePlayingStick(nextLE.transform.localPosition.x, y);
 				eventTime += duration;
-				routine2 = playUntilTime(audioSource, eventTime, bpm);
-				yield return StartCoroutine(routine2);
+				waitRoutine = playUntilTime(audioSource, eventTime, bpm);
+				yield return StartCoroutine(waitRoutine);
 			}
 
 			//Determine repeat.
@@ -217,8 +217,8 @@ public class SheetPlayer : MonoBehaviour {
 			}
 		}
 
-		routine2 = playUntilTime(audioSource, eventTime, bpm);
-		yield return StartCoroutine(routine2);
+		waitRoutine = playUntilTime(audioSource, eventTime, bpm);
+		yield return StartCoroutine(waitRoutine);
 
 		playingStick.gameObject.SetActive(false);
 		routine = null;
