@@ -150,26 +150,26 @@ public class SheetInstantiatorAux
         
         nOfMeasuresToCollapse = 0;
         
-        i = 0;
+        measureIndex = 0;
         measure = measures[0];
         nDivisions = measure.Attributes.Divisions;
 
         int octaveOffset = measure.Attributes?.Clef?.OctaveChange != null ? -measure.Attributes.Clef.OctaveChange : 0;
         
-        while (i < measures.Count) {
+        while (measureIndex < measures.Count) {
             config.InitialPosition.x = xOfStaffStart;
             horizontalConfig.MaxSize = widthOfMeasure;
             createMeasureSeparator();
             
-            for (m = 0; m < sheetConfig.NOfMeasuresInLine && i < measures.Count;) {
+            for (measureInLine = 0; measureInLine < sheetConfig.NOfMeasuresInLine && measureIndex < measures.Count;) {
                 hasRepeatEndThisMeasure = false;
                 float originalInitialPosX = config.InitialPosition.x;
                 float xOfMeasureEnd = config.InitialPosition.x + widthOfMeasure;
                 
                 if (nOfMeasuresToCollapse == 0) {
-                    createText((i + 1).ToString(), sheetConfig.MeasureTextScale, sheetConfig.MeasureTextYOffset);
+                    createText((measureIndex + 1).ToString(), sheetConfig.MeasureTextScale, sheetConfig.MeasureTextYOffset);
                     
-                    if (i == 0) {
+                    if (measureIndex == 0) {
                         processClef();
                     }
 
@@ -185,7 +185,7 @@ public class SheetInstantiatorAux
 
                 if (processMeasureCollapse()) {
                     for (int i = 1; i < nOfMeasuresToCollapse; i++) {
-                        var measureElements = measures[this.i + i].MeasureElements;
+                        var measureElements = measures[measureIndex + i].MeasureElements;
                         if (measureElements.Count > 0) {
                             measureElements.Clear();
                         }
@@ -218,17 +218,17 @@ public class SheetInstantiatorAux
                 }
 
                 if (nOfMeasuresToCollapse == 0) {
-                    m++;
+                    measureInLine++;
                 }
                 else
                 {
                     config.InitialPosition.x = originalInitialPosX;
                 }
 
-                i++;
+                measureIndex++;
                 
-                if (i < measures.Count) {
-                    measure = measures[i];
+                if (measureIndex < measures.Count) {
+                    measure = measures[measureIndex];
                     processNDivisions();
                 }
             }
@@ -338,7 +338,7 @@ public class SheetInstantiatorAux
             if (ts == null || newTs.Beats != ts.Beats || newTs.BeatType != ts.BeatType) {
                 ts = newTs;
                             
-                if (i > 0 || hasRepeatEndThisMeasure) {
+                if (measureIndex > 0 || hasRepeatEndThisMeasure) {
                     config.InitialPosition.x += sheetConfig.PaddingBeforeTimeSignature;
                     horizontalConfig.MaxSize -= sheetConfig.PaddingBeforeTimeSignature;
                 }
@@ -397,7 +397,7 @@ public class SheetInstantiatorAux
         setupAndAdvanceChords(ref chordIndex, chords, measure);
                 
         if (chords.Count > 0) {
-            float endOfMeasureX = xOfStaffStart + (m + 1) * widthOfMeasure - sheetConfig.MeasureEndPadding;
+            float endOfMeasureX = xOfStaffStart + (measureInLine + 1) * widthOfMeasure - sheetConfig.MeasureEndPadding;
             createChords(chords, endOfMeasureX, ref lastChordX, false);
         }
     }
@@ -453,10 +453,10 @@ public class SheetInstantiatorAux
         float staffStartPoint = 0;
         float staffWith = sheetConfig.SheetWidth;
         
-        if (i >= measures.Count) {        
+        if (measureIndex >= measures.Count) {        
             createEndMarker();
 
-            int nOfMeasures = m;
+            int nOfMeasures = measureInLine;
             staffStartPoint = -(sheetConfig.NOfMeasuresInLine - nOfMeasures) * widthOfMeasure / 2f;
             staffWith = nOfMeasures * widthOfMeasure;
         }
@@ -465,7 +465,7 @@ public class SheetInstantiatorAux
         config.InitialPosition.y -= sheetConfig.StaffHeight + sheetConfig.StaffSpacingY;
     }
 
-    private int i, m;
+    private int measureIndex, measureInLine;
     private float widthOfMeasure;
 
     private float xOfStaffStart;
