@@ -422,14 +422,14 @@ public class Measure
         List<TempoEvent> tempos)
     {
         var restTime = 0f;
-        var tInd = 0;
-        var ttInd = 0;
+        var tsIndex = 0;
+        var tempoIndex = 0;
         
         // Creating first Measure manually
         var measureList = new List<Measure>();
-        var measure = new Measure(0, timeSignatures[tInd]);
+        var measure = new Measure(0, timeSignatures[tsIndex]);
         measureList.Add(measure);
-        fillWithTempos(measure, tempos, ref ttInd);
+        fillWithTempos(measure, tempos, ref tempoIndex);
         
         // Generating the rest of the measures, including additional rests where needed
         for (var i = 0; i < lastingEvents.Count;)
@@ -442,8 +442,8 @@ public class Measure
                     restTime = divideTimeIntoRests(restTime, time, measure);
                 }
 
-                measure = createNewMeasure(measureList, measure, timeSignatures, ref tInd);
-                fillWithTempos(measure, tempos, ref ttInd);
+                measure = createNewMeasure(measureList, measure, timeSignatures, ref tsIndex);
+                fillWithTempos(measure, tempos, ref tempoIndex);
             }
 
             if (time >= restTime)
@@ -466,8 +466,8 @@ public class Measure
 
         while (restTime > measure.EndTime)
         {
-            measure = createNewMeasure(measureList, measure, timeSignatures, ref tInd);
-            fillWithTempos(measure, tempos, ref ttInd);
+            measure = createNewMeasure(measureList, measure, timeSignatures, ref tsIndex);
+            fillWithTempos(measure, tempos, ref tempoIndex);
         }
 
         while (measure.EndTime - MinRestLength > restTime)
