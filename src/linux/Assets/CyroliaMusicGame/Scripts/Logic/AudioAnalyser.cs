@@ -11,7 +11,7 @@ public class AudioAnalyser
     private const int NOTE_INDEX_OF_SILENCE = 0;
     protected AudioSource audioSource;
     protected float[] samples;
-    protected float[] samples1; 
+    protected float[] rightSamples; 
     protected float[] spectrum;
     protected float[] spectrum1;
     public event Action<int> OnPlayedNote;
@@ -32,7 +32,7 @@ public class AudioAnalyser
     {
         this.audioSource = audioSource;
         int nWantedSamples = DefaultNSamples * outputSampleRate / 48000;
-        AudioProcessingUtils.CreateStereoArrays(ref samples, ref samples1, nWantedSamples);
+        AudioProcessingUtils.CreateStereoArrays(ref samples, ref rightSamples, nWantedSamples);
 
         if (pitchTracker == null)
         {
@@ -55,9 +55,9 @@ public class AudioAnalyser
 
     public void Update()
     {
-        AudioProcessingUtils.FillSamples(audioSource, samples, samples1);
+        AudioProcessingUtils.FillSamples(audioSource, samples, rightSamples);
         pitchTracker.ProcessBuffer(samples, samples.Length);
-        float normalizedAmplitude = AudioProcessingUtils.CalculateAmplitudeOfSamples(samples, 1f);
+        float normalizedAmplitude = AudioProcessingUtils.CalculateAmplitudeOfSamples(samples, DbReference);
 
         FilterWithVolumeReduction(ref noteIndex, normalizedAmplitude);
         OnPlayedNote(noteIndex);
