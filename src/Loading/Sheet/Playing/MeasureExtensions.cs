@@ -17,7 +17,7 @@ public static class MeasureExtensions {
 
 		isPartOfCollapse = false;
 		return
-			((List<object>)t.MeasureElements).IsCollapsibleMeasureChange((List<object>)other.MeasureElements)
+			t.MeasureElements.IsCollapsibleMeasureChange(other.MeasureElements)
 			&& t.Attributes.IsCollapsibleMeasureChange(other.Attributes)
 			&& t.Direction.IsCollapsibleMeasureChange(other.Direction)
 			&& t.Barlines.IsCollapsibleMeasureChange(other.Barlines, out isPartOfCollapse);
@@ -92,7 +92,7 @@ public static class MeasureExtensions {
 			&& t.IsChordTone == other.IsChordTone
 			&& t.NDots > 0 == other.NDots > 0 //has dots check.
 			&& t.Beams.IsCollapsibleMeasureChange(other.Beams)
-			&& ((object)t.Ties).IsCollapsibleMeasureChange((object)other.Ties)
+			&& t.Ties.IsCollapsibleMeasureChange(other.Ties)
 			&& t.TimeModification.IsCollapsibleMeasureChange(other.TimeModification)
 			&& t.Stem == other.Stem
 			&& t.Accidental == other.Accidental
@@ -231,8 +231,8 @@ public static class MeasureExtensions {
 
 		//Both are not null.
 		return
-			((object)t.Tied).IsCollapsibleMeasureChange((object)other.Tied)
-			&& ((object)t.Tuplet).IsCollapsibleMeasureChange((object)other.Tuplet)
+			t.Tied.IsCollapsibleMeasureChange(other.Tied)
+			&& t.Tuplet.IsCollapsibleMeasureChange(other.Tuplet)
 			;
 	}
 
