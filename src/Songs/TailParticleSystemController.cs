@@ -27,7 +27,7 @@ public class TailParticleSystemController : MonoBehaviour {
     }
 
     public void ResetParticleSystemsPositions() {
-        for(int i = 0; i <= 26; ++i) {
+        for(int i = 0; i < Flute.NUniqueNotes; ++i) {
             int lane = UserProfile.Active.RecorderType == RecorderType.German ? Flute.FluteIndexToLaneGerman(i) : Flute.FluteIndexToLaneBaroque(i);
 
             var p = gamePositions.GetPlayingSpotPosition(lane);
@@ -48,7 +48,7 @@ public class TailParticleSystemController : MonoBehaviour {
     }
 
     private void setup() {
-        for(int i = 0; i <= 26; ++i) {
+        for(int i = 0; i < Flute.NUniqueNotes; ++i) {
             ParticleSystem obj = Instantiate(TailParticleSystemPrefab);
             obj.transform.parent = TailParticleSystemsParent;
 
