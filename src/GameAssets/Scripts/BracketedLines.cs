@@ -90,10 +90,10 @@ public static class BracketedLines
 
     public static Transform CreateLine(float lineWidth, float lineHeight, Transform parent, float x, float y)
     {
-        var entirety = UnityEngine.Object.Instantiate(horizontalLinePrefab).transform;
-        entirety.SetParent(parent, false);
-        entirety.localScale = new Vector3(lineWidth, lineHeight, 1);
-        entirety.localPosition = new Vector3(x, y, 0);
-        return entirety;
+        var line = UnityEngine.Object.Instantiate(horizontalLinePrefab).transform;
+        line.SetParent(parent, false);
+        line.localScale = new Vector3(lineWidth, lineHeight, 1);
+        line.localPosition = new Vector3(x, y, 0);
+        return line;
     }
 }
