@@ -162,7 +162,7 @@ public class SheetInstantiatorAux
             createMeasureSeparator();
             
             for (measureInLine = 0; measureInLine < sheetConfig.NOfMeasuresInLine && measureIndex < measures.Count;) {
-                hasRepeatEndThisMeasure = false;
+                hasRepeatStartThisMeasure = false;
                 float originalInitialPosX = config.InitialPosition.x;
                 float xOfMeasureEnd = config.InitialPosition.x + widthOfMeasure;
                 
@@ -263,7 +263,7 @@ public class SheetInstantiatorAux
             foreach (Barline barline in measure.Barlines) {
                 if (barline.Repeat != null) {
                     if (barline.Repeat.Direction == "forward") {
-                        hasRepeatEndThisMeasure = true;
+                        hasRepeatStartThisMeasure = true;
                         createRepeatStartMarker();
                     }
                     
@@ -338,7 +338,7 @@ public class SheetInstantiatorAux
             if (ts == null || newTs.Beats != ts.Beats || newTs.BeatType != ts.BeatType) {
                 ts = newTs;
                             
-                if (measureIndex > 0 || hasRepeatEndThisMeasure) {
+                if (measureIndex > 0 || hasRepeatStartThisMeasure) {
                     config.InitialPosition.x += sheetConfig.PaddingBeforeTimeSignature;
                     horizontalConfig.MaxSize -= sheetConfig.PaddingBeforeTimeSignature;
                 }
@@ -483,7 +483,7 @@ public class SheetInstantiatorAux
 
     private Sprite staffSprite = null;
 
-    private bool hasRepeatEndThisMeasure = false;
+    private bool hasRepeatStartThisMeasure = false;
 
     private void setupAndAdvanceChords(ref int chordIndex, List<string> chords, MeasureBase measure)
     {
