@@ -238,7 +238,7 @@ public class ProfileChooserSceneController : MonoBehaviour, IInputMapper
 			UserProfile.Active.IsFirstTime = false;
 			UserProfile.Active.IsFirstTimeBonusMusics = false;
 			UserProfile.Active.IsFirstTimeOpenCoverFlow = false;
-			for (int i = 0; i < 27; i++) {
+			for (int i = 0; i < Flute.NUniqueNotes; i++) {
 				UserProfile.Active.AddLearnedNote (i);
 			}
 		}
