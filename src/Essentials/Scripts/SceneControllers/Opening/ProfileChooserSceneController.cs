@@ -231,7 +231,7 @@ public class ProfileChooserSceneController : MonoBehaviour, IInputMapper
 		UserProfile.Active.Name = username;
 		UserProfile.Active.Language = Language.CurrentZone;
 
-		if (username == "desbloqueartudo!") {
+		if (username == UserProfile.HackzUserName) {
 
 			UserProfile.Active.SongLevelProgress = 10;
 			UserProfile.Active.SongSublevelProgress = 0;

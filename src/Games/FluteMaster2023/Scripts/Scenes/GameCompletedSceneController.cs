@@ -110,7 +110,7 @@ public class GameCompletedSceneController : MonoBehaviour
         this.bookText.text = book + "\n\n" + book2;
 
         var name = UserProfile.Active.Name;
-        if (name == "desbloqueartudo!")
+        if (name == UserProfile.HackzUserName)
         {
             name = "Melodyworks";
         }
