@@ -444,7 +444,7 @@ public class MusicDlcManager : MonoBehaviour
 	/// <returns>A DownloadProgress item.</returns>
 	public static DownloadProgress DlcListDownloadProgress()
 	{
-		return downloadProgress(a => a == "dlclist");
+		return downloadProgress(a => a == AssetBundleDownloader.dlcListFileName);
 	}
 
 	/// <summary>
