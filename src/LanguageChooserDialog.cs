@@ -46,9 +46,9 @@ public class LanguageChooserDialog : Dialog
     public void PopulateLanguagesList()
     {
 		// remove previously instantiated languages
-		foreach(Transform temp in LanguagesParent)
+		foreach(Transform child in LanguagesParent)
         {
-			Destroy(temp.gameObject);
+			Destroy(child.gameObject);
         }
 
 		// instantiate all currently enabled languages

@@ -121,12 +121,12 @@ public class MusicDlcManager : MonoBehaviour
 	{
 		string defaultIllustationPath = "Textures/Logo/Flute Master Logo";
 
-		Texture2D temp = Resources.Load<Texture2D>(defaultIllustationPath + " " + Language.CurrentZone.ToZoneName());
-		if (temp == null)
+		Texture2D illustration = Resources.Load<Texture2D>(defaultIllustationPath + " " + Language.CurrentZone.ToZoneName());
+		if (illustration == null)
 		{
-			temp = Resources.Load<Texture2D>(defaultIllustationPath);
+			illustration = Resources.Load<Texture2D>(defaultIllustationPath);
 		}
-		return temp;
+		return illustration;
 	}
 
 	/// <summary>
