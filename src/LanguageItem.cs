@@ -15,9 +15,8 @@ public class LanguageItem : MonoBehaviour
         GetComponentInChildren<TextMeshProUGUI>().text = zone.ToNativeName();
 
 		// set flag sprite
-		string name = "Language " + zone.ToZoneName() + " Up";
-		Sprite loadedSprite = Resources.Load<Sprite>("Textures/Flags/" + name);
-		FlagImage.sprite = loadedSprite;
+		string spriteName = "Language " + zone.ToZoneName() + " Up";
+		FlagImage.sprite = Resources.Load<Sprite>("Textures/Flags/" + spriteName);
 	}
 
     public void OnLanguageButtonClick()
