@@ -231,14 +231,14 @@ public class ProfileChooserSceneController : MonoBehaviour, IInputMapper
 		UserProfile.Active.Name = username;
 		UserProfile.Active.Language = Language.CurrentZone;
 
-		if (username == "desbloqueartudo!") {
+		if (username == UserProfile.HackzUserName) {
 
 			UserProfile.Active.SongLevelProgress = 10;
 			UserProfile.Active.SongSublevelProgress = 0;
 			UserProfile.Active.IsFirstTime = false;
 			UserProfile.Active.IsFirstTimeBonusMusics = false;
 			UserProfile.Active.IsFirstTimeOpenCoverFlow = false;
-			for (int i = 0; i < 27; i++) {
+			for (int i = 0; i < Flute.NUniqueNotes; i++) {
 				UserProfile.Active.AddLearnedNote (i);
 			}
 		}
