@@ -15,7 +15,7 @@ namespace FluteMaster.Host
 			{
 				"""{"name": "App Startup", "components": ["AppStartup", "PrivacyPolicyUpdater", "DlcUpdater"]}""",
 			},
-			["Opening_LAB_TODO_RENAME"] = new[]
+			["Opening"] = new[]
 			{
 				"""
 				{"name": "Logos", "components": [{"type": "LogosSceneController", "fields": {"sections": [

@@ -150,6 +150,6 @@ public class AppStartup : AppStartupBase
 
 	protected override void RunApp()
 	{
-		SceneLoader.LoadScene (SceneId.Opening_LAB_TODO_RENAME, false, 0.15f, 0.4f);
+		SceneLoader.LoadScene (SceneId.Opening, false, 0.15f, 0.4f);
 	}
 }

@@ -1,7 +1,7 @@
 // Scenes are loaded by name (the first declared name of each value); the other names of a value are the same scene.
 public enum SceneId
 {
-	Opening_LAB_TODO_RENAME = 100,		// the logos
+	Opening = 100,						// the logos
 	ProfileChooser = 200,
 	MainMenu = 300,
 	GameSetup = MainMenu,				// the story's forced end: straight to the menu
