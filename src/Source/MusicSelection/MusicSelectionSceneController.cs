@@ -123,7 +123,7 @@ public class MusicSelectionSceneController : MonoBehaviour
 			UserProfile.Save();
 
 			UserProfile.Active.LoadScores();
-			SceneLoader.LoadScene(SceneId.SongCreation);
+			SceneLoader.LoadScene(SceneId.SongSelect);
 		});
 	}
 

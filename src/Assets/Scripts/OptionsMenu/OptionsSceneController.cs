@@ -533,7 +533,7 @@ public class OptionsSceneController : MonoBehaviour
                 () =>
                 {
                     StartCoroutine(DelayedClose());
-                    SceneLoader.LoadScene(SceneId.Level_1, createsLoadingSession: false);
+                    SceneLoader.LoadScene(SceneId.Game_PlaySongScreen, createsLoadingSession: false);
                 }
             );
         }

@@ -74,11 +74,11 @@ public class FingerTutorialSceneController : MonoBehaviour
         if (Overlord.NotesToLearn != null)
         {
             Overlord.NotesToLearn = null;
-            SceneLoader.LoadScene(SceneId.FlutePhase4, false, 0.15f, 0.4f);
+            SceneLoader.LoadScene(SceneId.Game_PlaySongScreen, false, 0.15f, 0.4f);
         }
         else
         {
-            SceneLoader.LoadScene(SceneId.FlutePhase1, false, 0.15f, 0.4f);
+            SceneLoader.LoadScene(SceneId.SongSelect, false, 0.15f, 0.4f);
         }
     }
 

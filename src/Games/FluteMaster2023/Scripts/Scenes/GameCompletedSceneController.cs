@@ -36,7 +36,7 @@ public class GameCompletedSceneController : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape) && !Overlord.CompletedGame)
         {
-            SceneLoader.LoadScene(SceneId.FlutePhase1, false, 0.15f, 0.4f);
+            SceneLoader.LoadScene(SceneId.SongSelect, false, 0.15f, 0.4f);
         }
 
         if (HasPressedForwardInput())
@@ -98,7 +98,7 @@ public class GameCompletedSceneController : MonoBehaviour
             {
                 Overlord.CompletedGame = false;
             }
-            SceneLoader.LoadScene(SceneId.GameCompletedNew_Hijacker, false, 0.15f, 0.4f);
+            SceneLoader.LoadScene(SceneId.Credits, false, 0.15f, 0.4f);
         }
     }
 

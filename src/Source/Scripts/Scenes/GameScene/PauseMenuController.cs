@@ -157,7 +157,7 @@ public class PauseMenuController : MonoBehaviour
 
     public void OnPlaylistButtonClick()
     {
-        SceneLoader.LoadScene(SceneId.PlaylistScene);
+        SceneLoader.LoadScene(SceneId.SongSelect);
     }
 
     public void OnAlbertButtonClick()

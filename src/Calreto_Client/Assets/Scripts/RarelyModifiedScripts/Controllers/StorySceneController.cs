@@ -57,7 +57,7 @@ public class StorySceneController : MonoBehaviour
     {
         if (wasForced)
         {
-            SceneLoader.LoadScene(SceneId.GameSetup, false, 0.15f, 0.4f);
+            SceneLoader.LoadScene(SceneId.MainMenu, false, 0.15f, 0.4f);
         }
         else
         {
