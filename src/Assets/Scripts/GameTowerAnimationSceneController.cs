@@ -26,7 +26,7 @@ public class GameTowerAnimationSceneController : MonoBehaviour
 
     IEnumerator Start()
     {
-        SceneLoader.StartLoadSceneAsync((SceneId)2100);
+        SceneLoader.StartLoadSceneAsync(SceneId.Game_PlaySongScreen);
         skipKeys = VisualSequenceManager.VisualSequence.GetDefaultForwardKeys();
         skipKeys.AddRange(VisualSequenceManager.VisualSequence.GetDefaultForcedEndKeys());
         corneliusAnimator.Update(0f);
