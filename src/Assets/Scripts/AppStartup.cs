@@ -21,7 +21,7 @@ public class AppStartup : AppStartupBase
 
 	protected override void UpdateLastRunAppVersion() {
 		UnifiedIO.Directory.Create ("Internal");
-		UnifiedIO.File.WriteText ("Internal/version.txt", 35501.ToString());
+		UnifiedIO.File.WriteText ("Internal/version.txt", Version.Number.ToString());
 	}
 
 	// the goal here is to perform versioning compatibilities (excluding settings or followup updates) that need to complete before the game start processes such as user profile load or language file load

@@ -36,7 +36,7 @@ public class PrivacyPolicyUpdater : CompatibilityUpdater
 			int privacyPolicyUpdateVersion = versionsWithPrivacyPolicyUpdates[i];
 
 			if (lastRunVersion < privacyPolicyUpdateVersion && 
-				35501 >= privacyPolicyUpdateVersion)
+				Version.Number >= privacyPolicyUpdateVersion)
 			{
 				return true;
 			}

@@ -1,6 +1,6 @@
 public static class Version
 {
-    const int Number = 35501;
+    public const int Number = 35501;
 
     public static string AsString
     {

@@ -148,7 +148,7 @@ public class CoverDetails : MonoBehaviour
 
         if (state == PackState.NotDownloaded)
         {
-            if (packInfo.MinGameVersion > 35501)
+            if (packInfo.MinGameVersion > Version.Number)
             {
                 InformationDialog.Create(Language.Get("additional-gallery-update-required-information"));
                 return;
