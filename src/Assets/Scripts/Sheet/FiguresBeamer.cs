@@ -64,21 +64,21 @@ public class FiguresBeamer {
 					if (b.Number >= beamedObjs.Length) {
 						continue;
 					}
-					float y_copy = positionAdd.y - positionYSpacing*(b.Number-1);
+					float positionY = positionAdd.y - positionYSpacing*(b.Number-1);
 					switch (b.Type) {
 						case "begin":
 							beamedObjs[b.Number] = i;
 							ongoingAmount++;
 							break;
 						case "backward hook":
-							beamCreations.Add((NoteEventObject topmost, NoteEventObject bottommost) => createBeam(evObjects, current, current, y_copy, topmost, bottommost));
+							beamCreations.Add((NoteEventObject topmost, NoteEventObject bottommost) => createBeam(evObjects, current, current, positionY, topmost, bottommost));
 							break;
 						case "forward hook":
-							beamCreations.Add((NoteEventObject topmost, NoteEventObject bottommost) => createBeam(evObjects, current, current, y_copy, topmost, bottommost, true));
+							beamCreations.Add((NoteEventObject topmost, NoteEventObject bottommost) => createBeam(evObjects, current, current, positionY, topmost, bottommost, true));
 							break;
 						case "end":
 							int first = beamedObjs[b.Number];
-							beamCreations.Add((NoteEventObject topmost, NoteEventObject bottommost) => createBeam(evObjects, first, current, y_copy, topmost, bottommost));
+							beamCreations.Add((NoteEventObject topmost, NoteEventObject bottommost) => createBeam(evObjects, first, current, positionY, topmost, bottommost));
 							beamedObjs[b.Number] = -1;
 							ongoingAmount--;
 							break;
@@ -108,25 +108,10 @@ public class FiguresBeamer {
 	}
 
 	private static LastingEventObject noteWithMaxY(List<LastingEventObject> notes, int first, int last) {
-		LastingEventObject bottommost = null;
-		for (int i = first; i <= last; i++) {
-			if (!notes[i].XmlEvent.IsRest) {
-				if (bottommost == null || bottommost.transform.position.y < notes[i].transform.position.y) {
-					bottommost = notes[i];
-				}
-			}
-		}
-		if (bottommost == null) {
-			return notes[first];
-		}
-		return bottommost;
-	}
-
-	private static LastingEventObject noteWithMinY(List<LastingEventObject> notes, int first, int last) {
 		LastingEventObject topmost = null;
 		for (int i = first; i <= last; i++) {
 			if (!notes[i].XmlEvent.IsRest) {
-				if (topmost == null || topmost.transform.position.y > notes[i].transform.position.y) {
+				if (topmost == null || topmost.transform.position.y < notes[i].transform.position.y) {
 					topmost = notes[i];
 				}
 			}
@@ -135,6 +120,21 @@ public class FiguresBeamer {
 			return notes[first];
 		}
 		return topmost;
+	}
+
+	private static LastingEventObject noteWithMinY(List<LastingEventObject> notes, int first, int last) {
+		LastingEventObject bottommost = null;
+		for (int i = first; i <= last; i++) {
+			if (!notes[i].XmlEvent.IsRest) {
+				if (bottommost == null || bottommost.transform.position.y > notes[i].transform.position.y) {
+					bottommost = notes[i];
+				}
+			}
+		}
+		if (bottommost == null) {
+			return notes[first];
+		}
+		return bottommost;
 	}
 	
 	private static BeamObject createBeam(List<LastingEventObject> notes, int first, int last, float positionY, 
