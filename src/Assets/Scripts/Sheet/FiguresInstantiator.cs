@@ -172,12 +172,12 @@ public static class FiguresInstantiator {
 		if (!xmlEvent.IsRest) {
 			GameObject go = GameObject.Instantiate(notePrefab);
 			go.transform.localPosition = localPosition;
-			NoteEventObject noteObj2 = go.GetComponent<NoteEventObject>();
-			noteObj2.Event = lastingEvent;
-			noteObj2.XmlEvent = xmlEvent;
-			noteObj2.Skin(config.NoteSkinner);
+			NoteEventObject noteEventObj = go.GetComponent<NoteEventObject>();
+			noteEventObj.Event = lastingEvent;
+			noteEventObj.XmlEvent = xmlEvent;
+			noteEventObj.Skin(config.NoteSkinner);
 			if (config.DoRotateNotes) {
-				noteObj2.BodyTransform.Rotate(0, 0, 20);
+				noteEventObj.BodyTransform.Rotate(0, 0, 20);
 			}
 
 			if (xmlEvent.Pitch.Alter != 0) {
@@ -189,22 +189,22 @@ public static class FiguresInstantiator {
 					accidental = GameObject.Instantiate(flatPrefab);
 					config.NoteSkinner.LoadFlat(accidental.GetComponent<Renderer>());
 				}
-				accidental.transform.SetParent(noteObj2.transform, false);
+				accidental.transform.SetParent(noteEventObj.transform, false);
 			}
 		
 			if (xmlEvent.Stem == "down") {
-				noteObj2.InvertFigure();
+				noteEventObj.InvertFigure();
 			}
 			
 			NoteEvent noteEv = (NoteEvent)lastingEvent;
 			int tone = Notes.SemitoneToTone(Notes.ToneNameToSemitone(xmlEvent.Pitch.Step[0]));
 			if (noteEv.Octave < 4 || (noteEv.Octave == 4 && tone == 0)) {
-				createExtraLines((4-noteEv.Octave)*7 - tone, 1, verticalConfig.NoteSpotHeight, config.Scale, noteObj2.transform);
+				createExtraLines((4-noteEv.Octave)*7 - tone, 1, verticalConfig.NoteSpotHeight, config.Scale, noteEventObj.transform);
 			} else if ((noteEv.Octave == 5 && tone >= 5) || noteEv.Octave > 5) {
-				createExtraLines((noteEv.Octave-5)*7 + tone - 5, -1, verticalConfig.NoteSpotHeight, config.Scale, noteObj2.transform);
+				createExtraLines((noteEv.Octave-5)*7 + tone - 5, -1, verticalConfig.NoteSpotHeight, config.Scale, noteEventObj.transform);
 			}
 			
-			noteObj = noteObj2;
+			noteObj = noteEventObj;
 		} else {
 			GameObject go = GameObject.Instantiate(restPrefab);
 			go.transform.localPosition = localPosition;
