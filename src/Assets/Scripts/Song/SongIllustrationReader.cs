@@ -48,8 +48,8 @@ public static class SongIllustrationReader
     private static Texture2D LoadFromFolder(SongInfo songInfo)
     {
         var fileBytes = UnifiedIO.File.ReadBytes($"{songInfo.path}/illustration.png");
-        var fileInfo = new Texture2D(512, 512, TextureFormat.DXT5Crunched, false);
-        fileInfo.LoadImage(fileBytes);
-        return fileInfo;
+        var illustration = new Texture2D(512, 512, TextureFormat.DXT5Crunched, false);
+        illustration.LoadImage(fileBytes);
+        return illustration;
     }
 }
