@@ -316,8 +316,8 @@ public struct MusicXMLToSongConverter
 
     private static float CalculateBpm([NotNull] Metronome metronome)
     {
-        var beatUnitBpm = GetLengthValueFromNoteType(metronome.BeatUnit);
-        return beatUnitBpm * metronome.PerMinute;
+        var quartersPerBeatUnit = GetLengthValueFromNoteType(metronome.BeatUnit);
+        return quartersPerBeatUnit * metronome.PerMinute;
     }
 
     private static float CalculateNoteDuration(Note note)
@@ -375,10 +375,10 @@ public struct MusicXMLToSongConverter
         return GetUpdatedNoteDuration(noteDuration, delta, timeData);
     }
 
-    private static float GetUpdatedNoteDuration(float noteDuration, float duration, TimeData timeData)
+    private static float GetUpdatedNoteDuration(float noteDuration, float delta, TimeData timeData)
     {
-        if (noteDuration > duration)
-            return noteDuration - duration;
+        if (noteDuration > delta)
+            return noteDuration - delta;
 
         var fastestNoteDuration = 1f / timeData.DivisionsPerQuarterNote * timeData.QuarterNoteDuration;
         return fastestNoteDuration;
