@@ -275,9 +275,9 @@ public class GameController : SongPlayer, IInputMapper
         Cleanup();
 
         eventQueue = CreateSongEventQueue(song, startingTime);
-        var xSpeed = gamePositions.PlayingSpotsPosition.x - gamePositions.NoteStartPosition.x;
+        var xDistance = gamePositions.PlayingSpotsPosition.x - gamePositions.NoteStartPosition.x;
         noteSpeed = (UserProfile.Active.NoteSpeed / 10f);
-        delay = xSpeed / noteSpeed + GetNoteDelay();
+        delay = xDistance / noteSpeed + GetNoteDelay();
 
         songAudio.SetSpeed(audioSpeedMixerGroup, UserProfile.Active.MusicSpeed / 100f);
         notePlayer.SetupThresholdsForNoteSpeed(UserProfile.Active.NoteSpeed / 100f, 1f);
@@ -853,8 +853,7 @@ public class GameController : SongPlayer, IInputMapper
 
 	private void OnSongFail()
 	{
-		var endgameScreenType = EndgameScreenType.Loser;
-        PrepareSongEnd(endgameScreenType);
+        PrepareSongEnd(EndgameScreenType.Loser);
     }
     
 	private void OnSongWin()
