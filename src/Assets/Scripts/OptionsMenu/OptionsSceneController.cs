@@ -431,8 +431,7 @@ public class OptionsSceneController : MonoBehaviour
             return;
         }
 
-        float val = DelaySlider.value;
-        currentDelay = RoundNum((int)val, 10);
+        currentDelay = RoundNum((int)DelaySlider.value, 10);
         delayValueLabel.text = currentDelay + " ms";
         UserProfile.Active.NoteDelay = currentDelay;
         UpdateNeedsRestartWarningVisibility();
@@ -446,8 +445,7 @@ public class OptionsSceneController : MonoBehaviour
             return;
         }
 
-        float val = batSpeedSlider.value;
-        currentSpeed = RoundNum((int) val, 5);
+        currentSpeed = RoundNum((int) batSpeedSlider.value, 5);
         batSpeedValueLabel.text = currentSpeed + "%";
         UserProfile.Active.NoteSpeed = currentSpeed;
         UpdateNeedsRestartWarningVisibility();
@@ -460,8 +458,7 @@ public class OptionsSceneController : MonoBehaviour
             return;
         }
 
-        float val = musicSpeedSlider.value;
-        currentMusicSpeed = RoundNum((int) val, 5);
+        currentMusicSpeed = RoundNum((int) musicSpeedSlider.value, 5);
         musicSpeedValueLabel.text = currentMusicSpeed + "%";
         UserProfile.Active.MusicSpeed = currentMusicSpeed;
         UpdateNeedsRestartWarningVisibility();
