@@ -13,8 +13,7 @@ public class LogosSceneController : MonoBehaviour
 
 	void Start()
 	{
-		LogosVisualSequence myVisualSequence = new LogosVisualSequence(sections, () => sectionEnterDuration, () => sectionExitDuration);
-		sequenceManager = new VisualSequenceManager(myVisualSequence);
+		sequenceManager = new VisualSequenceManager(new LogosVisualSequence(sections, () => sectionEnterDuration, () => sectionExitDuration));
 	}
 
 	private void Update()
