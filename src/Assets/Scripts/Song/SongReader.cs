@@ -49,13 +49,13 @@ public static class SongReader
 
     private static bool CompareLength(SongNote a, Song aSong, SongNote b, Song bSong)
     {
-        if (a.length <= MinSongDuration(aSong) && b.length <= MinSongDuration(bSong))
+        if (a.length <= MinNoteDuration(aSong) && b.length <= MinNoteDuration(bSong))
             return true;
             
         return FloatExtensions.Approximately(a.length, b.length, 0.001f);
     }
 
-    private static float MinSongDuration(Song song)
+    private static float MinNoteDuration(Song song)
     {
         var quarterNoteDuration = 60 / song.bpm;
         var minFlutePlayDuration = 1 / song.ticksPerQuarterNote * quarterNoteDuration;
