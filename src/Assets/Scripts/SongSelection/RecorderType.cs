@@ -1,8 +1,8 @@
 public static class RecorderTypeExtensions
 {
-    public static string ToLocalizedName(this RecorderType RecorderType)
+    public static string ToLocalizedName(this RecorderType recorderType)
     {
-        switch (RecorderType)
+        switch (recorderType)
         {
             case RecorderType.German:
                 return Language.Get("recorder-german");
