@@ -92,8 +92,8 @@ public class AppStartup : AppStartupBase
 
 		string[] directories = Directory.GetDirectories (sourcePath);
 		foreach (string d in directories) {
-			string directoyName = Path.GetFileName (d);
-			string destinationDirectory = Path.Combine (destinationPath, directoyName);
+			string directoryName = Path.GetFileName (d);
+			string destinationDirectory = Path.Combine (destinationPath, directoryName);
 			if (!Directory.Exists (destinationDirectory)) {
 				Directory.CreateDirectory (destinationDirectory);
 				copyDirectory (d, destinationDirectory);
