@@ -152,11 +152,11 @@ public class SongInfo
         
         var list = UnifiedIO.Directory.GetDirectories(folder);
 
-        foreach (var dtitle in list)
+        foreach (var directoryName in list)
         {
             try
             {
-                var song = loadSingleFromFolder(folder + "/" + dtitle);
+                var song = loadSingleFromFolder(folder + "/" + directoryName);
                 songs.Add(song);
             }
             catch (Exception)
