@@ -182,8 +182,8 @@ public class SongInfo
     
     private static SongInfo loadSingleFromAssetBundles(string path)
     {
-        var text = MusicDlcManager.GetSongInfo(path);
-        var xdoc = System.Xml.Linq.XDocument.Parse(text.text);
+        var asset = MusicDlcManager.GetSongInfo(path);
+        var xdoc = System.Xml.Linq.XDocument.Parse(asset.text);
 
         var song = getFromXDocument(xdoc);
         
