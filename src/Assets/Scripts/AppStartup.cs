@@ -21,7 +21,7 @@ public class AppStartup : AppStartupBase
 
 	protected override void UpdateLastRunAppVersion() {
 		UnifiedIO.Directory.Create ("Internal");
-		UnifiedIO.File.WriteText ("Internal/version.txt", 35501.ToString());
+		UnifiedIO.File.WriteText ("Internal/version.txt", Version.Number.ToString());
 	}
 
 	// the goal here is to perform versioning compatibilities (excluding settings or followup updates) that need to complete before the game start processes such as user profile load or language file load
@@ -92,8 +92,8 @@ public class AppStartup : AppStartupBase
 
 		string[] directories = Directory.GetDirectories (sourcePath);
 		foreach (string d in directories) {
-			string directoyName = Path.GetFileName (d);
-			string destinationDirectory = Path.Combine (destinationPath, directoyName);
+			string directoryName = Path.GetFileName (d);
+			string destinationDirectory = Path.Combine (destinationPath, directoryName);
 			if (!Directory.Exists (destinationDirectory)) {
 				Directory.CreateDirectory (destinationDirectory);
 				copyDirectory (d, destinationDirectory);
@@ -150,6 +150,6 @@ public class AppStartup : AppStartupBase
 
 	protected override void RunApp()
 	{
-		SceneLoader.LoadScene (SceneId.Opening_LAB_TODO_RENAME, false, 0.15f, 0.4f);
+		SceneLoader.LoadScene (SceneId.Opening, false, 0.15f, 0.4f);
 	}
 }

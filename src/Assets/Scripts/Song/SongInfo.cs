@@ -152,11 +152,11 @@ public class SongInfo
         
         var list = UnifiedIO.Directory.GetDirectories(folder);
 
-        foreach (var dtitle in list)
+        foreach (var directoryName in list)
         {
             try
             {
-                var song = loadSingleFromFolder(folder + "/" + dtitle);
+                var song = loadSingleFromFolder(folder + "/" + directoryName);
                 songs.Add(song);
             }
             catch (Exception)
@@ -182,8 +182,8 @@ public class SongInfo
     
     private static SongInfo loadSingleFromAssetBundles(string path)
     {
-        var text = MusicDlcManager.GetSongInfo(path);
-        var xdoc = System.Xml.Linq.XDocument.Parse(text.text);
+        var asset = MusicDlcManager.GetSongInfo(path);
+        var xdoc = System.Xml.Linq.XDocument.Parse(asset.text);
 
         var song = getFromXDocument(xdoc);
         
