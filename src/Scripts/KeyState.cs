@@ -1,10 +1,6 @@
 public enum KeyState
 {
 	PressedThisFrame,
-	Down = PressedThisFrame,
-	DownPressed = PressedThisFrame,
-	pressed = PressedThisFrame,
 	HoldDown,
-	UpPressed,
-	released = UpPressed
+	UpPressed
 }

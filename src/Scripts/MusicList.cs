@@ -124,14 +124,14 @@ public class MusicList : MonoBehaviour, IInputMapper
 	}
 	
 	public void Register(IInputContext context) {
-		context.AddKeyListener(KeyCode.UpArrow, KeyState.DownPressed, CheckInput);
+		context.AddKeyListener(KeyCode.UpArrow, KeyState.PressedThisFrame, CheckInput);
 		context.AddKeyListener(KeyCode.UpArrow, KeyState.UpPressed, CheckInput);
-		context.AddKeyListener(KeyCode.DownArrow, KeyState.DownPressed, CheckInput);
+		context.AddKeyListener(KeyCode.DownArrow, KeyState.PressedThisFrame, CheckInput);
 		context.AddKeyListener(KeyCode.DownArrow, KeyState.UpPressed, CheckInput);
-		context.AddKeyListener(KeyCode.Return, KeyState.DownPressed, CheckInput);
-		context.AddKeyListener(KeyCode.KeypadEnter, KeyState.DownPressed, CheckInput);
-		context.AddKeyListener(KeyCode.S, KeyState.DownPressed, CheckInput);
-		context.AddKeyListener(KeyCode.RightArrow, KeyState.DownPressed, CheckInput);
+		context.AddKeyListener(KeyCode.Return, KeyState.PressedThisFrame, CheckInput);
+		context.AddKeyListener(KeyCode.KeypadEnter, KeyState.PressedThisFrame, CheckInput);
+		context.AddKeyListener(KeyCode.S, KeyState.PressedThisFrame, CheckInput);
+		context.AddKeyListener(KeyCode.RightArrow, KeyState.PressedThisFrame, CheckInput);
 	}
 	
 	public void SetMusicList(SongGroup songGroup)

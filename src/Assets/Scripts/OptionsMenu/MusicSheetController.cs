@@ -83,7 +83,7 @@ public class MusicSheetController : MonoBehaviour, IInputMapper
         context.AddKeyListener(KeyCode.UpArrow, KeyState.HoldDown, CheckInput);
         context.AddKeyListener(KeyCode.DownArrow, KeyState.HoldDown, CheckInput);
         
-        context.AddKeyListener(KeyCode.LeftArrow, KeyState.Down, CheckInput);
+        context.AddKeyListener(KeyCode.LeftArrow, KeyState.PressedThisFrame, CheckInput);
     }
     
     private bool CheckInput(KeyCode key, KeyState state)

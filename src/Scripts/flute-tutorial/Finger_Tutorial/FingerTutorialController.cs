@@ -183,7 +183,7 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
     {
         for (KeyCode keyCode = KeyCode.A; keyCode <= KeyCode.G; keyCode++)
         {
-            context.AddKeyListener(keyCode, KeyState.Down, detectCombinationKeysPressed);
+            context.AddKeyListener(keyCode, KeyState.PressedThisFrame, detectCombinationKeysPressed);
         }
     }
 

@@ -201,8 +201,8 @@ public class GameController : SongPlayer, IInputMapper
             var end = KeyCode.Alpha9;
             for (int i = (int)begin; i <= (int)end; i++)
             {
-                context.AddKeyListener((KeyCode)i, KeyState.pressed, OnKeyDown);
-                context.AddKeyListener((KeyCode)i, KeyState.released, OnKeyUp);
+                context.AddKeyListener((KeyCode)i, KeyState.PressedThisFrame, OnKeyDown);
+                context.AddKeyListener((KeyCode)i, KeyState.UpPressed, OnKeyUp);
             }
         }
 	}

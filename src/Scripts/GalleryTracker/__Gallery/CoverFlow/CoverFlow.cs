@@ -215,10 +215,10 @@ public class CoverFlow : MonoBehaviour, IInputMapper {
     }
 
     public void Register(IInputContext context) {
-        context.AddKeyListener(KeyCode.LeftArrow, KeyState.Down, CheckInputDirectionalArrows);
-        context.AddKeyListener(KeyCode.RightArrow, KeyState.Down, CheckInputDirectionalArrows);
-        context.AddKeyListener(KeyCode.KeypadEnter, KeyState.Down, CheckInputEnter);
-        context.AddKeyListener(KeyCode.Return, KeyState.Down, CheckInputEnter);
+        context.AddKeyListener(KeyCode.LeftArrow, KeyState.PressedThisFrame, CheckInputDirectionalArrows);
+        context.AddKeyListener(KeyCode.RightArrow, KeyState.PressedThisFrame, CheckInputDirectionalArrows);
+        context.AddKeyListener(KeyCode.KeypadEnter, KeyState.PressedThisFrame, CheckInputEnter);
+        context.AddKeyListener(KeyCode.Return, KeyState.PressedThisFrame, CheckInputEnter);
         context.AddAxisListener("Mouse ScrollWheel", CheckMouseWheelMovement);
     }
 
