@@ -369,7 +369,7 @@ public class UserProfile
 
     private void setScore(string id, SongScore score, Dictionary<string, SongScore> scores)
     {
-        score.Version = 35501;
+        score.Version = Version.Number;
         scores[id] = score;
     }
 
