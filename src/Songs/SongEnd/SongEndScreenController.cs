@@ -262,7 +262,7 @@ public class SongEndScreenController : MonoBehaviour {
         } else if(type == EndgameScreenType.Winner || type == EndgameScreenType.Loser) {
             hints = new List<string>();
 
-            if(UserProfile.Active.GameInputType == GameInputType.Microphone) {
+            if(UserProfile.Active.GameInputType == GameInputType.Recorder) {
                 hints.AddRange(Language.GetList("flute-master/hints/hint"));
                 hints.Add(Language.Get("flute-master/hints/hint-click"));
                 hints.AddRange(Language.GetList("endgame-screen/game-hints/hint"));
@@ -311,7 +311,7 @@ public class SongEndScreenController : MonoBehaviour {
     }
 
     private bool checkSkipLevel(SongInfo songInfo, SongScore score) {
-        if(UserProfile.Active.GameInputType != GameInputType.Microphone) {
+        if(UserProfile.Active.GameInputType != GameInputType.Recorder) {
             return false;
         }
 

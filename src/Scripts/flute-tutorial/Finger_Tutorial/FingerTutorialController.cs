@@ -108,7 +108,7 @@ public class FingerTutorialController : MonoBehaviour, IInputMapper
         ChangeRecorderTypeButtonSprites();
         originalRecorderType = UserProfile.Active.RecorderType;
 
-        if (UserProfile.Active.GameInputType == GameInputType.Microphone && UserProfile.Active.GetLearnedNotes().Count == 0)
+        if (UserProfile.Active.GameInputType == GameInputType.Recorder && UserProfile.Active.GetLearnedNotes().Count == 0)
         {
             RecorderTypeText.text = Language.Get("flute-master/finger-tutorial/recorder-select");
 

@@ -124,7 +124,7 @@ public class GameController : SongPlayer, IInputMapper
 
 		microphone.OnUpdate += audioAnalyser.Update;
 
-        notePlayer.DisableTailReHitWindow = UserProfile.Active.GameInputType != GameInputType.DevicesMicAndKeyboard;
+        notePlayer.DisableTailReHitWindow = UserProfile.Active.GameInputType != GameInputType.Recorder;
         songInfo = Overlord.SongInfo;
 	    song = SongReader.LoadSong(Overlord.GetOrLoadScore());
 	    scoreManager.SetSong(song);
@@ -935,6 +935,6 @@ public class GameController : SongPlayer, IInputMapper
 
 	private bool IsUsingMicrophone()
     {
-	    return UserProfile.Active.GameInputType == GameInputType.DevicesMicAndKeyboard && !gameAutoPlayer.enabled; 
+	    return UserProfile.Active.GameInputType == GameInputType.Recorder && !gameAutoPlayer.enabled; 
     }
 }

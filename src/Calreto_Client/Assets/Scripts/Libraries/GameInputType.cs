@@ -1,7 +1,5 @@
 public enum GameInputType
 {
     Recorder,
-    Buttons,
-    Microphone = Recorder,
-    DevicesMicAndKeyboard = Recorder
+    Buttons
 }

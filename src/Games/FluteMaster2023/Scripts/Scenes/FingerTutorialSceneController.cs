@@ -163,7 +163,7 @@ public class FingerTutorialSceneController : MonoBehaviour
 
         CreateAnimateOpenRightMenuSequence().OnComplete(() =>
         {
-            if (isFirstTimeOpenRightMenu && UserProfile.Active.GameInputType == GameInputType.Microphone)
+            if (isFirstTimeOpenRightMenu && UserProfile.Active.GameInputType == GameInputType.Recorder)
             {
                 isFirstTimeOpenRightMenu = false;
                 _ = InformationDialog.Create(Language.Get("flute-master/finger-tutorial/explanation"), onConfirm: () =>
@@ -194,7 +194,7 @@ public class FingerTutorialSceneController : MonoBehaviour
         fingerTutorial.InputContext.Disable();
         TutorialPlayer.InputContext.Enable();
 
-        if (UserProfile.Active.GameInputType == GameInputType.Microphone &&
+        if (UserProfile.Active.GameInputType == GameInputType.Recorder &&
             Overlord.NotesToLearn != null && Overlord.NotesToLearn.Count > 0 && Overlord.NotesToLearn[0] != LearnedNotes.NotesUnlockOrderInt[0])
         {
             sequence.AppendCallback(() =>

@@ -23,7 +23,7 @@ public class HintsController : MonoBehaviour
     {
         hints = new List<string>();
         var button = hintsText.GetComponent<Button>();
-        if (UserProfile.Active.GameInputType == GameInputType.Microphone)
+        if (UserProfile.Active.GameInputType == GameInputType.Recorder)
         {
             hints.AddRange(Language.GetList("flute-master/hints/hint"));
             hints.Add(Language.Get("flute-master/hints/hint-click"));
@@ -47,7 +47,7 @@ public class HintsController : MonoBehaviour
     {
         hintsText.text = hints[tipIndex];
         tipIndex = (tipIndex + 1) % hints.Count;
-        if (UserProfile.Active.GameInputType == GameInputType.Microphone)
+        if (UserProfile.Active.GameInputType == GameInputType.Recorder)
         {
             hintsText.transform.DOComplete();
             hintsText.transform.DOScale(Vector3.zero, durationAnimationHintsAppear).From(); 
